@@ -1,0 +1,21 @@
+using System.Linq;
+using Prism.Events;
+
+namespace Syrovio.LUXeye.Core
+{
+    /// <summary>
+    /// Tells whether code runs after the app resumed or went to sleep.
+    /// </summary>
+    public enum AppState
+    {
+        /// <summary>
+        /// Execution from OnResume
+        /// </summary>
+        Resumed,
+
+        /// <summary>
+        /// Execution from OnSleep
+        /// </summary>
+        Suspended
+    }
+}

@@ -1,0 +1,7 @@
+namespace Syrovio.LUXeye.Core.Controls
+{
+    /// <summary>
+    /// Raised after the current page changed.
+    /// </summary>
+    public delegate void CurrentPageChangedEventHandler();
+}

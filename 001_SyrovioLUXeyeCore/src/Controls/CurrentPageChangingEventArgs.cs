@@ -1,0 +1,7 @@
+namespace Syrovio.LUXeye.Core.Controls
+{
+    /// <summary>
+    /// Raised before the current page changes.
+    /// </summary>
+    public delegate void CurrentPageChangingEventHandler();
+}

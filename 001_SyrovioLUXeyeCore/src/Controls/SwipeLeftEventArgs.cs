@@ -1,0 +1,7 @@
+namespace Syrovio.LUXeye.Core.Controls
+{
+    /// <summary>
+    /// Raised on a left swipe.
+    /// </summary>
+    public delegate void SwipeLeftEventHandler();
+}

@@ -1,0 +1,7 @@
+namespace Syrovio.LUXeye.Core.Controls
+{
+    /// <summary>
+    /// Raised on a right swipe.
+    /// </summary>
+    public delegate void SwipeRightEventHandler();
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace Syrovio.LUXeye.Core.Views
+{
+    public partial class ConfigurationBaseView : ContentView
+    {
+    }
+}
