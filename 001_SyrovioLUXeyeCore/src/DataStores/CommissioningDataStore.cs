@@ -9,9 +9,9 @@ namespace Syrovio.LUXeye.Core.DataStores
 
     using MvvmCross.Platform;
 
-    using Syrovio.LUXeye.Core.Contracts;
-    using Syrovio.LUXeye.Core.Models.App;
-    using Syrovio.LUXeye.Core.Models.Device;
+    using global::Syrovio.LUXeye.Core.Contracts;
+    using global::Syrovio.LUXeye.Core.Models.App;
+    using global::Syrovio.LUXeye.Core.Models.Device;
 
     public class CommissioningDataStore : DataStoreBase<Commissioning>, ICommissioningDataStore
     {

@@ -6,11 +6,11 @@ namespace Syrovio.LUXeye.Core.DataStores
     using System.Linq;
     using System.Threading.Tasks;
 
-    using Syrovio.LUXeye.Core.Contracts;
-    using Syrovio.LUXeye.Core.Models.Device;
-    using Syrovio.LUXeye.Core.Models.Device.Configuration;
+    using global::Syrovio.LUXeye.Core.Contracts;
+    using global::Syrovio.LUXeye.Core.Models.Device;
+    using global::Syrovio.LUXeye.Core.Models.Device.Configuration;
 
-    using EsmxType = Syrovio.LUXeye.Core.Models.Device.EsmxType; 
+    using EsmxType = global::Syrovio.LUXeye.Core.Models.Device.EsmxType; 
     #endregion
 
     public class ConfigurationDataStore : DataStoreBase<Configuration>, IConfigurationDataStore

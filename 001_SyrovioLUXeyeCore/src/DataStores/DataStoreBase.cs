@@ -7,7 +7,7 @@ namespace Syrovio.LUXeye.Core.DataStores
 
     using MvvmCross.Platform;
 
-    using Syrovio.LUXeye.Core.Contracts;
+    using global::Syrovio.LUXeye.Core.Contracts;
 
     using SQLite;
 

@@ -6,10 +6,10 @@ namespace Syrovio.LUXeye.Core.DataStores
     using System.Text;
     using System.Threading.Tasks;
 
-    using Syrovio.LUXeye.Core.Contracts;
-    using Syrovio.LUXeye.Core.Extensions;
-    using Syrovio.LUXeye.Core.Models.App;
-    using Syrovio.LUXeye.Core.Models.Device;
+    using global::Syrovio.LUXeye.Core.Contracts;
+    using global::Syrovio.LUXeye.Core.Extensions;
+    using global::Syrovio.LUXeye.Core.Models.App;
+    using global::Syrovio.LUXeye.Core.Models.Device;
 
     using SQLiteNetExtensionsAsync.Extensions;
 

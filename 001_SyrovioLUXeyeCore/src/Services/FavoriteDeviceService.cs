@@ -6,7 +6,6 @@ using MvvmCross.Platform;
 using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Events.Bluetooth;
 using Syrovio.LUXeye.Core.Events.Controller;
-using Syrovio.LUXeye.Core.Messenger;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Utils;
 using Syrovio.LUXeye.Core.ViewModels;

@@ -37,7 +37,7 @@ namespace Syrovio.LUXeye.Core.Services
         public const string FirmwareFolder = "firmware";
 
         public static int FirmwarePerformUpdateDelay = 500;
-        public static readonly Version ImprovedFirmwareVersion = new Version(x: 2, y: 2, build: 0);
+        public static readonly Version ImprovedFirmwareVersion = new Version(major: 2, minor: 2, build: 0);
 
         private readonly ILuxEyeControllerManager _controllerManager;
         private readonly ILocalNotifications _localNotifications;
@@ -684,7 +684,7 @@ namespace Syrovio.LUXeye.Core.Services
             {
                 FirmwareDescription firmwareDescription = GetRightFirmwareDescription();
                 // 0.0.0 stands in when no description matches.
-                return firmwareDescription?.Version ?? new Version(x: 0, y: 0, build: 0);
+                return firmwareDescription?.Version ?? new Version(major: 0, minor: 0, build: 0);
             }
         }
 
@@ -703,8 +703,8 @@ namespace Syrovio.LUXeye.Core.Services
             {
                 DeviceType = DetectDeviceType(fileName),
                 FileName = fileName,
-                MinHardwareVersion = new Version(x: 0, y: 0, build: 0),
-                Version = new Version(x: 11, y: 11, build: 11),
+                MinHardwareVersion = new Version(major: 0, minor: 0, build: 0),
+                Version = new Version(major: 11, minor: 11, build: 11),
                 FirmwareFolder = directory
             });
         }

@@ -6,14 +6,6 @@ using Syrovio.LUXeye.Core.Models.Device.Configuration;
 
 namespace Syrovio.LUXeye.Core.Utils
 {
-    public interface IModifyProperty
-    {
-        /// <summary>
-        /// Gets a value indicating whether this <see cref="IModifyProperty"/> is modified by current configuration.
-        /// </summary>
-        bool IsModified { get; }
-    }
-
     /// <summary>
     /// Modify property of classes having no property changed notification
     /// Defines the update action if provided to value owner

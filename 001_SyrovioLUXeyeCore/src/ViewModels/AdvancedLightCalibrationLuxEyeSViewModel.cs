@@ -4,9 +4,6 @@ using Syrovio.LUXeye.Core.Utils;
 using Xamarin.Forms;
 using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Services;
-using Syrovio.LUXeye.Core.Utils.Services;
-using Syrovio.LUXeye.Core.Commands;
-using Syrovio.LUXeye.Core.Models;
 
 namespace Syrovio.LUXeye.Core.ViewModels
 {

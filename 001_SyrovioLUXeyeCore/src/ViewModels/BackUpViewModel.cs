@@ -4,9 +4,9 @@ namespace Syrovio.LUXeye.Core.ViewModels
 	using System.Windows.Input;
 	using Acr.UserDialogs;
 	using MvvmCross.Core.ViewModels;
-	using Syrovio.LUXeye.Core.Contracts;
-	using Syrovio.LUXeye.Core.Resources;
-	using Syrovio.LUXeye.Core.Utils;
+	using global::Syrovio.LUXeye.Core.Contracts;
+	using global::Syrovio.LUXeye.Core.Resources;
+	using global::Syrovio.LUXeye.Core.Utils;
 	using Xamarin.Forms;
 
 	/// <summary>

@@ -18,7 +18,7 @@ using Syrovio.LUXeye.Core.Models.App;
 using Syrovio.LUXeye.Core.Models.Device.Configuration;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Utils;
-using Syrovio.LUXeye.Core.ViewModels.Commissioning;
+using Syrovio.LUXeye.Core.ViewModels.CommissioningFilter;
 
 namespace Syrovio.LUXeye.Core.ViewModels
 {

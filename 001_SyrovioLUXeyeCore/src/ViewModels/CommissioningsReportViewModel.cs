@@ -11,7 +11,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
     using Converters;
     using Models.App;
     using Models.Device;
-    using Syrovio.LUXeye.Core.Utils;
+    using global::Syrovio.LUXeye.Core.Utils;
     using Resources;
     using Xamarin.Forms;
 

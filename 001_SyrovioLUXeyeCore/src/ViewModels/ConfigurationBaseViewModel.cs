@@ -21,7 +21,6 @@ using Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard;
 using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Utils;
 using Syrovio.LUXeye.Core.Resources;
-using Syrovio.LUXeye.Core.Models.DeviceBleParameters.Communication;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters.Configuration;
 
 namespace Syrovio.LUXeye.Core.ViewModels

@@ -7,8 +7,6 @@ using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Events.Bluetooth;
 using Syrovio.LUXeye.Core.Models.App;
 using Syrovio.LUXeye.Core.Models.Device.Configuration;
-using Syrovio.LUXeye.Core.Models.Device.Configuration.Audio;
-using Syrovio.LUXeye.Core.Models.Device.Configuration.Controlling;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Utils;
 using Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard;

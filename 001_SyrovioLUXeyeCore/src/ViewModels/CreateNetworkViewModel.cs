@@ -2,9 +2,9 @@ namespace Syrovio.LUXeye.Core.ViewModels
 {
     using Acr.UserDialogs;
     using MvvmCross.Platform;
-    using Syrovio.LUXeye.Core.Models.Device;
-    using Syrovio.LUXeye.Core.Resources;
-    using Syrovio.LUXeye.Core.Utils;
+    using global::Syrovio.LUXeye.Core.Models.Device;
+    using global::Syrovio.LUXeye.Core.Resources;
+    using global::Syrovio.LUXeye.Core.Utils;
     using System;
     using System.Threading.Tasks;
     using System.Windows.Input;

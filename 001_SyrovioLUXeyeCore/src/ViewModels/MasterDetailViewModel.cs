@@ -9,7 +9,6 @@ using Syrovio.LUXeye.Core.Models.App;
 using Syrovio.LUXeye.Core.Utils;
 using Syrovio.LUXeye.Core.Resources;
 using MvvmCross.Platform;
-using Syrovio.LUXeye.Core.Models.Device.Network;
 
 namespace Syrovio.LUXeye.Core.ViewModels
 {

@@ -1,6 +1,6 @@
 namespace Syrovio.LUXeye.Core.ViewModels
 {
-    using Syrovio.LUXeye.Core.Resources;
+    using global::Syrovio.LUXeye.Core.Resources;
     using System.Collections.Generic;
 
     /// <summary>

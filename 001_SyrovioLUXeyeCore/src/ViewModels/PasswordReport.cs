@@ -1,8 +1,8 @@
 namespace Syrovio.LUXeye.Core.ViewModels
 {
-    using Syrovio.LUXeye.Core.Models.App;
-    using Syrovio.LUXeye.Core.Models.Device;
-    using Syrovio.LUXeye.Core.Resources;
+    using global::Syrovio.LUXeye.Core.Models.App;
+    using global::Syrovio.LUXeye.Core.Models.Device;
+    using global::Syrovio.LUXeye.Core.Resources;
     using System;
     using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using System;
 using System.Text;
-using Syrovio.LUXeye.Core.Constants;
 using Syrovio.LUXeye.Core.Models.Device;
 using Syrovio.LUXeye.Core.Converters;
 

@@ -5,10 +5,9 @@ namespace Syrovio.LUXeye.Core.Views
     using MvvmCross.Localization;
     using Xamarin.Forms;
 
-    using Syrovio.LUXeye.Core.Resources;
-    using Syrovio.LUXeye.Core.Interfaces;
-    using Syrovio.LUXeye.Core.Controls;
-    using Syrovio.LUXeye.Core.Controls.Cells;
+    using global::Syrovio.LUXeye.Core.Resources;
+    using global::Syrovio.LUXeye.Core.Controls;
+    using global::Syrovio.LUXeye.Core.Controls.Cells;
 
     public partial class BackUpView : BaseView
     {

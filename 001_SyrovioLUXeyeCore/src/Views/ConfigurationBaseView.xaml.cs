@@ -1,5 +1,4 @@
 using Xamarin.Forms;
-using Syrovio.LUXeye.Core.Views.Helper;
 using MvvmCross.Forms.Views;
 using Xamarin.Forms.Xaml;
 using MvvmCross.Core.ViewModels;

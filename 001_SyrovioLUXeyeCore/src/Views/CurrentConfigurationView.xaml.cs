@@ -2,8 +2,8 @@ namespace Syrovio.LUXeye.Core.Views
 {
 	using Xamarin.Forms;
   	using Xamarin.Forms.Xaml;
-	using Syrovio.LUXeye.Core.Resources;
-	using Syrovio.LUXeye.Core.ViewModels;
+	using global::Syrovio.LUXeye.Core.Resources;
+	using global::Syrovio.LUXeye.Core.ViewModels;
 
 	public partial class CurrentConfigurationView : BaseView
   	{		

@@ -2,8 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Acr.UserDialogs;
 
-using Syrovio.LUXeye.Core.Models;
-using Syrovio.LUXeye.Core.Models.Entities;
 using Syrovio.LUXeye.Core.Services;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Views;

@@ -2,7 +2,6 @@ using Syrovio.LUXeye.Core.Controls.Cells;
 using Syrovio.LUXeye.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Syrovio.LUXeye.Core.Helper;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Controls;
 using MvvmCross.Core.ViewModels;

@@ -1,12 +1,12 @@
 using System.Diagnostics.CodeAnalysis;
 namespace Syrovio.LUXeye.Core.Views {
-	using Syrovio.LUXeye.Core.Resources;
+	using global::Syrovio.LUXeye.Core.Resources;
 
 	using system = System;
 
-	using Syrovio.LUXeye.Core.Controls;
-	using Syrovio.LUXeye.Core.Controls.Cells;
-	using Syrovio.LUXeye.Core.Converters;
+	using global::Syrovio.LUXeye.Core.Controls;
+	using global::Syrovio.LUXeye.Core.Controls.Cells;
+	using global::Syrovio.LUXeye.Core.Converters;
 	using Xamarin.Forms;
 	using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,4 @@
-using Syrovio.LUXeye.Core.Services.CommandQueue;
+using static Syrovio.LUXeye.Core.Services.CommandQueue;
 
 namespace Syrovio.LUXeye.Core.Messages.Debug
 {

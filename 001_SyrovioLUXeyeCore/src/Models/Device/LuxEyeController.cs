@@ -6,7 +6,6 @@ using Syrovio.LUXeye.Core.Models.Device.Configuration;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters.Configuration;
 using Syrovio.LUXeye.Core.Messages.CurrentDevice;
-using Syrovio.LUXeye.Core.ProductRange;
 using Syrovio.LUXeye.Core.Utils;
 using Syrovio.LUXeye.Core.Utils.BleParameterHandling;
 using Plugin.BLE.Abstractions.Contracts;

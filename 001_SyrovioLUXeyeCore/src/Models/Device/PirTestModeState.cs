@@ -1,5 +1,4 @@
 using Syrovio.LUXeye.Core.Utils;
-using Syrovio.LUXeye.Core.Utils.ValueLockCoordination;
 using Plugin.BLE.Abstractions.Contracts;
 
 namespace Syrovio.LUXeye.Core.Models.Device

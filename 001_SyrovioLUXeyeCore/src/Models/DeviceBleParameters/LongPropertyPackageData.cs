@@ -1,5 +1,4 @@
 using System.Linq;
-using Syrovio.LUXeye.Core.Utils.Extensions;
 
 namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters
 {

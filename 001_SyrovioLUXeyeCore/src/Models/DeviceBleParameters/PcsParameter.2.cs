@@ -7,7 +7,6 @@ using Syrovio.LUXeye.Core.Models.Device;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters.Configuration;
 using Syrovio.LUXeye.Core.Utils;
 using Syrovio.LUXeye.Core.Utils.BleParameterHandling;
-using Syrovio.LUXeye.Core.Utils.Extensions;
 
 namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters
 {

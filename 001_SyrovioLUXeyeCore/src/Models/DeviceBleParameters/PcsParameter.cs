@@ -12,8 +12,8 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters
     [ExcludeFromCodeCoverage]
     public class PcsParameter<T> : PcsParameter
     {
-        public PcsParameter(ParameterMetaData parameterMetaData, IPcsParameterHandler parameterHandler, T value)
-            : base(parameterMetaData, parameterHandler, value)
+        public PcsParameter(ParameterMetaData parameterMetaData, IPcsParameterHandler parameterHandler, T initialData)
+            : base(parameterMetaData, parameterHandler, initialData)
         {
         }
 

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Syrovio.LUXeye.Core.Utils.Extensions;
 
 namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters
 {

@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using Acr.UserDialogs;
 using MvvmCross.Platform;
 using Syrovio.LUXeye.Core.Events.Controller;
-using Syrovio.LUXeye.Core.Logger;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters;
 using Plugin.BLE.Abstractions.Contracts;
 using Prism.Events;

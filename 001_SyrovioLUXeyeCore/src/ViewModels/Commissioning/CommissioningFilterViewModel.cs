@@ -12,7 +12,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 
-namespace Syrovio.LUXeye.Core.ViewModels.Commissioning
+namespace Syrovio.LUXeye.Core.ViewModels.CommissioningFilter
 {
     [SuppressMessage("Microsoft.Maintainability", "CA1506:AvoidExcessiveClassCoupling", Justification = "MVVM Pattern")]
     public class CommissioningFilterViewModel : ConnectionBaseViewModel

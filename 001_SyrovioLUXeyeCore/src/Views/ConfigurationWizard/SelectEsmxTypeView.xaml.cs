@@ -1,6 +1,5 @@
 using Xamarin.Forms;
 using Syrovio.LUXeye.Core.Resources;
-using Syrovio.LUXeye.Core.CrossCutting.Logger;
 using Syrovio.LUXeye.Core.Controls;
 
 namespace Syrovio.LUXeye.Core.Views.ConfigurationWizard

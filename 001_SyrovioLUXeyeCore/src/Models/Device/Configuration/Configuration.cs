@@ -3,7 +3,6 @@ using System.Runtime.Serialization;
 using Newtonsoft.Json;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters.Configuration;
-using Syrovio.LUXeye.Core.Models.DeviceConfiguration;
 using SQLite;
 
 namespace Syrovio.LUXeye.Core.Models.Device.Configuration

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using Syrovio.LUXeye.Core.Utils.BleParameterHandling;
-using Syrovio.LUXeye.Core.Utils.Extensions;
 
 namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters.FirmwareUpdate
 {

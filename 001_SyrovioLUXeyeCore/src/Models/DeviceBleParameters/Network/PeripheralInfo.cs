@@ -10,14 +10,6 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters.Network
     /// The values 0 to 3 are the enum's own numbering and are not the bit patterns used in
     /// ControllerSynch.
     /// </summary>
-    public enum SynchType
-    {
-        NoSynch = 0,
-        FullySynched = 1,
-        OnlySend = 2,
-        OnlyListen = 3
-    }
-
     /// <summary>
     /// Peripheral info reply using property id 11. Byte 0 is a flag byte, read both as a type and
     /// as individual bits, and the name follows it.

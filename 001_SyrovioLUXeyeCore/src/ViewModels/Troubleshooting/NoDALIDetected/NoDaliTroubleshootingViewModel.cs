@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using MvvmCross.Platform;
 using Syrovio.LUXeye.Core.Contracts;
-using Syrovio.LUXeye.Core.Models;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters.Errors;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Utils;

@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using MvvmCross.Core.ViewModels;
-using Syrovio.LUXeye.Core.Models;
 using Syrovio.LUXeye.Core.ViewModels;
 
 namespace Syrovio.LUXeye.Core.Views.Troubleshooting.NoDaliDetected
