@@ -47,11 +47,6 @@ namespace MvvmCross.Platform
             return (TService)Container.Resolve(typeof(TService));
         }
 
-        public static bool CanResolve<TService>() where TService : class
-        {
-            return Container.CanResolve(typeof(TService));
-        }
-
         public static T IocConstruct<T>()
         {
             return (T)Container.IocConstruct(typeof(T));
