@@ -15,7 +15,7 @@ using Plugin.BLE.Abstractions;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.BLE.Abstractions.EventArgs;
 using Prism.Events;
-using Xamarin.Insights;
+using Xamarin;
 
 namespace Syrovio.LUXeye.Core.Services
 {
