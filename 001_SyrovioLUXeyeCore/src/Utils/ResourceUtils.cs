@@ -6,14 +6,14 @@ using Syrovio.LUXeye.Core.Contracts;
 
 namespace Syrovio.LUXeye.Core.Utils
 {
-    class ResourceUtils
+    static class ResourceUtils
     {
         /// <summary>
         /// Looks for the resource first under the localized name requested with false, then under
         /// the one requested with true, then under the plain resource name. Returns null if none of
         /// these names is embedded.
         /// </summary>
-        internal static Stream GetLocalizedResourceStream(ILocalizationService localizationService, String resourceName)
+        internal static Stream GetLocalizedResourceStream(this ILocalizationService localizationService, String resourceName)
         {
             try
             {
