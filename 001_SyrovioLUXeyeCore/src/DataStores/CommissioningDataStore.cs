@@ -161,7 +161,7 @@ namespace Syrovio.LUXeye.Core.DataStores
 
             // Get datetime limited commissionings
             // Ignore if we're only loading the date
-            if (queryType != QueryType.CountAndDate && filter.PeriodType != PeriodType.AllTime)
+            if (queryType != QueryType.CountAndDate && filter.PeriodType != PeriodType.All)
             {
                 // Limit on the date range
                 if (filter.From != null)

@@ -13,7 +13,7 @@ namespace Syrovio.LUXeye.Core.DataStores
 
     using SQLiteNetExtensionsAsync.Extensions;
 
-    public class KnownDeviceDataStore : DataStoreBase<DeviceInfo>, IKnownDeviceDataStore
+    public class KnownDeviceDataStore : DataStoreBase<DeviceInfo>, IKnownDeviceDataStore, IPasswordDataStore
     {
         #region Constructors
 

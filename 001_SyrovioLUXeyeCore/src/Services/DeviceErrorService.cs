@@ -99,7 +99,7 @@ namespace Syrovio.LUXeye.Core.Services
             switch (controller.State)
             {
                 case ControllerState.Offline:
-                case ControllerState.Disconnected:
+                case ControllerState.Demo:
                     // A copy is looped over because RemoveError changes the list; each removal
                     // publishes its own event.
                     foreach (var error in Errors.ToArray())
@@ -113,8 +113,7 @@ namespace Syrovio.LUXeye.Core.Services
                     break;
 
                 default:
-                    // Any state other than Offline, Disconnected or Online throws inside the event
-                    // handler.
+                    // Any state other than Offline, Demo or Online throws inside the event handler.
                     throw new ArgumentOutOfRangeException();
             }
         }

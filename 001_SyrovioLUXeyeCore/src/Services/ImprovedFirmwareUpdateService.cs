@@ -89,8 +89,8 @@ namespace Syrovio.LUXeye.Core.Services
 
         private void OnDeviceStateChanged(ILuxEyeController controller)
         {
-            // State changes from controllers other than the active one are ignored. Disconnection
-            // or failure of the active one stops the upload.
+            // State changes from controllers other than the active one are ignored. The active one
+            // going offline stops the upload.
             if (controller != ActiveController)
             {
                 return;
@@ -98,8 +98,7 @@ namespace Syrovio.LUXeye.Core.Services
 
             switch (controller.State)
             {
-                case ControllerState.Disconnected:
-                case ControllerState.Failed:
+                case ControllerState.Offline:
                     TryCancelCurrentUpload();
                     break;
             }

@@ -289,7 +289,7 @@ namespace Syrovio.LUXeye.Core.Services
 
                     // update device name if new or changed
                     var deviceType = DeviceUtils.GetDeviceType(controller.BleDevice);
-                    if (deviceType == LuxEyeDeviceType.NewType || DeviceUtils.DisplayName(controller.BleDevice) != controller.Name)
+                    if (deviceType == EsmxType.Unknown || DeviceUtils.DisplayName(controller.BleDevice) != controller.Name)
                         await controller.UpdateDeviceInfoNameAsync();
 
                     // The device is disconnected before prompting, so the prompt loop compares

@@ -58,7 +58,7 @@ namespace Syrovio.LUXeye.Core.Utils
             // A project-sourced report takes its devices from the project. Any other source type
             // uses the report's own device list, so that list must be set when the source type is
             // not Project.
-            var listOfDevices = passwordReport.ReportSourceType == ReportSourceType.Project
+            var listOfDevices = passwordReport.ReportSourceType == ReportSourceType.FromProject
                 ? passwordReport.Project.Devices
                 : passwordReport.ListOfDevice;
 
@@ -114,7 +114,7 @@ namespace Syrovio.LUXeye.Core.Utils
         {
             // Here the device list, not a single commissioning, decides which sections appear.
             // Commissionings are looked up per device by Id inside GetDeviceAndConfigTables.
-            var listOfDeviceInfos = deviceStatusReport.DeviceStatusReportSourceType == DeviceStatusReportSourceType.Project ? deviceStatusReport.Project.Devices : deviceStatusReport.ListOfDevice;
+            var listOfDeviceInfos = deviceStatusReport.DeviceStatusReportSourceType == DeviceStatusReportSourceType.FromProject ? deviceStatusReport.Project.Devices : deviceStatusReport.ListOfDevice;
             var deviceAndConfigTables = GetDeviceAndConfigTables(listOfDeviceInfos, deviceStatusReport.ListOfCommissionings, deviceStatusReport.IsAdminPasswordIncluded, deviceStatusReport.IsUserPasswordIncluded, deviceStatusReport.IsDeviceInfoIncluded, deviceStatusReport.IsConfigurationParametersIncluded, deviceStatusReport.IsDeviceNotificationStatusIncluded);
             var header = string.Format("<h1>{0}</h1><h3>{1}</h3>", Utils.EscapeHtml(deviceStatusReport.Name), Utils.EscapeHtml(deviceStatusReport.Description));
 

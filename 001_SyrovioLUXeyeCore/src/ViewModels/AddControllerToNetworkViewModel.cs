@@ -91,7 +91,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
             foreach (var device in _bleService.GetKnownDevices())
             {
                 var deviceType = device.GetDeviceType();
-                if (deviceType != EsmxType.Undefined && ConnectedItem != null && ConnectedItem.Device.Id != device.Id)
+                if (deviceType != EsmxType.Unknown && ConnectedItem != null && ConnectedItem.Device.Id != device.Id)
                     DeviceDiscovered(device, deviceType);
             }
         }

@@ -331,8 +331,8 @@ namespace Syrovio.LUXeye.Core.ViewModels
         }
 
         /// <summary>
-        /// On disconnect, only marks the configuration for reload. Connected and Ready both load at
-        /// once. Any other state throws.
+        /// Offline only marks the configuration for reload. Online and Demo both load at once. Any
+        /// other state throws.
         /// </summary>
         protected override async void OnDeviceStateChanged(ILuxEyeController controller)
         {
@@ -340,11 +340,11 @@ namespace Syrovio.LUXeye.Core.ViewModels
 
             switch (CurrentDeviceState)
             {
-                case ControllerState.Disconnected:
+                case ControllerState.Offline:
                     _configurationNeedUpdate = true;
                     break;
-                case ControllerState.Connected:
-                case ControllerState.Ready:
+                case ControllerState.Online:
+                case ControllerState.Demo:
                     await LoadParametersAsync();
                     break;
                 // Runs inside async void, so the exception cannot reach the caller.

@@ -224,7 +224,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
                         .ToArray()),
                     Description = $"Description of device {random.Next(1000)} some other words {random.Next(1000)}{Environment.NewLine} lorem ipsum {random.Next(1000)}",
                     AdminPassword = $"admin{random.Next(1000)}",
-                    Type = (random.Next() % 2 == 0) ? EsmxType.Lux2Rte : EsmxType.MultiSensorConnectWireless,
+                    Type = (random.Next() % 2 == 0) ? EsmxType.Dali : EsmxType.Switch,
                     LastAccess = DateTime.Now.AddDays(random.Next(-7, 0))
                 };
             }

@@ -201,10 +201,10 @@ namespace Syrovio.LUXeye.Core.ViewModels
 
             switch (CurrentDeviceState)
             {
-                // Connecting is treated like Offline, so the device profile disappears as soon as
-                // a reconnect begins.
+                // Demo is treated like Offline, so the device profile is shown only for a real
+                // device.
                 case ControllerState.Offline:
-                case ControllerState.Connecting:
+                case ControllerState.Demo:
                     if (_currentProfile != null)
                     {
                         ProfileList.Remove(_currentProfile);

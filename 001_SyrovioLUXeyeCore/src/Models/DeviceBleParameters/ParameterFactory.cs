@@ -225,7 +225,7 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters
             var isLongProperty = isStringProperty && propertyId.ToString().EndsWith("Description");
             // String values are zero-terminated on the device. Every other type, byte[] included,
             // has no stop condition.
-            var stopCondition = isStringProperty ? StopCondition.ZeroCharacter : StopCondition.None;
+            var stopCondition = isStringProperty ? StopCondition.ZeroDetected : StopCondition.None;
             // byte[] values travel as Medium. Every other non-string type is Short.
             var propertyType = isStringProperty
                     ? (isLongProperty ? PropertyType.Long : PropertyType.Medium)

@@ -142,7 +142,7 @@ namespace Syrovio.LUXeye.Core.Utils.BleParameterHandling
             var readPropertyPackageData = new MediumPropertyPackageData(characteristic.Value);
             // For zero-terminated values the terminator and anything after it are dropped. If no
             // zero is found, the full buffer is returned.
-            if (parameter.ParameterMetaData.StopCondition == StopCondition.Zero)
+            if (parameter.ParameterMetaData.StopCondition == StopCondition.ZeroDetected)
             {
                 var index = readPropertyPackageData.GetZeroIndex();
                 if (index != -1)
@@ -174,7 +174,7 @@ namespace Syrovio.LUXeye.Core.Utils.BleParameterHandling
                 {
                     break;
                 }
-               if(parameter.ParameterMetaData.StopCondition == StopCondition.Zero)
+               if(parameter.ParameterMetaData.StopCondition == StopCondition.ZeroDetected)
                 {
                     var index = readPropertyPackageDataResult.GetZeroIndex();
                     if (index != -1)
@@ -281,7 +281,7 @@ namespace Syrovio.LUXeye.Core.Utils.BleParameterHandling
             _gattCharacteristicUuid = UuidRegistry.Gatt.Characteristic.PropertyMedium;
             var characteristic = await GetCharacteristicFromServiceAsync();
             var propertyPackageData = CreateWritePackageData<MediumPropertyPackageData>(parameter);
-            if (parameter.ParameterMetaData.StopCondition == StopCondition.Zero)
+            if (parameter.ParameterMetaData.StopCondition == StopCondition.ZeroDetected)
             {
                 // Zero-terminated medium values get one appended 0 byte on the wire. The
                 // parameter's own Data is not changed.
@@ -300,7 +300,7 @@ namespace Syrovio.LUXeye.Core.Utils.BleParameterHandling
             uint totalDataSentSize = 0;
             // For example, 45 bytes with a zero stop condition become 46 bytes to send. With
             // PackageSize 20 that is packets of 20, 20 and 6 bytes at offsets 0, 20 and 40.
-            var totalDataToSend = parameter.ParameterMetaData.StopCondition == StopCondition.Zero ? parameter.Data.Concat(new byte[] { 0 }).ToArray() : parameter.Data;
+            var totalDataToSend = parameter.ParameterMetaData.StopCondition == StopCondition.ZeroDetected ? parameter.Data.Concat(new byte[] { 0 }).ToArray() : parameter.Data;
             var totalDataToBeSendSize = totalDataToSend.Length;
 
             uint address = 0;

@@ -172,8 +172,8 @@ namespace Syrovio.LUXeye.Core.ViewModels.HomeTabViewModels
                 case ControllerState.Offline:
                     break;
 
-                case ControllerState.ReadyToRead:
-                case ControllerState.ReadyToWrite:
+                case ControllerState.Online:
+                case ControllerState.Demo:
                     // Level is read before regulation status; both reads need a readable device.
                     await UpdateLightLevelValueAsync();
                     await UpdateLightRegulationStatusAsync();

@@ -34,17 +34,17 @@ namespace Syrovio.LUXeye.Core.Models.Device.Configuration
             {
                 case ProfileType.SingleOffice:
 
-                    // The range check relies on enum declaration order: only controller types
-                    // declared from SyrovioDali2Sensornode through Dali, inclusive, pass.
-                    // Reordering EsmxType changes which types are accepted.
-                    if (controllerType < EsmxType.SyrovioDali2Sensornode || controllerType > EsmxType.Dali)
+                    // The range check relies on the enum values: only controller types from Switch
+                    // through Dali, inclusive, pass. Renumbering EsmxType changes which types are
+                    // accepted.
+                    if (controllerType < EsmxType.Switch || controllerType > EsmxType.Dali)
                     {
                         throw new ArgumentOutOfRangeException(nameof(controllerType), controllerType, null);
                     }
-                    // Dali and 1-10V sensornode controllers get no push button behaviour in the
-                    // office and meeting room profiles. All other accepted types get On.
-                    configuration.PushButtonBehaviour = controllerType == EsmxType.Dali || controllerType == EsmxType.Syrovio1To10VSensornode
-                        ? PushButtonBehaviours.None
+                    // Dali controllers get the plain OnOff push button behaviour in the office and
+                    // meeting room profiles. All other accepted types get On.
+                    configuration.PushButtonBehaviour = controllerType == EsmxType.Dali
+                        ? PushButtonBehaviours.OnOff
                         : PushButtonBehaviours.On;
 
                     configuration.DayLightRegulation = true;
@@ -60,12 +60,12 @@ namespace Syrovio.LUXeye.Core.Models.Device.Configuration
                     break;
                 case ProfileType.OpenPlanOffice:
 
-                    if (controllerType < EsmxType.SyrovioDali2Sensornode || controllerType > EsmxType.Dali)
+                    if (controllerType < EsmxType.Switch || controllerType > EsmxType.Dali)
                     {
                         throw new ArgumentOutOfRangeException(nameof(controllerType), controllerType, null);
                     }
-                    configuration.PushButtonBehaviour = controllerType == EsmxType.Dali || controllerType == EsmxType.Syrovio1To10VSensornode
-                        ? PushButtonBehaviours.None
+                    configuration.PushButtonBehaviour = controllerType == EsmxType.Dali
+                        ? PushButtonBehaviours.OnOff
                         : PushButtonBehaviours.On;
 
                     configuration.DayLightRegulation = true;
@@ -81,12 +81,12 @@ namespace Syrovio.LUXeye.Core.Models.Device.Configuration
                     break;
                 case ProfileType.MeetingRoom:
 
-                    if (controllerType < EsmxType.SyrovioDali2Sensornode || controllerType > EsmxType.Dali)
+                    if (controllerType < EsmxType.Switch || controllerType > EsmxType.Dali)
                     {
                         throw new ArgumentOutOfRangeException(nameof(controllerType), controllerType, null);
                     }
-                    configuration.PushButtonBehaviour = controllerType == EsmxType.Dali || controllerType == EsmxType.Syrovio1To10VSensornode
-                        ? PushButtonBehaviours.None
+                    configuration.PushButtonBehaviour = controllerType == EsmxType.Dali
+                        ? PushButtonBehaviours.OnOff
                         : PushButtonBehaviours.On;
 
                     configuration.DayLightRegulation = true;
@@ -101,7 +101,7 @@ namespace Syrovio.LUXeye.Core.Models.Device.Configuration
                     break;
                 case ProfileType.Toilet:
 
-                    if (controllerType < EsmxType.SyrovioDali2Sensornode || controllerType > EsmxType.Dali)
+                    if (controllerType < EsmxType.Switch || controllerType > EsmxType.Dali)
                     {
                         throw new ArgumentOutOfRangeException(nameof(controllerType), controllerType, null);
                     }
@@ -119,7 +119,7 @@ namespace Syrovio.LUXeye.Core.Models.Device.Configuration
 
                 case ProfileType.Corridors:
 
-                    if (controllerType < EsmxType.SyrovioDali2Sensornode || controllerType > EsmxType.Dali)
+                    if (controllerType < EsmxType.Switch || controllerType > EsmxType.Dali)
                     {
                         throw new ArgumentOutOfRangeException(nameof(controllerType), controllerType, null);
                     }
@@ -131,9 +131,8 @@ namespace Syrovio.LUXeye.Core.Models.Device.Configuration
                     configuration.SwitchOffDelayTime = 5 * 60;
                     configuration.StandByLevel = 10;
                     // 65535 is the largest ushort. The cast is needed because the conditional
-                    // expression is an int. Dali and 1-10V sensornode get 65535; the rest get 300
-                    // s.
-                    configuration.StandByTime = (ushort)(controllerType == EsmxType.Dali || controllerType == EsmxType.Syrovio1To10VSensornode
+                    // expression is an int. Dali gets 65535; the rest get 300 s.
+                    configuration.StandByTime = (ushort)(controllerType == EsmxType.Dali
                         ? 65535
                         : 5 * 60);
                     configuration.StandByLevelState = true;
@@ -141,7 +140,7 @@ namespace Syrovio.LUXeye.Core.Models.Device.Configuration
 
                 case ProfileType.Stairs:
 
-                    if (controllerType < EsmxType.SyrovioDali2Sensornode || controllerType > EsmxType.Dali)
+                    if (controllerType < EsmxType.Switch || controllerType > EsmxType.Dali)
                     {
                         throw new ArgumentOutOfRangeException(nameof(controllerType), controllerType, null);
                     }

@@ -59,7 +59,7 @@ namespace Syrovio.LUXeye.Core.ViewModels.Troubleshooting.NoDALIDetected
                 case ControllerState.Offline:
                     break;
                 case ControllerState.Online:
-                case ControllerState.Pairing:
+                case ControllerState.Demo:
                     // After reconnecting, the shown level is refreshed from the device.
                     await UpdateValuesAsync();
                     break;

@@ -1,0 +1,12 @@
+using Syrovio.LUXeye.Core.Models.DeviceBleParameters.Errors;
+using Prism.Events;
+
+namespace Syrovio.LUXeye.Core.Events.Errors
+{
+    /// <summary>
+    /// Raised by the error service when a device error is gone.
+    /// </summary>
+    public class ErrorRemovedEvent : PubSubEvent<ErrorIndex>
+    {
+    }
+}
