@@ -19,7 +19,7 @@ namespace Syrovio.LUXeye.Core.Controls
             typeof(TimePickerEntry), 0, BindingMode.TwoWay);
 
         public static readonly BindableProperty WithInfinityProperty = BindableProperty.Create("WithInfinity", typeof(bool),
-            typeof(PercentPicker), true, BindingMode.TwoWay);
+            typeof(TimePickerEntry), true, BindingMode.TwoWay);
 
         public TimePickerEntry()
         {

@@ -30,7 +30,7 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
         private bool _dragging;
         private bool _isButtonVisible;
         private bool _isChecked;
-        private Area _previousArea = Area.Rest;
+        private Area _previousArea = Area.NoKnownArea;
         private int _onoffButtonWidth;
         private SliderWheelSkin _skin;
         /// <summary>
@@ -39,7 +39,7 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
         /// </summary>
         private int _value = -1;
 
-        public SliderWheel(Context context, SliderWheelType controlType = SliderWheelType.BigWithButton)
+        public SliderWheel(Context context, SliderWheelType controlType = SliderWheelType.OnOffSlider)
             : base(context)
         {
             // Initialize must run before ControlType is set, because UpdateControlType and
@@ -128,11 +128,11 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
             // 0.
             _value = Math.Max(Math.Min(value, MaxValue), MinValue);
 
-            // Only the big wheel types draw a ring and text; SmallButton keeps the value without
+            // Only the wheel types draw a ring and text; OnOff keeps the value without
             // updating any view.
-            if (ControlType == SliderWheelType.BigWithButton ||
-                ControlType == SliderWheelType.BigNoButton ||
-                ControlType == SliderWheelType.BigWithButtonReversed)
+            if (ControlType == SliderWheelType.OnOffSlider ||
+                ControlType == SliderWheelType.Slider ||
+                ControlType == SliderWheelType.SaveSlider)
             {
                 UpdateSlider();
                 UpdateText();
@@ -147,7 +147,7 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
         {
             switch (ControlType)
             {
-                case SliderWheelType.BigWithButtonReversed:
+                case SliderWheelType.SaveSlider:
                     // The centre button is hidden while dragging so the centre status text can
                     // show the live value.
                     CenterButtonLayout.Visibility = IsButtonVisible && !_dragging
@@ -162,7 +162,7 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
                         ? ViewStates.Invisible
                         : ViewStates.Visible;
                     break;
-                case SliderWheelType.BigWithButton:
+                case SliderWheelType.OnOffSlider:
                     CenterButtonLayout.Visibility = IsButtonVisible && !_dragging
                         ? ViewStates.Visible
                         : ViewStates.Invisible;
@@ -175,8 +175,8 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
                         ? ViewStates.Invisible
                         : ViewStates.Visible;
                     break;
-                case SliderWheelType.BigNoButton:
-                    // BigNoButton does not touch the on/off image or button text, since their
+                case SliderWheelType.Slider:
+                    // Slider does not touch the on/off image or button text, since their
                     // parent layout is already hidden.
                     CenterButtonLayout.Visibility = ViewStates.Invisible;
                     SliderImageView.Visibility = ViewStates.Visible;
@@ -185,7 +185,7 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
                     CenterStatusText.Visibility = ViewStates.Visible;
                     break;
 
-                case SliderWheelType.SmallButton:
+                case SliderWheelType.OnOff:
                     CenterButtonLayout.Visibility = ViewStates.Visible;
                     OnOffButtonImageView.Visibility = ViewStates.Visible;
                     CenterButtonText.Visibility = ViewStates.Visible;
@@ -319,7 +319,7 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
                     tabGestureService.SetGestureEnabled(false);
                     _dragging = true;
                     Area curArea = GetCurrentArea();
-                    if (ControlType == SliderWheelType.BigWithButton || ControlType == SliderWheelType.BigWithButtonReversed)
+                    if (ControlType == SliderWheelType.OnOffSlider || ControlType == SliderWheelType.SaveSlider)
                     {
                         CenterButtonLayout.Visibility = ViewStates.Invisible;
                         CenterStatusText.Visibility = CenterButtonLayout.Visibility == ViewStates.Invisible
@@ -329,7 +329,7 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
 
                     // Only a press on the ring itself sets the value; a press in the centre or the
                     // gap only records the area.
-                    if (curArea == Area.OptionWheel)
+                    if (curArea == Area.SliderArea)
                         UpdateValueFromSlider(_currentAngle);
                     _previousArea = curArea;
                     break;
@@ -337,20 +337,20 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
                     Area currentArea = GetCurrentArea();
                     // A drag that starts outside the ring and slides onto it only arms tracking,
                     // so the value does not jump on entry.
-                    if (_previousArea == Area.Rest && currentArea == Area.OptionWheel)
+                    if (_previousArea == Area.NoKnownArea && currentArea == Area.SliderArea)
                     {
                         _previousArea = currentArea;
                     }
-                    else if (_previousArea == Area.OptionWheel)
+                    else if (_previousArea == Area.SliderArea)
                         UpdateValueFromSlider(_currentAngle, true);
                     break;
                 case MotionEventActions.Up:
-                    _previousArea = Area.Rest;
+                    _previousArea = Area.NoKnownArea;
                     // Marks that no touch angle is in use after the finger lifts.
                     _currentAngle = -1;
                     _dragging = false;
 
-                    if (ControlType == SliderWheelType.BigWithButton || ControlType == SliderWheelType.BigWithButtonReversed)
+                    if (ControlType == SliderWheelType.OnOffSlider || ControlType == SliderWheelType.SaveSlider)
                     {
                         CenterButtonLayout.Visibility = ViewStates.Visible;
                         CenterStatusText.Visibility = CenterButtonLayout.Visibility == ViewStates.Invisible
@@ -396,31 +396,31 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
             double distance = SliderWheelUtils.GetDistanceBetweenPoints(_currentPosition.X,
                 _currentPosition.Y, Center.X, Center.Y);
 
-            if (ControlType == SliderWheelType.SmallButton ||
-                    ControlType == SliderWheelType.BigWithButton ||
-                    ControlType == SliderWheelType.BigWithButtonReversed)
+            if (ControlType == SliderWheelType.OnOff ||
+                    ControlType == SliderWheelType.OnOffSlider ||
+                    ControlType == SliderWheelType.SaveSlider)
             {
                 // Inside the button radius counts as the button, not the ring, so a touch there
                 // never changes the value.
                 if (_onoffButtonWidth / 2 >= distance)
-                    return Area.OtherWheel;
+                    return Area.ButtonArea;
             }
 
-            if (ControlType == SliderWheelType.BigWithButton ||
-                ControlType == SliderWheelType.BigNoButton ||
-                ControlType == SliderWheelType.BigWithButtonReversed)
+            if (ControlType == SliderWheelType.OnOffSlider ||
+                ControlType == SliderWheelType.Slider ||
+                ControlType == SliderWheelType.SaveSlider)
             {
                 if (_controlWidth / 2 >= distance && _onoffButtonWidth / 2 <= distance)
                 {
                     // The ring covers 329 degrees starting at 196; moving the angle to that start
-                    // and wrapping with +360 and %360 leaves the 31 degree gap as Rest.
+                    // and wrapping with +360 and %360 leaves the 31 degree gap as NoKnownArea.
                     if (((_currentAngle - 196 + 360) % 360) < (329 - 0))
-                        return Area.OptionWheel;
+                        return Area.SliderArea;
                     else
-                        return Area.Rest;
+                        return Area.NoKnownArea;
                 }
             }
-            return Area.Rest;
+            return Area.NoKnownArea;
         }
 
         private void UpdateValueFromSlider(int angle, bool limit = false)

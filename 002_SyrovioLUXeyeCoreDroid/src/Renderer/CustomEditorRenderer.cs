@@ -10,7 +10,7 @@ using Syrovio.LUXeye.Core.Droid.Renderer;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
 
-[assembly: ExportRenderer(typeof(EditorLineBreaks), typeof(CustomEditorRenderer))]
+[assembly: ExportRenderer(typeof(ExpandableEditor), typeof(CustomEditorRenderer))]
 namespace Syrovio.LUXeye.Core.Droid.Renderer
 {
     public class CustomEditorRenderer : EditorRenderer

@@ -25,7 +25,7 @@ namespace Syrovio.LUXeye.Core.Controls.Cells
 				});
 
 		public static readonly BindableProperty ClickCommandProperty =
-		BindableProperty.Create(nameof(ClickCommand), typeof(ICommand), typeof(ListItemView),
+		BindableProperty.Create(nameof(ClickCommand), typeof(ICommand), typeof(ButtonListItemView),
 				null, BindingMode.TwoWay, null, (bindable, value, newValue) =>
 				{
 					var control = (ButtonListItemView)bindable;
