@@ -43,6 +43,9 @@ namespace Syrovio.LUXeye.Core.ViewModels
 
         #region commands and tasks
 
+        ICommand _cancelCommand;
+        public ICommand CancelCommand { get { return _cancelCommand ?? (_cancelCommand = new Command(Cancel)); } }
+
         ICommand _saveCommand;
         // Created on first use, so every binding gets the same command.
         public ICommand SaveCommand { get { return _saveCommand ?? (_saveCommand = new Command(Save)); } }

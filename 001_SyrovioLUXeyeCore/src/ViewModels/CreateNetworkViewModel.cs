@@ -39,8 +39,11 @@ namespace Syrovio.LUXeye.Core.ViewModels
             {
                 Network.Name = value;
                 RaisePropertyChanged(() => Name);
+                RaisePropertyChanged(() => IsNameValid);
             }
         }
+
+        public bool IsNameValid => Name != string.Empty;
 
         public string Description
         {

@@ -37,8 +37,11 @@ namespace Syrovio.LUXeye.Core.ViewModels
                 WriteLightLevel((byte)_lightLevel);
                 IsSaveNeeded = true;
                 RaisePropertyChanged(nameof(LightLevel));
+                RaisePropertyChanged(nameof(IsLightOn));
             }
         }
+
+        public bool IsLightOn => LightLevel > 0;
 
         public ValueSampler<byte> LightLevelValueSampler { get; }
 

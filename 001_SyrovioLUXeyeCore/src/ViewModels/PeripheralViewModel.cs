@@ -69,6 +69,15 @@ namespace Syrovio.LUXeye.Core.ViewModels
 
         public string Name => Parameters.Peripheral.Name;
 
+        public bool IsNameValid => Name != string.Empty;
+
+        /// <summary>
+        /// The peripheral is only shown here, nothing on this screen is written back.
+        /// </summary>
+        public bool IsReadOnly => true;
+
+        public bool IsSaveButtonVisible => !IsReadOnly;
+
         public string ModelId => Parameters.Peripheral.ModelId.ToString();
 
         public Models.DeviceBleParameters.Network.PeripheralConnectionType PeripheralConnectionType => Parameters.Peripheral.PeripheralConnectionType;

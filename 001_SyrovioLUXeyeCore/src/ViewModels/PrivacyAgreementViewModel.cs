@@ -71,5 +71,10 @@ namespace Syrovio.LUXeye.Core.ViewModels
         {
             Cancel();
         }
+
+        public class Parameter : BaseViewModelParameter
+        {
+            public Parameter(bool isModal) : base(isModal) { }
+        }
     }
 }

@@ -67,8 +67,11 @@ namespace Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard
                 oldName = Utils.Utils.NormalizeNameString(oldName, value);
                 Configuration.Name = oldName;
                 RaisePropertyChanged(() => Name);
+                RaisePropertyChanged(() => IsNameValid);
             }
         }
+
+        public bool IsNameValid => Name != string.Empty;
 
         public string Description
         {
