@@ -33,10 +33,21 @@ namespace Plugin.Settings
         public static ISettings Current => _current.Value;
     }
 
-    /// <summary>Reads and writes <see cref="CrossSettings.FilePath"/> on every call.</summary>
-    internal class FileSettings : ISettings
+    /// <summary>
+    /// Reads and writes its file on every call: the given one, or else
+    /// <see cref="CrossSettings.FilePath"/>.
+    /// </summary>
+    public class FileSettings : ISettings
     {
         private static readonly object _lock = new object();
+        private readonly string _filePath;
+
+        public FileSettings(string filePath = null)
+        {
+            _filePath = filePath;
+        }
+
+        private string FilePath => _filePath ?? CrossSettings.FilePath;
 
         public T GetValueOrDefault<T>(string key, T defaultValue)
         {
@@ -70,18 +81,18 @@ namespace Plugin.Settings
             }
         }
 
-        private static Dictionary<string, JToken> Load()
+        private Dictionary<string, JToken> Load()
         {
-            var path = CrossSettings.FilePath;
+            var path = FilePath;
             if (!File.Exists(path))
                 return new Dictionary<string, JToken>();
             return JsonConvert.DeserializeObject<Dictionary<string, JToken>>(File.ReadAllText(path))
                    ?? new Dictionary<string, JToken>();
         }
 
-        private static void Save(Dictionary<string, JToken> values)
+        private void Save(Dictionary<string, JToken> values)
         {
-            var path = CrossSettings.FilePath;
+            var path = FilePath;
             Directory.CreateDirectory(Path.GetDirectoryName(Path.GetFullPath(path)));
             var temp = path + ".tmp";
             File.WriteAllText(temp, JsonConvert.SerializeObject(values, Formatting.Indented));
