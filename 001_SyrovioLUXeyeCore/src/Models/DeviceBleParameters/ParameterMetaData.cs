@@ -62,7 +62,7 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters
         /// </summary>
         public byte PackageSize { get; set; }
         /// <summary>
-        /// The factory sets ZeroCharacter for string parameters and None for all others.
+        /// The factory sets ZeroDetected for string parameters and None for all others.
         /// </summary>
         public StopCondition StopCondition { get; set; }
         /// <summary>
