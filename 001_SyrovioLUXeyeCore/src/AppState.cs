@@ -16,6 +16,16 @@ namespace Syrovio.LUXeye.Core
         /// <summary>
         /// Execution from OnSleep
         /// </summary>
-        Suspended
+        Suspended,
+
+        /// <summary>
+        /// The Android activity paused: the same state as Suspended
+        /// </summary>
+        InBackground = Suspended,
+
+        /// <summary>
+        /// The Android activity resumed: the same state as Resumed
+        /// </summary>
+        InForeground = Resumed
     }
 }

@@ -55,7 +55,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
                 // The stored value is whatever the normalizer returns from the old and new names,
                 // so reading FileName may not give back the exact string assigned. IsFileNameValid
                 // is raised too because it is derived from FileName.
-                this._fileName = Utils.Utils.NormalizeFileNameString(this._fileName, value);
+                this._fileName = Utils.NormalizeFileNameString(this._fileName, value);
                 this.RaisePropertyChanged(() => this.FileName);
                 this.RaisePropertyChanged(() => this.IsFileNameValid);
             }

@@ -176,7 +176,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
                 }
                 else
                 {
-                    config.Text = Utils.Utils.GetOnlyAsciiSuportedString(result.Text);
+                    config.Text = Utils.GetOnlyAsciiSuportedString(result.Text);
 
                     if (config.Text.Length > maxSize)
                     {

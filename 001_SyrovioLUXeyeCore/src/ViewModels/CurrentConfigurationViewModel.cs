@@ -3,6 +3,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
     using System;
     using System.Linq;
     using System.Linq.Expressions;
+    using System.Reflection;
     using System.Threading;
     using System.Threading.Tasks;
     using System.Windows.Input;

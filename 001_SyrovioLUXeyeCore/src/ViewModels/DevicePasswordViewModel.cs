@@ -101,7 +101,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
             }
         }
 
-        public bool LockUserPasswordVisible => IsUserPasswordVisible && AppType == AppType.Admin;
+        public bool LockUserPasswordVisible => IsUserPasswordVisible && Syrovio.AppType == AppType.Admin;
 
         public bool ShowConfigPassword
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Models.App;
 
 namespace Syrovio.LUXeye.Core.ViewModels

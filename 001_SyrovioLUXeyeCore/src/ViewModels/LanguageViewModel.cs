@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Models.App;
 using Syrovio.LUXeye.Core.Resources;
 

@@ -116,6 +116,17 @@ namespace Syrovio.LUXeye.Core.ViewModels
             });
         }
 
+        /// <summary>
+        /// Opens the configuration in the editor; Resumed reloads the list on return.
+        /// </summary>
+        protected override void ClickItemAction(ListItemViewModel selItemViewModel)
+        {
+            ShowViewModel<ConfigurationViewModel>(new ConfigurationBaseViewModel.Parameter(false)
+            {
+                Configuration = ((ConfigurationItemViewModel)selItemViewModel).Configuration
+            });
+        }
+
         protected override Task RemoveItemFromDataStoreAsync(ConfigurationItemViewModel item)
         {
             return _configurationDataStore.RemoveAsync(item.Configuration);

@@ -81,7 +81,7 @@ namespace Syrovio.LUXeye.Core.ViewModels.Troubleshooting.NoDALIDetected
         /// select.
         /// </summary>
         public ICommand LightsAreOnCommand =>
-            _lightsAreOnCommand ?? (_lightsAreOnCommand = new Command(delegate
+            _lightsAreOnCommand ?? (_lightsAreOnCommand = new Command(() =>
             {
                 LightsAreOn = true;
                 WiringStepPhase = CheckWiringStepPhases.CheckCable;
@@ -89,7 +89,7 @@ namespace Syrovio.LUXeye.Core.ViewModels.Troubleshooting.NoDALIDetected
 
         private ICommand _lightsAreOffCommand;
         public ICommand LightsAreOffCommand =>
-            _lightsAreOffCommand ?? (_lightsAreOffCommand = new Command(delegate
+            _lightsAreOffCommand ?? (_lightsAreOffCommand = new Command(() =>
             {
                 LightsAreOn = false;
                 WiringStepPhase = CheckWiringStepPhases.CheckCable;

@@ -31,7 +31,7 @@ namespace Syrovio.LUXeye.Core.ViewModels.Troubleshooting.NoDALIDetected
         }
         
         private ICommand _sendEmailCommand;
-        public ICommand SendEmailCommand => _sendEmailCommand ?? (_sendEmailCommand = new Command(delegate { _sendEmailAction?.Invoke(this); }));
+        public ICommand SendEmailCommand => _sendEmailCommand ?? (_sendEmailCommand = new Command(() => { _sendEmailAction?.Invoke(this); }));
 
 
         public bool ShowSendEmail => SendEmailAction != null;

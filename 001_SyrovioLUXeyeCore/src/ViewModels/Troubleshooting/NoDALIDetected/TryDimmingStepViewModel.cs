@@ -165,7 +165,7 @@ namespace Syrovio.LUXeye.Core.ViewModels.Troubleshooting.NoDALIDetected
         public ICommand ToggleCommand => _toggleCommand ?? (_toggleCommand = new Command(Toggle));
 
         private ICommand _yesICanDimmCommand;
-        public ICommand YesICanDimmCommand => _yesICanDimmCommand ?? (_yesICanDimmCommand = new Command(delegate
+        public ICommand YesICanDimmCommand => _yesICanDimmCommand ?? (_yesICanDimmCommand = new Command(() =>
         {
             // Answering yes does not end the step; it moves to the mute question, and both mute
             // answers then end it.
@@ -174,7 +174,7 @@ namespace Syrovio.LUXeye.Core.ViewModels.Troubleshooting.NoDALIDetected
         }));
 
         private ICommand _noICantDimmCommand;
-        public ICommand NoICantDimmCommand => _noICantDimmCommand ?? (_noICantDimmCommand = new Command(delegate
+        public ICommand NoICantDimmCommand => _noICantDimmCommand ?? (_noICantDimmCommand = new Command(() =>
         {
             DimmingDetected = false;
             TerminateStep();
@@ -184,7 +184,7 @@ namespace Syrovio.LUXeye.Core.ViewModels.Troubleshooting.NoDALIDetected
         public ICommand NoDontMuteCommand => _noDontMuteCommand ?? (_noDontMuteCommand = new Command(TerminateStep));
 
         private ICommand _yesMuteCommand;
-        public ICommand YesMuteCommand => _yesMuteCommand?? (_yesMuteCommand = new Command(delegate
+        public ICommand YesMuteCommand => _yesMuteCommand?? (_yesMuteCommand = new Command(() =>
         {
             WasErrorMuted = true;
             TerminateStep();
