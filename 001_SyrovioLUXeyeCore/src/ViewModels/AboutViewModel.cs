@@ -16,7 +16,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
     [Permission(AppType.User)]
     public class AboutViewModel : ConnectionBaseViewModel
     {
-        private const string AboutResourceName = "Syrovio.LUXeye.Core.Resources.AboutPage.html";
+        private const string AboutResourceName = "Syrovio.LUXeye.Core.Resources.About.html";
 
         private string _aboutPage = string.Empty;
         private ICommand _goToLicensesCommand;
