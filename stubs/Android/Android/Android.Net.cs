@@ -1,0 +1,27 @@
+// Stand-in for Mono.Android's Android.Net.Uri.
+using System;
+
+namespace Android.Net
+{
+    public class Uri : Java.Lang.Object, OS.IParcelable
+    {
+        readonly System.Uri _uri;
+
+        Uri(System.Uri uri)
+        {
+            _uri = uri;
+        }
+
+        public static Uri Parse(string uriString) => new Uri(new System.Uri(uriString));
+
+        public static Uri FromFile(Java.IO.File file) => new Uri(new System.Uri(System.IO.Path.GetFullPath(file.Path)));
+
+        public string Scheme => _uri.Scheme;
+
+        public string Authority => _uri.Authority;
+
+        public string Path => System.Uri.UnescapeDataString(_uri.AbsolutePath);
+
+        public override string ToString() => _uri.ToString();
+    }
+}
