@@ -8,7 +8,6 @@ using MvvmCross.Platform.Platform;
 using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Droid.Services;
 using Syrovio.LUXeye.Core.Droid.ViewPresenter;
-using Syrovio.LUXeye.Core.Shared.Services;
 using Plugin.BLE.Abstractions.Contracts;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
@@ -113,6 +112,7 @@ namespace Syrovio.LUXeye.Core.Droid
 			Mvx.LazyConstructAndRegisterSingleton<Plugin.Geolocator.Abstractions.IGeolocator>(() =>
 				CrossGeolocator.Current);
 			Mvx.LazyConstructAndRegisterSingleton<IConnectivity>(() => CrossConnectivity.Current);
+			Mvx.LazyConstructAndRegisterSingleton<IBluetoothLE>(() => Plugin.BLE.CrossBluetoothLE.Current);
 
 			// One instance serves both interfaces.
 			AndroidUtils androidUtils = new AndroidUtils();

@@ -981,6 +981,19 @@ namespace Syrovio.LUXeye.Core.Droid {
 			private Drawable() {
 			}
 		}
+		
+		public partial class Color {
+			
+			// resource value: 0x7f060000
+			public static int SliderTextColor = 2131099648;
+			
+			static Color() {
+				Android.Runtime.ResourceIdManager.UpdateIdValues();
+			}
+			
+			private Color() {
+			}
+		}
 	}
 }
 #pragma warning restore 1591

@@ -44,21 +44,26 @@ namespace Android.App
         readonly Java.IO.File _filesDir;
         readonly ContentResolver _contentResolver = new ContentResolver();
         readonly Bluetooth.BluetoothManager _bluetoothManager = new Bluetooth.BluetoothManager();
+        readonly Content.PM.PackageManager _packageManager;
+        readonly Content.PM.PackageInfo _package;
 
-        public Application(string packageName, string filesDir)
+        public Application(string packageName, string label, string versionName, string filesDir)
         {
-            _packageName = packageName;
+            _package = new Content.PM.PackageInfo(packageName, versionName, new Content.PM.ApplicationInfo(label));
+            _packageManager = new Content.PM.PackageManager(_package);
             _filesDir = new Java.IO.File(filesDir);
             System.IO.Directory.CreateDirectory(filesDir);
         }
-
-        readonly string _packageName;
 
         public static Context Context { get; internal set; }
 
         public override Context ApplicationContext => this;
 
-        public override string PackageName => _packageName;
+        public override string PackageName => _package.PackageName;
+
+        public override Content.PM.PackageManager PackageManager => _packageManager;
+
+        public override Content.PM.ApplicationInfo ApplicationInfo => _package.ApplicationInfo;
 
         public override Java.IO.File FilesDir => _filesDir;
 

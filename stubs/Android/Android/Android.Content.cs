@@ -21,6 +21,10 @@ namespace Android.Content
 
         public virtual ContentResolver ContentResolver => ApplicationContext.ContentResolver;
 
+        public virtual PM.PackageManager PackageManager => ApplicationContext.PackageManager;
+
+        public virtual PM.ApplicationInfo ApplicationInfo => ApplicationContext.ApplicationInfo;
+
         public virtual Java.Lang.Object GetSystemService(string name) => ApplicationContext.GetSystemService(name);
 
         public virtual void StartActivity(Intent intent)
@@ -249,6 +253,67 @@ namespace Android.Content.PM
     {
         Denied = -1,
         Granted = 0
+    }
+
+    [Flags]
+    public enum PackageInfoFlags
+    {
+        MetaData = 128
+    }
+
+    /// <summary>
+    /// Knows the one package installed: the app's.
+    /// </summary>
+    public class PackageManager : Java.Lang.Object
+    {
+        readonly PackageInfo _package;
+
+        internal PackageManager(PackageInfo package)
+        {
+            _package = package;
+        }
+
+        public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags)
+        {
+            if (packageName != _package.PackageName)
+                throw new NameNotFoundException(packageName);
+            return _package;
+        }
+
+        public class NameNotFoundException : Java.Lang.Exception
+        {
+            public NameNotFoundException(string name) : base(name)
+            {
+            }
+        }
+    }
+
+    public class PackageInfo : Java.Lang.Object
+    {
+        internal PackageInfo(string packageName, string versionName, ApplicationInfo applicationInfo)
+        {
+            PackageName = packageName;
+            VersionName = versionName;
+            ApplicationInfo = applicationInfo;
+        }
+
+        public string PackageName { get; }
+
+        public string VersionName { get; }
+
+        public ApplicationInfo ApplicationInfo { get; }
+    }
+
+    public class ApplicationInfo : Java.Lang.Object
+    {
+        readonly string _label;
+
+        internal ApplicationInfo(string label)
+        {
+            _label = label;
+        }
+
+        public string LoadLabel(PackageManager pm) => _label;
     }
 }
 

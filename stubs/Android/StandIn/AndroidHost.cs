@@ -46,15 +46,14 @@ namespace Android.StandIn
         }
 
         /// <summary>
-        /// Makes the application Context (files folder HOME/data/PACKAGE/files) and makes the
-        /// calling thread the main thread.
+        /// Installs the package and makes its application Context (files folder
+        /// HOME/data/PACKAGE/files).
         /// </summary>
-        public static Application Start(string packageName, string homeDirectory)
+        public static Application Start(string packageName, string label, string versionName, string homeDirectory)
         {
             HomeDirectory = homeDirectory;
-            Application = new Application(packageName, Path.Combine(homeDirectory, "data", packageName, "files"));
+            Application = new Application(packageName, label, versionName, Path.Combine(homeDirectory, "data", packageName, "files"));
             Application.Context = Application;
-            MainLoop.Attach();
             return Application;
         }
 

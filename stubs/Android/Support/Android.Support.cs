@@ -151,17 +151,22 @@ namespace Android.Support.V4.Content
     public class FileProvider : Java.Lang.Object
     {
         /// <summary>
-        /// content://AUTHORITY/files/PATH for a file in the app's files folder (the one path the
-        /// app's provider shares).
+        /// content://AUTHORITY/NAME/PATH for a file under one of the files-path entries of the
+        /// provider's paths (Resources/xml/file_paths.xml).
         /// </summary>
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file)
         {
-            var root = System.IO.Path.GetFullPath(context.FilesDir.Path);
             var path = System.IO.Path.GetFullPath(file.Path);
-            if (!path.StartsWith(root + System.IO.Path.DirectorySeparatorChar))
-                throw new ArgumentException("Failed to find configured root that contains " + path);
-            var relative = path.Substring(root.Length + 1).Replace(System.IO.Path.DirectorySeparatorChar, '/');
-            return Android.Net.Uri.Parse("content://" + authority + "/files/" + Uri.EscapeDataString(relative).Replace("%2F", "/"));
+            var paths = System.Xml.Linq.XDocument.Load(StandIn.Resources.GetFile("xml", "file_paths.xml"));
+            foreach (var entry in paths.Root.Elements("files-path"))
+            {
+                var root = System.IO.Path.GetFullPath(System.IO.Path.Combine(context.FilesDir.Path, (string)entry.Attribute("path")));
+                if (!path.StartsWith(root.TrimEnd(System.IO.Path.DirectorySeparatorChar) + System.IO.Path.DirectorySeparatorChar))
+                    continue;
+                var relative = path.Substring(root.TrimEnd(System.IO.Path.DirectorySeparatorChar).Length + 1).Split(System.IO.Path.DirectorySeparatorChar);
+                return Android.Net.Uri.Parse("content://" + authority + "/" + (string)entry.Attribute("name") + "/" + string.Join("/", Array.ConvertAll(relative, Uri.EscapeDataString)));
+            }
+            throw new ArgumentException("Failed to find configured root that contains " + path);
         }
     }
 }
