@@ -10,7 +10,7 @@ namespace Syrovio.LUXeye.Core.Droid.Renderer
     /// </summary>
     public class CustomTableViewModelRenderer : TableViewModelRenderer
     {
-        public CustomTableViewModelRenderer(Context context, ListView listView, TableView view) : base(context, listView, view)
+        public CustomTableViewModelRenderer(Context context, Android.Widget.ListView listView, TableView view) : base(context, listView, view)
         {
         }
     }

@@ -317,6 +317,19 @@ namespace Android.Content.PM
     }
 }
 
+namespace Android.Content.Res
+{
+    public class Resources : Java.Lang.Object
+    {
+        public class NotFoundException : Java.Lang.Exception
+        {
+            public NotFoundException(string message) : base(message)
+            {
+            }
+        }
+    }
+}
+
 namespace Android.Database
 {
     public interface ICursor : IDisposable

@@ -73,9 +73,11 @@ namespace Android.Graphics.Drawables
         public string Name { get; }
 
         /// <summary>
-        /// -1: no intrinsic width, as Android reports for drawables without a bitmap.
+        /// -1: no intrinsic size, as Android reports for drawables without a bitmap.
         /// </summary>
         public virtual int IntrinsicWidth => -1;
+
+        public virtual int IntrinsicHeight => -1;
 
         public Color? ColorFilter { get; private set; }
 

@@ -19,7 +19,7 @@ namespace Android.StandIn
                 if (field != null)
                     return field.Name;
             }
-            throw new Java.Lang.Exception($"Resources$NotFoundException: {kind} ID #0x{id:x}");
+            throw new Content.Res.Resources.NotFoundException($"{kind} ID #0x{id:x}");
         }
 
         public static int GetId(string kind, string name)
@@ -30,7 +30,7 @@ namespace Android.StandIn
                 if (field != null)
                     return (int)field.GetValue(null);
             }
-            throw new Java.Lang.Exception($"Resources$NotFoundException: {kind} {name}");
+            throw new Content.Res.Resources.NotFoundException($"{kind} {name}");
         }
 
         public static string GetFile(string folder, string fileName)
@@ -53,7 +53,7 @@ namespace Android.StandIn
                 var argb = Convert.ToUInt32(hex, 16);
                 return unchecked((int)(hex.Length == 6 ? 0xFF000000 | argb : argb));
             }
-            throw new Java.Lang.Exception("Resources$NotFoundException: Color " + name);
+            throw new Content.Res.Resources.NotFoundException("Color " + name);
         }
 
         static System.Collections.Generic.IEnumerable<Type> ResourceClasses(string kind)
