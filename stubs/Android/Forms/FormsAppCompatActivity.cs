@@ -51,11 +51,16 @@ namespace Xamarin.Forms.Platform.Android
 
         /// <summary>
         /// The application-wide navigation: the main page and the modal pages over it. Page
-        /// navigation needs a NavigationPage, as on Android.
+        /// navigation needs a NavigationPage, as on Android. Pages coming on screen get Appearing
+        /// and pages leaving it Disappearing, as their renderers would send: the main page or top
+        /// modal with the master and detail of a master-detail page, the current page of a
+        /// navigation or tabbed page, also when those change.
         /// </summary>
         sealed class Platform : INavigation
         {
             readonly List<Page> _modals = new List<Page>();
+            readonly HashSet<Page> _onScreen = new HashSet<Page>();
+            readonly HashSet<Page> _watched = new HashSet<Page>();
             Page _root;
 
             public IReadOnlyList<Page> ModalStack => _modals;
@@ -68,19 +73,19 @@ namespace Xamarin.Forms.Platform.Android
             {
                 if (page == _root)
                     return;
-                (Top as IPageController)?.SendDisappearing();
+                Disappear(Top);
                 _modals.Clear();
                 _root = page;
-                (page as IPageController)?.SendAppearing();
+                Appear(page);
             }
 
             public Task PushModalAsync(Page modal) => PushModalAsync(modal, true);
 
             public Task PushModalAsync(Page modal, bool animated)
             {
-                (Top as IPageController)?.SendDisappearing();
+                Disappear(Top);
                 _modals.Add(modal);
-                ((IPageController)modal).SendAppearing();
+                Appear(modal);
                 return Task.CompletedTask;
             }
 
@@ -90,9 +95,70 @@ namespace Xamarin.Forms.Platform.Android
             {
                 var modal = _modals[_modals.Count - 1];
                 _modals.RemoveAt(_modals.Count - 1);
-                ((IPageController)modal).SendDisappearing();
-                (Top as IPageController)?.SendAppearing();
+                Disappear(modal);
+                Appear(Top);
                 return Task.FromResult(modal);
+            }
+
+            void Appear(Page page)
+            {
+                if (page == null || !_onScreen.Add(page))
+                    return;
+                Watch(page);
+                ((IPageController)page).SendAppearing();
+                foreach (var child in Shown(page))
+                    Appear(child);
+            }
+
+            void Disappear(Page page)
+            {
+                if (page == null || !_onScreen.Remove(page))
+                    return;
+                foreach (var child in Shown(page))
+                    Disappear(child);
+                ((IPageController)page).SendDisappearing();
+            }
+
+            static IEnumerable<Page> Shown(Page page)
+            {
+                switch (page)
+                {
+                    case MasterDetailPage masterDetail:
+                        return new[] { masterDetail.Master, masterDetail.Detail };
+                    case NavigationPage navigation:
+                        return new[] { navigation.CurrentPage };
+                    case TabbedPage tabbed:
+                        return new[] { tabbed.CurrentPage };
+                    default:
+                        return new Page[0];
+                }
+            }
+
+            /// <summary>
+            /// A container's shown page is swapped when it changes while the container is on
+            /// screen.
+            /// </summary>
+            void Watch(Page page)
+            {
+                if (!(page is MasterDetailPage || page is NavigationPage || page is TabbedPage) || !_watched.Add(page))
+                    return;
+                var before = new List<Page>(Shown(page));
+                page.PropertyChanged += (sender, e) =>
+                {
+                    if (e.PropertyName != nameof(MasterDetailPage.Detail) && e.PropertyName != nameof(MasterDetailPage.Master)
+                        && e.PropertyName != nameof(NavigationPage.CurrentPage))
+                        return;
+                    var now = new List<Page>(Shown(page));
+                    if (_onScreen.Contains(page))
+                    {
+                        foreach (var gone in before)
+                            if (!now.Contains(gone))
+                                Disappear(gone);
+                        foreach (var come in now)
+                            Appear(come);
+                    }
+                    before = now;
+                };
             }
 
             public void InsertPageBefore(Page page, Page before) => throw NoGlobalNavigation();
