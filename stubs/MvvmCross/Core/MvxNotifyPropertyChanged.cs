@@ -1,4 +1,4 @@
-// Stand-in for MvvmCross 5 (MvvmCross.Core.ViewModels): property-change notification.
+// Stand-in for MvvmCross 5 (MvvmCross.Core.ViewModels, MvvmCross.Platform.Core): property-change notification.
 // PropertyChanged is raised on the UI thread: queued with Device.BeginInvokeOnMainThread when the
 // caller is off the main thread and Xamarin.Forms has its platform services, else raised at once.
 using System;
@@ -24,7 +24,7 @@ namespace MvvmCross.Core.ViewModels
 
         public void RaisePropertyChanged<T>(Expression<Func<T>> property)
         {
-            RaisePropertyChanged(GetPropertyName(property));
+            RaisePropertyChanged(this.GetPropertyNameFromExpression(property));
         }
 
         public void RaisePropertyChanged([CallerMemberName] string whichProperty = "")
@@ -43,7 +43,14 @@ namespace MvvmCross.Core.ViewModels
             MvxMainThread.Run(() => PropertyChanged?.Invoke(this, changedArgs));
         }
 
-        private static string GetPropertyName<T>(Expression<Func<T>> property)
+    }
+}
+
+namespace MvvmCross.Platform.Core
+{
+    public static class MvxPropertyNameExtensionMethods
+    {
+        public static string GetPropertyNameFromExpression<T>(this object target, Expression<Func<T>> property)
         {
             var body = property.Body;
             if (body is UnaryExpression unary)
