@@ -119,11 +119,6 @@ namespace Android.App
             Window.Content.AddView(view);
         }
 
-        public override void StartActivity(Intent intent)
-        {
-            StandIn.AndroidHost.StartActivity(intent, null);
-        }
-
         public void StartActivityForResult(Intent intent, int requestCode)
         {
             StandIn.AndroidHost.StartActivity(intent, new StandIn.AndroidHost.ResultTarget(this, requestCode));

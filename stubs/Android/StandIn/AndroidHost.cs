@@ -47,10 +47,13 @@ namespace Android.StandIn
 
         /// <summary>
         /// Installs the package and makes its application Context (files folder
-        /// HOME/data/PACKAGE/files).
+        /// HOME/data/PACKAGE/files); no activity runs yet and nothing has been shown.
         /// </summary>
         public static Application Start(string packageName, string label, string versionName, string homeDirectory)
         {
+            BackStack.Clear();
+            lock (Records)
+                Records.Clear();
             HomeDirectory = homeDirectory;
             Application = new Application(packageName, label, versionName, Path.Combine(homeDirectory, "data", packageName, "files"));
             Application.Context = Application;

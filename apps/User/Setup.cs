@@ -1,0 +1,13 @@
+using Android.Content;
+using Syrovio.LUXeye.Core.Contracts;
+using Syrovio.LUXeye.Core.Droid;
+
+namespace Syrovio.LUXeye.User
+{
+    public class Setup : DroidSetup
+    {
+        public Setup(Context applicationContext) : base(applicationContext, AppType.User)
+        {
+        }
+    }
+}
