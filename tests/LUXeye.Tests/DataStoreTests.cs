@@ -8,6 +8,8 @@ using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.DataStores;
 using Syrovio.LUXeye.Core.Models.App;
 using Syrovio.LUXeye.Core.Models.Device;
+using Syrovio.LUXeye.Core.Services;
+using Prism.Events;
 using Configuration = Syrovio.LUXeye.Core.Models.Device.Configuration.Configuration;
 using Xunit;
 
@@ -88,6 +90,33 @@ namespace LUXeye.Tests
             // The joined rows keep their own keys, so one of them can be deleted.
             await commissionings.RemoveAsync(inProject[0]);
             Assert.Equal(2, await commissionings.CountAllAsync());
+        }
+
+        [Fact]
+        public async Task CommissioningLeftFromTheLastRunMovesIntoTheHistory()
+        {
+            var current = new CurrentCommissioningDataStore(_connection);
+            var history = new CommissioningDataStore(_connection);
+            var device = new DeviceInfo { Id = Guid.NewGuid(), Name = "Hall", Type = EsmxType.Dali };
+            var saved = new DateTime(2020, 3, 5, 9, 0, 0);
+            await current.SaveOrUpdateAsync(new CurrentCommissioning
+            {
+                DeviceInfo = device, DeviceId = device.Id, Type = device.Type, LastModified = saved, PresentationMode = true,
+                Configuration = new Configuration(EsmxType.Dali)
+            });
+
+            new CommissioningService(null, history, current, new EventAggregator()).EnsureStarted();
+
+            for (var i = 0; i < 50 && await history.CountAllAsync() == 0; i++)
+            {
+                await Task.Delay(100);
+            }
+            var archived = Assert.Single(await history.LoadAllAsync());
+            Assert.Equal(saved, archived.LastModified);
+            Assert.True(archived.PresentationMode);
+            Assert.Equal("Hall", archived.DeviceInfo.Name);
+            Assert.Equal(EsmxType.Dali, archived.Configuration.Type);
+            Assert.Empty(await current.LoadAllAsync());
         }
 
         private class FileConnectionProvider : IConnectionProvider
