@@ -24,7 +24,7 @@ namespace MvvmCross.Core.ViewModels
 
         public void RaisePropertyChanged<T>(Expression<Func<T>> property)
         {
-            RaisePropertyChanged(GetPropertyName(property));
+            RaisePropertyChanged(this.GetPropertyNameFromExpression(property));
         }
 
         public void RaisePropertyChanged([CallerMemberName] string whichProperty = "")
@@ -41,16 +41,6 @@ namespace MvvmCross.Core.ViewModels
         private void Raise(PropertyChangedEventArgs changedArgs)
         {
             MvxMainThread.Run(() => PropertyChanged?.Invoke(this, changedArgs));
-        }
-
-        private static string GetPropertyName<T>(Expression<Func<T>> property)
-        {
-            var body = property.Body;
-            if (body is UnaryExpression unary)
-                body = unary.Operand;
-            if (body is MemberExpression member)
-                return member.Member.Name;
-            throw new ArgumentException("The expression must name a property, as in () => Property", nameof(property));
         }
     }
 }
