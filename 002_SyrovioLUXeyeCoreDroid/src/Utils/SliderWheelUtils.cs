@@ -19,7 +19,7 @@ namespace Syrovio.LUXeye.Core.Utils
         /// </summary>
         public static SliderWheelSkin GetSliderWheelSkin(SliderWheelType type)
         {
-            var isReversed = type == SliderWheelType.BigWithButtonReversed;
+            var isReversed = type == SliderWheelType.SaveSlider;
             return new SliderWheelSkin
             {
                 SliderBkImage = LoadBitmap(Droid.Resource.Drawable.sliderBk),
