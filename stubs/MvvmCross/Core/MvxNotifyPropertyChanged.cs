@@ -1,4 +1,4 @@
-// Stand-in for MvvmCross 5 (MvvmCross.Core.ViewModels, MvvmCross.Platform.Core): property-change notification.
+// Stand-in for MvvmCross 5 (MvvmCross.Core.ViewModels): property-change notification.
 // PropertyChanged is raised on the UI thread: queued with Device.BeginInvokeOnMainThread when the
 // caller is off the main thread and Xamarin.Forms has its platform services, else raised at once.
 using System;
@@ -41,23 +41,6 @@ namespace MvvmCross.Core.ViewModels
         private void Raise(PropertyChangedEventArgs changedArgs)
         {
             MvxMainThread.Run(() => PropertyChanged?.Invoke(this, changedArgs));
-        }
-
-    }
-}
-
-namespace MvvmCross.Platform.Core
-{
-    public static class MvxPropertyNameExtensionMethods
-    {
-        public static string GetPropertyNameFromExpression<T>(this object target, Expression<Func<T>> property)
-        {
-            var body = property.Body;
-            if (body is UnaryExpression unary)
-                body = unary.Operand;
-            if (body is MemberExpression member)
-                return member.Member.Name;
-            throw new ArgumentException("The expression must name a property, as in () => Property", nameof(property));
         }
     }
 }
