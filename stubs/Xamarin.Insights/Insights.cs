@@ -33,9 +33,10 @@ namespace Xamarin
 
         public static void Report(Exception exception, IDictionary extraData = null, Severity warningLevel = Severity.Warning)
         {
-            var extra = extraData == null
-                ? string.Empty
-                : " " + string.Join(", ", extraData.Cast<DictionaryEntry>().Select(e => $"{e.Key}={e.Value}"));
+            var extra = string.Empty;
+            if (extraData != null)
+                foreach (DictionaryEntry e in extraData)
+                    extra += $" {e.Key}={e.Value}";
             Trace.WriteLine($"Insights {warningLevel}: {exception}{extra}");
         }
 
