@@ -11,9 +11,8 @@ namespace Plugin.BLE
 {
     public static class CrossBluetoothLE
     {
-        private static readonly Lazy<IBluetoothLE> _current = new Lazy<IBluetoothLE>(() => new LocalBluetoothLE());
-
-        public static IBluetoothLE Current => _current.Value;
+        /// <summary>This machine's radio; a test may put a simulated one in its place.</summary>
+        public static IBluetoothLE Current { get; set; } = new LocalBluetoothLE();
     }
 
     internal class LocalBluetoothLE : IBluetoothLE

@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using Acr.UserDialogs;
 using Android.StandIn;
+using Android.OS;
 using MvvmCross.Platform;
+using Plugin.BLE;
+using Plugin.BLE.Abstractions.Contracts;
 using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.ViewModels;
 using Syrovio.LUXeye.Core.ViewPresenter;
@@ -17,9 +20,16 @@ namespace LUXeye.Tests
     {
         public static string NewHome() => Path.Combine(Path.GetTempPath(), "luxeye-tests", Guid.NewGuid().ToString("N"));
 
-        public static string Start(AppType flavour = AppType.Admin, string home = null, string file = null)
+        /// <summary>
+        /// On the emulator (the default) the app uses its demo devices; given a radio, the app runs
+        /// as on a phone with that radio.
+        /// </summary>
+        public static string Start(AppType flavour = AppType.Admin, string home = null, string file = null, IBluetoothLE radio = null)
         {
             home = home ?? NewHome();
+            Build.Fingerprint = radio == null ? Build.Emulator : "google/sailfish/sailfish:8.0.0/OPR3.170623.007/4286350:user/release-keys";
+            if (radio != null)
+                CrossBluetoothLE.Current = radio;
             UserDialogs.Instance = new RecordingUserDialogs();
             var launcher = flavour == AppType.Admin ? typeof(Syrovio.LUXeye.Admin.SplashScreen) : typeof(Syrovio.LUXeye.User.SplashScreen);
             Launcher.Start(launcher, file, home);

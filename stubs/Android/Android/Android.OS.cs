@@ -24,9 +24,11 @@ namespace Android.OS
     public static class Build
     {
         /// <summary>
-        /// The stand-in device is an emulator.
+        /// The stand-in device is an emulator; a test may make it a phone.
         /// </summary>
-        public static string Fingerprint => "generic/sdk_gphone_x86/generic_x86:8.0.0/OSR1.170901.043/4456820:userdebug/dev-keys";
+        public static string Fingerprint { get; set; } = Emulator;
+
+        public const string Emulator = "generic/sdk_gphone_x86/generic_x86:8.0.0/OSR1.170901.043/4456820:userdebug/dev-keys";
 
         public static class VERSION
         {
