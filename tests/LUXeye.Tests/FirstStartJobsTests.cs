@@ -1,4 +1,24 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Linq;
+using Android.Bluetooth;
+using Android.Content;
+using Android.StandIn;
+using Android.Support.Design.Widget;
+using Plugin.BLE.Abstractions;
+using Plugin.BLE.Abstractions.Contracts;
+using Plugin.BLE.Abstractions.EventArgs;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
+using Syrovio.LUXeye.Core.Demo.Devices;
+using Syrovio.LUXeye.Core.Droid.Services;
+using Syrovio.LUXeye.Core.Resources;
+using Syrovio.LUXeye.Core.Utils.BleParameterHandling;
+using Syrovio.LUXeye.Core.Models.DeviceBleParameters;
 using Plugin.Settings.Abstractions;
 using MvvmCross.Platform;
 using Syrovio.LUXeye.Core.Contracts;
@@ -9,8 +29,21 @@ using Xunit;
 
 namespace LUXeye.Tests
 {
-    public class FirstStartJobsTests
+    public class FirstStartJobsTests : IDisposable
     {
+        private const string Coarse = Android.Manifest.Permission.AccessCoarseLocation;
+        private const string Fine = Android.Manifest.Permission.AccessFineLocation;
+
+        private static PermissionsImplementation Permissions => (PermissionsImplementation)CrossPermissions.Current;
+
+        public void Dispose()
+        {
+            AndroidHost.DeniedPermissions.Clear();
+            AndroidHost.IsBluetoothOn = true;
+            Permissions.Statuses.Clear();
+            GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 200;
+        }
+
         private static MasterDetailViewModel Menu => (MasterDetailViewModel)AppHarness.Presenter.RootMasterDetailPage.BindingContext;
 
         // Job 1: the agreement modal hides the menu until accepted; its links show their texts;
@@ -80,11 +113,137 @@ namespace LUXeye.Tests
             Assert.IsType<SettingsViewModel>(AppHarness.Top);
         }
 
+        // Job 3: on a phone where location was denied before, the start shows the rationale; its
+        // OK asks again and the answer comes back as a snackbar.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void LocationPermissionIsAskedWithItsRationaleAndAnswered(bool grant)
+        {
+            AndroidHost.DeniedPermissions.UnionWith(new[] { Coarse, Fine });
+            AppHarness.Start(radio: new SimulatedRadio());
+            var rationale = Snackbar.Current;
+            Assert.Equal(AppResources.AndroidPermissionLocationRationale, rationale.Text);
+
+            if (grant)
+                AndroidHost.DeniedPermissions.Clear();
+            rationale.Action(rationale.View);
+            AppHarness.Idle();
+
+            Assert.Equal(grant ? AppResources.AndroidPermissionLocationAvailable : AppResources.AndroidPermissionLocationDenied, Snackbar.Current.Text);
+        }
+
+        // Job 3 rules: Bluetooth that is off is asked for on a phone only, and a refusal shows its
+        // snackbar; a granted location is not asked for again; a file handed over without storage
+        // permission is dropped with a snackbar.
+        [Fact]
+        public void BluetoothIsAskedForOnAPhoneOnlyAndStorageDenialIsShown()
+        {
+            AndroidHost.IsBluetoothOn = false;
+            AppHarness.Start();
+            Assert.Empty(AndroidHost.Shown);
+
+            AppHarness.Start(radio: new SimulatedRadio());
+            Assert.Equal(new[] { "intent: " + new Intent(BluetoothAdapter.ActionRequestEnable), "snackbar: " + AppResources.AndroidBluetoothDisabled }, AndroidHost.Shown);
+
+            AndroidHost.IsBluetoothOn = true;
+            Permissions.Statuses[Permission.Storage] = PermissionStatus.Denied;
+            var file = Path.Combine(AppHarness.NewHome() + ".bin");
+            File.WriteAllText(file, "firmware");
+            AppHarness.Start(file: file, radio: new SimulatedRadio());
+            Assert.Equal(new[] { "snackbar: " + AppResources.StoragePermissionDenied }, AndroidHost.Shown);
+            Assert.False(StartupState.HasData);
+        }
+
+        // Job 4: the favourite device (the last one online) is searched for and reconnected at
+        // the next start of the app, with its stored password.
+        [Fact]
+        public void FavouriteDeviceIsReconnectedAtTheNextStart()
+        {
+            GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 10;
+            var radio = new ProcessRadio(new SimulatedRadio());
+            var home = AppHarness.Start(radio: radio);
+            Gates.Pass();
+            Connect("Office", DeviceMock.AdminPassword);
+
+            Restart(AppType.Admin, home, radio.Restart());
+
+            Assert.Equal(ControllerState.Online, Controller.State);
+            Assert.Equal("Office", Controller.DeviceInfo.Name);
+            Assert.DoesNotContain(AppHarness.Dialogs.Shown, d => d.Kind == "Prompt");
+            Assert.IsType<HomeViewModel>(AppHarness.Top);
+        }
+
+        private static ILuxEyeController Controller => Mvx.Resolve<ILuxEyeControllerManager>().ActiveController;
+
+        private static void Connect(string name, string password)
+        {
+            Select("List of devices");
+            var device = ((AvailableDevicesListViewModel)AppHarness.Top).Devices.Single(d => d.Name == name);
+            AppHarness.Dialogs.Enqueue(password);
+            device.ToggleConnectionCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal(ControllerState.Online, Controller.State);
+        }
+
+        /// <summary>The app starts again as a new process on the same phone.</summary>
+        private static void Restart(AppType flavour, string home, IBluetoothLE radio)
+        {
+            typeof(MasterDetailViewModel).GetField("_isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            AppHarness.Start(flavour, home, radio: radio);
+        }
+
+        /// <summary>The user taps a menu entry.</summary>
         private static void Select(string title)
         {
-            Menu.SelectedMenuItem = Menu.MenuItems.Single(i => i.Title == title);
+            var master = (ContentPage)AppHarness.Presenter.RootMasterDetailPage.Master;
+            ((Grid)master.Content).Children.OfType<ListView>().Single().SelectedItem = Menu.MenuItems.Single(i => i.Title == title);
             AppHarness.Idle();
         }
+    }
+
+    /// <summary>
+    /// The phone's radio as one run of the app sees it: a restart gets a new one over the same
+    /// devices, and the ended run hears nothing more from them.
+    /// </summary>
+    internal class ProcessRadio : IBluetoothLE, IAdapter
+    {
+        private readonly SimulatedRadio _radio;
+        private bool _ended;
+
+        public ProcessRadio(SimulatedRadio radio)
+        {
+            _radio = radio;
+            radio.DeviceDiscovered += (s, e) => { if (!_ended) DeviceDiscovered?.Invoke(this, e); };
+            radio.DeviceConnected += (s, e) => { if (!_ended) DeviceConnected?.Invoke(this, e); };
+            radio.DeviceDisconnected += (s, e) => { if (!_ended) DeviceDisconnected?.Invoke(this, e); };
+            radio.DeviceConnectionLost += (s, e) => { if (!_ended) DeviceConnectionLost?.Invoke(this, e); };
+            radio.ScanTimeoutElapsed += (s, e) => { if (!_ended) ScanTimeoutElapsed?.Invoke(this, e); };
+        }
+
+        public ProcessRadio Restart()
+        {
+            _ended = true;
+            return new ProcessRadio(_radio);
+        }
+
+        public BluetoothState State => _radio.State;
+        public bool IsAvailable => true;
+        public bool IsOn => true;
+        public IAdapter Adapter => this;
+        public event EventHandler<BluetoothStateChangedArgs> StateChanged { add { } remove { } }
+        public event EventHandler<DeviceEventArgs> DeviceDiscovered;
+        public event EventHandler<DeviceEventArgs> DeviceConnected;
+        public event EventHandler<DeviceEventArgs> DeviceDisconnected;
+        public event EventHandler<DeviceErrorEventArgs> DeviceConnectionLost;
+        public event EventHandler ScanTimeoutElapsed;
+        public bool IsScanning => _radio.IsScanning;
+        public IReadOnlyList<IDevice> DiscoveredDevices => _radio.DiscoveredDevices;
+        public Task StartScanningForDevicesAsync() => _radio.StartScanningForDevicesAsync();
+        public Task StopScanningForDevicesAsync() => _radio.StopScanningForDevicesAsync();
+        public Task ConnectToDeviceAsync(IDevice device) => _radio.ConnectToDeviceAsync(device);
+        public Task DisconnectDeviceAsync(IDevice device) => _radio.DisconnectDeviceAsync(device);
+        public Task<IDevice> ConnectToKnownDeviceAsync(Guid id, CancellationToken token) => _radio.ConnectToKnownDeviceAsync(id, token);
     }
 
     /// <summary>The first-start gates, passed as a user does: accept the agreement; in the Admin app enter a user.</summary>

@@ -50,7 +50,7 @@ namespace Android.Bluetooth
     {
         public const string ActionRequestEnable = "android.bluetooth.adapter.action.REQUEST_ENABLE";
 
-        public bool IsEnabled => true;
+        public bool IsEnabled => StandIn.AndroidHost.IsBluetoothOn;
     }
 }
 

@@ -1,6 +1,7 @@
 // Stand-in for Xamarin.Forms.Platform.Android's FormsAppCompatActivity and its platform: loads the
 // Forms application, keeps its main page and modal pages (sending them Appearing and
-// Disappearing as they come and go) and passes the activity's lifecycle to the application
+// Disappearing as they come and go, once the activity's content is attached to its window after
+// its first resume) and passes the activity's lifecycle to the application
 // (Start after the first start, Sleep on stop, Resume on a later start).
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -11,6 +12,7 @@ namespace Xamarin.Forms.Platform.Android
     public class FormsAppCompatActivity : AppCompatActivity
     {
         Application _application;
+        Platform _platform;
         bool _started;
 
         public static int ToolbarResource { get; set; }
@@ -21,7 +23,7 @@ namespace Xamarin.Forms.Platform.Android
         {
             _application = application;
             Application.SetCurrentApplication(application);
-            var platform = new Platform();
+            var platform = _platform = new Platform();
             platform.SetPage(application.MainPage);
             application.NavigationProxy.Inner = platform;
             application.PropertyChanged += (sender, e) =>
@@ -41,6 +43,14 @@ namespace Xamarin.Forms.Platform.Android
             else
                 _application.SendStart();
             _started = true;
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+            // As on Android, the content view attaches to the window after the resume has run.
+            if (_platform != null && !_platform.IsAttached)
+                global::Android.StandIn.MainLoop.Post(_platform.Attach);
         }
 
         protected override void OnStop()
@@ -68,6 +78,14 @@ namespace Xamarin.Forms.Platform.Android
             public IReadOnlyList<Page> NavigationStack => new List<Page>();
 
             Page Top => _modals.Count > 0 ? _modals[_modals.Count - 1] : _root;
+
+            public bool IsAttached { get; private set; }
+
+            public void Attach()
+            {
+                IsAttached = true;
+                Appear(Top);
+            }
 
             public void SetPage(Page page)
             {
@@ -102,7 +120,7 @@ namespace Xamarin.Forms.Platform.Android
 
             void Appear(Page page)
             {
-                if (page == null || !_onScreen.Add(page))
+                if (page == null || !IsAttached || !_onScreen.Add(page))
                     return;
                 Watch(page);
                 ((IPageController)page).SendAppearing();

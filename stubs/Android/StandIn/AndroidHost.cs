@@ -29,6 +29,11 @@ namespace Android.StandIn
         /// </summary>
         public static ISet<string> DeniedPermissions { get; } = new HashSet<string>();
 
+        /// <summary>
+        /// Whether the device's Bluetooth is switched on (it is unless a test switches it off).
+        /// </summary>
+        public static bool IsBluetoothOn { get; set; } = true;
+
         public static IReadOnlyList<Activity> Activities => BackStack;
 
         public static Activity CurrentActivity => BackStack.LastOrDefault();
@@ -59,6 +64,31 @@ namespace Android.StandIn
             Application.Context = Application;
             Plugin.Settings.CrossSettings.FilePath = Path.Combine(homeDirectory, "data", packageName, "shared_prefs", "settings.json");
             return Application;
+        }
+
+        /// <summary>
+        /// The user leaves the app for the home screen: the activity on top pauses and stops.
+        /// </summary>
+        public static void PressHome()
+        {
+            MainLoop.Post(() =>
+            {
+                CurrentActivity?.PerformPause();
+                CurrentActivity?.PerformStop();
+            });
+        }
+
+        /// <summary>
+        /// The user goes back to the app from the recent apps: the activity on top comes back.
+        /// </summary>
+        public static void OpenFromRecents()
+        {
+            MainLoop.Post(() =>
+            {
+                CurrentActivity?.PerformRestart();
+                CurrentActivity?.PerformStart();
+                CurrentActivity?.PerformResume();
+            });
         }
 
         public static void Record(string kind, string text)

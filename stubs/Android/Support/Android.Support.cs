@@ -301,6 +301,11 @@ namespace Android.Support.Design.Widget
 
         public Action<View> Action { get; private set; }
 
+        /// <summary>
+        /// The snackbar on screen (the one shown last), whose action the user can tap.
+        /// </summary>
+        public static Snackbar Current { get; private set; }
+
         public static Snackbar Make(View view, string text, int duration)
         {
             return new Snackbar(view, text, duration);
@@ -315,6 +320,7 @@ namespace Android.Support.Design.Widget
 
         public void Show()
         {
+            Current = this;
             AndroidHost.Record("snackbar", ActionText == null ? Text : Text + " [" + ActionText + "]");
         }
     }
