@@ -1,16 +1,11 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Threading;
-using Android.Content;
 using Android.StandIn;
 using MvvmCross.Core.ViewModels;
-using MvvmCross.Core.Views;
 using MvvmCross.Forms.Presenter.Core;
 using MvvmCross.Platform;
 using Syrovio.LUXeye.Core.Contracts;
-using Syrovio.LUXeye.Core.Droid;
 using Syrovio.LUXeye.Core.Models.App;
 using Syrovio.LUXeye.Core.Models.Device;
 using Syrovio.LUXeye.Core.ViewModels;
@@ -33,16 +28,10 @@ namespace LUXeye.Tests
         [Fact]
         public void EveryNavigatedViewModelGetsItsPage()
         {
-            var previousContext = SynchronizationContext.Current;
-            var home = Path.Combine(Path.GetTempPath(), "luxeye-tests", Guid.NewGuid().ToString());
-            var context = AndroidHost.Start("test.luxeye", "LUXeye", "1.0", home);
-            MainLoop.Attach();
-            Forms.Init(context, null);
-            new AdminSetup(context).Initialize();
-            ((MvxFormsPagePresenter)Mvx.Resolve<IMvxViewPresenter>()).MvxFormsApp = new Application();
+            AppHarness.Start();
             var controllerManager = Mvx.Resolve<ILuxEyeControllerManager>();
             controllerManager.EnableDemoMode(EsmxType.Dali);
-            MainLoop.RunUntilIdle();
+            AppHarness.Idle();
 
             var controller = controllerManager.ActiveController;
             var configuration = Mvx.Resolve<IConfigurationDataStore>().GetPresetConfigurations(EsmxType.Dali).First();
@@ -123,8 +112,6 @@ namespace LUXeye.Tests
                 Assert.Equal(screen.Key.Name.Replace("ViewModel", "View"), page.GetType().Name);
                 Assert.IsType(screen.Key, page.BindingContext);
             }
-
-            SynchronizationContext.SetSynchronizationContext(previousContext);
         }
 
         // A few view models (and their parameters) are internal to the app.
@@ -136,13 +123,6 @@ namespace LUXeye.Tests
         private static BaseViewModelParameter NewParameter(string viewModel, params object[] args)
         {
             return (BaseViewModelParameter)Activator.CreateInstance(ViewModel(viewModel).GetNestedType("Parameter"), args);
-        }
-
-        private class AdminSetup : DroidSetup
-        {
-            public AdminSetup(Context applicationContext) : base(applicationContext, AppType.Admin)
-            {
-            }
         }
     }
 }
