@@ -22,9 +22,7 @@ namespace LUXeye.Tests
     {
         // Every screen the app navigates to: the page loader finds its page by the view model's
         // name, loads the page's XAML and binds it to the view model, which gets the parameter its
-        // callers pass. Runs on the admin app with a demo DALI device connected. Not yet here:
-        // DeviceInfoViewModel and ProjectViewModel, whose ILocationService (droid LocationService)
-        // needs the current top activity, which the Android stand-in doesn't register yet.
+        // callers pass. Runs on the admin app with a demo DALI device connected.
         [Fact]
         public void EveryNavigatedViewModelGetsItsPage()
         {
@@ -76,6 +74,8 @@ namespace LUXeye.Tests
                 [typeof(CommissioningFilterViewModel)] = null,
                 [ViewModel("NotificationInfoViewModel")] = notifications,
                 [typeof(ProjectsListViewModel)] = null,
+                [typeof(ProjectViewModel)] = new ProjectViewModel.Parameter(true) { Project = project, ViewMode = ViewMode.Create, Title = "Project" },
+                [typeof(DeviceInfoViewModel)] = new DeviceInfoViewModel.Parameter(false) { DeviceInfo = controller.DeviceInfo, IsReadOnly = false },
                 [typeof(ProjectDevicesListViewModel)] = new ProjectDevicesListViewModel.Parameter(project, false),
                 [typeof(SelectProjectViewModel)] = new SelectProjectViewModel.Parameter(false) { Projects = new List<Project> { project } },
                 [typeof(SelectDeviceViewModel)] = new SelectDeviceViewModel.Parameter(false) { Devices = new List<DeviceInfo> { controller.DeviceInfo } },
