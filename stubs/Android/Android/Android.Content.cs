@@ -170,6 +170,8 @@ namespace Android.Content
                 text += " " + Data;
             if (Type != null)
                 text += " (" + Type + ")";
+            if (Extras.TryGetValue(ExtraStream, out var stream))
+                text += " " + (stream is IEnumerable<IParcelable> streams ? string.Join(" ", streams) : stream);
             if (Extras.TryGetValue(ExtraIntent, out var inner))
                 text += " [" + Extras[ExtraTitle] + ": " + inner + "]";
             return text;
