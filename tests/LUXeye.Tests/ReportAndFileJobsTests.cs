@@ -99,6 +99,77 @@ namespace LUXeye.Tests
             Assert.DoesNotContain(AppResources.UserPassword, html);
         }
 
+        // Job 25: selected profiles and devices become files handed to the share intent; devices
+        // of the same name get numbered files, and an empty selection shares nothing.
+        [Fact]
+        public void SelectedProfilesAndDevicesAreSharedAsFiles()
+        {
+            var storage = StartAsTestUser();
+            Generate(storage, "Generate 5 Configurations");
+            var profiles = Open<ManageConfigurationsViewModel>(storage.StorageItems[1]);
+            profiles.SendSelectedItemsCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Empty(SharedFiles());
+            var chosen = profiles.Items.First();
+            Select(chosen);
+            profiles.SendSelectedItemsCommand.Execute(null);
+            AppHarness.Idle();
+            var profile = Assert.Single(SharedFiles());
+            Assert.EndsWith(".luxeyeconfig", profile);
+            Assert.Contains(chosen.Configuration.Name, File.ReadAllText(profile));
+
+            foreach (var name in new[] { "Hall", "Hall" })
+                Run(Mvx.Resolve<IKnownDeviceDataStore>().SaveOrUpdateAsync(new DeviceInfo { Id = Guid.NewGuid(), Name = name, SerialNumber = Guid.NewGuid().ToString(), LastAccess = DateTime.Now }));
+            var devices = Open<DevicesListViewModel>(storage.StorageItems[0]);
+            devices.Items.ToList().ForEach(Select);
+            devices.SendSelectedItemsCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal(new[] { "Hall(1).luxeyecontroller", "Hall.luxeyecontroller" }, SharedFiles().Select(Path.GetFileName).OrderByDescending(f => f.Length));
+            Assert.All(SharedFiles(), f => Assert.True(File.Exists(f)));
+        }
+
+        // Job 35: the backup is the SHA-1 of the database and the database, encrypted with the
+        // password.
+        [Fact]
+        public void BackupIsTheHashedDatabaseEncryptedWithThePassword()
+        {
+            var backup = OpenBackUp();
+            backup.FileName = "site";
+            backup.IsEncryptActive = true;
+            backup.Password = "secret";
+            backup.StartBackUpCommand.Execute(null);
+            AppHarness.Idle();
+
+            var file = Assert.Single(SharedFiles());
+            Assert.Equal("site.luxeyedb", Path.GetFileName(file));
+            var crypto = Mvx.Resolve<ICryptographyService>();
+            var content = crypto.Decrypt(File.ReadAllBytes(file), "secret");
+            Assert.Equal(crypto.ComputeSha1(content.Skip(20).ToArray()), content.Take(20));
+            Assert.Equal(File.ReadAllBytes(Mvx.Resolve<IConnectionProvider>().DbPath), content.Skip(20));
+        }
+
+        // Without a file name, or with encryption on and no password, nothing is backed up.
+        [Fact]
+        public void BackupNeedsAFileNameAndAPasswordWhenEncrypting()
+        {
+            var backup = OpenBackUp();
+            backup.FileName = "";
+            backup.StartBackUpCommand.Execute(null);
+            backup.FileName = "site";
+            backup.IsEncryptActive = true;
+            backup.StartBackUpCommand.Execute(null);
+            AppHarness.Idle();
+
+            Assert.Empty(SharedFiles());
+        }
+
+        private static BackUpViewModel OpenBackUp()
+        {
+            StartAsTestUser().StartBackUpCommand.Execute(null);
+            AppHarness.Idle();
+            return (BackUpViewModel)AppHarness.Top;
+        }
+
         private static StorageViewModel StartAsTestUser()
         {
             AppHarness.Start();
