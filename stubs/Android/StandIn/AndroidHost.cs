@@ -47,7 +47,8 @@ namespace Android.StandIn
 
         /// <summary>
         /// Installs the package and makes its application Context (files folder
-        /// HOME/data/PACKAGE/files); no activity runs yet and nothing has been shown.
+        /// HOME/data/PACKAGE/files, its settings in HOME/data/PACKAGE/shared_prefs); no activity
+        /// runs yet and nothing has been shown.
         /// </summary>
         public static Application Start(string packageName, string label, string versionName, string homeDirectory)
         {
@@ -57,6 +58,7 @@ namespace Android.StandIn
             HomeDirectory = homeDirectory;
             Application = new Application(packageName, label, versionName, Path.Combine(homeDirectory, "data", packageName, "files"));
             Application.Context = Application;
+            Plugin.Settings.CrossSettings.FilePath = Path.Combine(homeDirectory, "data", packageName, "shared_prefs", "settings.json");
             return Application;
         }
 

@@ -1,0 +1,231 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Android.StandIn;
+using MvvmCross.Platform;
+using Syrovio.LUXeye.Core.Demo.Characteristics;
+using Syrovio.LUXeye.Core.Demo.Devices;
+using Syrovio.LUXeye.Core.Demo.Services;
+using Syrovio.LUXeye.Core.Resources;
+using Syrovio.LUXeye.Core.Utils;
+using Syrovio.LUXeye.Core.ViewModels;
+using Syrovio.LUXeye.Core.ViewModels.HomeTabViewModels;
+using Xamarin.Forms;
+using Xunit;
+
+namespace LUXeye.Tests
+{
+    /// <summary>
+    /// Job 36: the firmware update offered on the Notifications tab, through the update page, with
+    /// an online "Hall" (LUXeye D) whose firmware topic answers as a device does.
+    /// </summary>
+    public class FirmwareUpdateTests
+    {
+        private static readonly byte[] Image = Embedded("esmd_2.3.0.bin");
+
+        [Fact]
+        public void NotificationOffersTheNewFirmwareAndStartSendsItBlockByBlock()
+        {
+            var device = Connect(new Version(2, 2, 5));
+
+            var item = FirmwareItem();
+            Assert.Equal(AppResources.NewFirmWareAvailable, item.Name);
+            Assert.Contains("2.3.0", item.Description);
+            item.OnResolveCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Contains("2.2.5", Texts());
+            Assert.Contains("2.3.0", Texts());
+
+            var progress = Watch();
+            Press(AppResources.StartUpdate);
+            Until(() => Texts().Contains(AppResources.FirmwareTransmissionSuccessful));
+
+            Assert.Contains("0.78%", progress);
+            Assert.Contains("100.00%", progress);
+            Assert.Equal(Image, device.Received);
+            Assert.True(device.Storage.ContainsKey(0x0803));
+        }
+
+        // --- the app, started as on a phone, with the device connected ---
+
+        private static SimulatedRadio _radio;
+
+        private static FirmwareDevice Connect(Version version, string user = "Ann", string company = "Acme")
+        {
+            _radio = new SimulatedRadio();
+            AppHarness.Start(radio: _radio);
+            ((AgreementViewModel)AppHarness.Top).IAcceptCommand.Execute(null);
+            AppHarness.Idle();
+            var profile = (UserDetailsViewModel)AppHarness.Top;
+            profile.Name = user;
+            profile.Company = company;
+            profile.SaveCommand.Execute(null);
+            AppHarness.Idle();
+
+            var menu = Mvx.Resolve<MasterDetailViewModel>();
+            menu.SelectedMenuItem = menu.MenuItems.First(m => m.Title == AppResources.ListOfDevices);
+            var list = (AvailableDevicesListViewModel)AppHarness.Top;
+            Until(() => list.Devices.Any(d => d.Name.Contains("Hall")), 10);
+            var hall = list.Devices.First(d => d.Name.Contains("Hall"));
+            var device = new FirmwareDevice(SimulatedRadio.Simulation(hall.Device), version);
+            AppHarness.Dialogs.Enqueue(DeviceMock.AdminPassword);
+            hall.ToggleConnectionCommand.Execute(null);
+            Until(() => AppHarness.Top is HomeViewModel home && home.IsCurrentDeviceOnline, 10);
+            return device;
+        }
+
+        private static NotificationViewModel FirmwareItem()
+        {
+            var tabs = (TabbedPage)((NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail).RootPage;
+            tabs.CurrentPage = tabs.Children.First(p => p.BindingContext is NotificationsTabViewModel);
+            AppHarness.Idle();
+            var notifications = (NotificationsTabViewModel)tabs.CurrentPage.BindingContext;
+            return notifications.Notifications.SingleOrDefault(n => n.Type == NotificationType.FirmwareUpdate);
+        }
+
+        private static byte[] Embedded(string name)
+        {
+            using (var stream = typeof(AppResources).Assembly.GetManifestResourceStream("Syrovio.LUXeye.Core.Resources.firmware." + name))
+            using (var bytes = new MemoryStream())
+            {
+                stream.CopyTo(bytes);
+                return bytes.ToArray();
+            }
+        }
+
+        /// <summary>Runs the main loop until <paramref name="done"/>.</summary>
+        private static void Until(Func<bool> done, int seconds = 8)
+        {
+            var end = DateTime.Now.AddSeconds(seconds);
+            while (!done())
+            {
+                Assert.True(DateTime.Now < end, "Timed out; the app shows:\n" + AppHarness.Screen);
+                MainLoop.RunUntilIdle(TimeSpan.FromMilliseconds(300), TimeSpan.FromMilliseconds(20));
+            }
+        }
+
+        // --- the update page as the user sees it: the texts and buttons shown ---
+
+        private static Page Page => ((NavigationPage)Application.Current.NavigationProxy.ModalStack.Last()).CurrentPage;
+
+        private static IEnumerable<Element> All(Element element) =>
+            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
+
+        private static IEnumerable<Element> Shown(Element element) =>
+            element is VisualElement v && !v.IsVisible
+                ? Enumerable.Empty<Element>()
+                : new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Shown));
+
+        private static string Texts() => string.Join("\n", Shown(Page).OfType<Label>().Select(l => l.Text));
+
+        /// <summary>The texts the page's labels take from now on.</summary>
+        private static List<string> Watch()
+        {
+            var texts = new List<string>();
+            foreach (var label in All(Page).OfType<Label>())
+                label.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Label.Text)) texts.Add(((Label)s).Text); };
+            return texts;
+        }
+
+        private static void Press(string text) => Shown(Page).OfType<Button>().Single(b => b.Text == text).Command.Execute(null);
+
+        /// <summary>
+        /// The firmware updater topic (08) of the simulated device, in place of its medium property
+        /// characteristic: it keeps the file info (08/00) with the pages written, takes the blocks
+        /// (08/01) of the current page in order, answers each with block OK (08/07) or block error
+        /// (08/04, naming the block it expects), reports each finished page with page OK (08/05)
+        /// and answers the status (08/02) with the CRC16 check of what it received. PerformUpdate
+        /// (08/03) is a short property the device keeps.
+        /// </summary>
+        private class FirmwareDevice : PropertyMediumCharacteristicMock
+        {
+            private readonly PropertyNotificationCharacteristicMock _notification;
+            private byte _nextBlock;
+
+            public FirmwareDevice(DeviceMock device, Version version) : base(device.PropertyStorage)
+            {
+                Storage = device.PropertyStorage;
+                Storage[0x0800] = new byte[16];
+                Storage[0x0103] = BitConverter.GetBytes((short)version.Build).Concat(new[] { (byte)version.Minor, (byte)version.Major }).ToArray();
+                var service = (ConfigurationServiceMock)device.GetServiceAsync(UuidRegistry.Gatt.Service.Configuration).Result;
+                _notification = service.PropertyNotification;
+                var index = service.Characteristics.IndexOf(service.Characteristics.OfType<PropertyMediumCharacteristicMock>().Single());
+                service.Characteristics[index] = this;
+            }
+
+            public IDictionary<int, byte[]> Storage { get; }
+
+            public byte[] Received { get; private set; } = new byte[0];
+
+            /// <summary>How the device answers a block of a page: true OK, false error, null not at all.</summary>
+            public Func<int, int, bool?> Answer { get; set; } = (page, block) => true;
+
+            /// <summary>Blocks taken per page.</summary>
+            public Dictionary<int, int> Taken { get; } = new Dictionary<int, int>();
+
+            private byte[] Info => Storage.TryGetValue(0x0800, out var info) ? info : new byte[16];
+
+            public override void Write(byte[] data)
+            {
+                if (data[0] != 0x08 || data[1] > 0x02)
+                {
+                    base.Write(data);
+                    return;
+                }
+
+                var isWrite = IsWriteRequest(data);
+                if (data[1] == 0x00 && isWrite)
+                {
+                    if (!data.Skip(3).Take(10).SequenceEqual(Info.Take(10)))
+                        Received = new byte[BitConverter.ToInt32(data, 3)];
+                    _nextBlock = 0;
+                }
+                if (data[1] == 0x01 && isWrite)
+                {
+                    TakeBlock(data[3], data.Skip(4).ToArray());
+                    return;
+                }
+                if (data[1] == 0x02)
+                {
+                    var crc = BitConverter.ToUInt16(Info, 4);
+                    Storage[0x0802] = new byte[10];
+                    Storage[0x0802][8] = (byte)(Utils.calcCRC16(Received, Received.Length) == crc ? 1 : 0);
+                }
+                base.Write(data);
+            }
+
+            private void TakeBlock(byte block, byte[] bytes)
+            {
+                var info = Info;
+                var page = info[11];
+                var answer = Answer(page, block);
+                if (answer == null)
+                    return;
+                if (answer == false || block != _nextBlock)
+                {
+                    Notify(0x04, _nextBlock);
+                    return;
+                }
+
+                var offset = page * 2048 + block * 16;
+                bytes.Take(Received.Length - offset).ToArray().CopyTo(Received, offset);
+                Taken[page] = Taken.TryGetValue(page, out var count) ? count + 1 : 1;
+                _nextBlock++;
+                Notify(0x07, block);
+                if (_nextBlock == 128 || offset + 16 >= Received.Length)
+                {
+                    info[11]++;
+                    _nextBlock = 0;
+                    Notify(0x05, page);
+                }
+            }
+
+            private void Notify(byte propertyId, byte value)
+            {
+                Storage[0x0800 | propertyId] = new[] { value, (byte)0, (byte)0, (byte)0 };
+                _notification.Notify(0x08, propertyId);
+            }
+        }
+    }
+}
