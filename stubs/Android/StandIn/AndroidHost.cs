@@ -52,7 +52,7 @@ namespace Android.StandIn
 
         /// <summary>
         /// Installs the package and makes its application Context (files folder
-        /// HOME/data/PACKAGE/files); no activity runs yet and nothing has been shown.
+        /// HOME/data/PACKAGE/files) and its settings file; no activity runs yet and nothing has been shown.
         /// </summary>
         public static Application Start(string packageName, string label, string versionName, string homeDirectory)
         {
