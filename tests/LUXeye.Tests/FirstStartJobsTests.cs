@@ -21,6 +21,7 @@ using Syrovio.LUXeye.Core.Utils.BleParameterHandling;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters;
 using Plugin.Settings.Abstractions;
 using MvvmCross.Platform;
+using Syrovio.LUXeye.Core;
 using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.ViewModels;
 using Syrovio.LUXeye.Core.Views;
@@ -35,6 +36,12 @@ namespace LUXeye.Tests
         private const string Fine = Android.Manifest.Permission.AccessFineLocation;
 
         private static PermissionsImplementation Permissions => (PermissionsImplementation)CrossPermissions.Current;
+
+        public FirstStartJobsTests()
+        {
+            // The simulated devices answer at once; a real one needs its 200 ms before a read.
+            GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 10;
+        }
 
         public void Dispose()
         {
@@ -160,7 +167,6 @@ namespace LUXeye.Tests
         [Fact]
         public void FavouriteDeviceIsReconnectedAtTheNextStart()
         {
-            GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 10;
             var radio = new ProcessRadio(new SimulatedRadio());
             var home = AppHarness.Start(radio: radio);
             Gates.Pass();
@@ -172,6 +178,52 @@ namespace LUXeye.Tests
             Assert.Equal("Office", Controller.DeviceInfo.Name);
             Assert.DoesNotContain(AppHarness.Dialogs.Shown, d => d.Kind == "Prompt");
             Assert.IsType<HomeViewModel>(AppHarness.Top);
+        }
+
+        // Job 4 rules: the Admin app goes offline only after its delay when it goes to sleep, and
+        // a resume within the delay cancels that.
+        [Fact]
+        public void AdminAppGoesOfflineOnlyAfterItsDelay()
+        {
+            StartConnected(AppType.Admin, DeviceMock.AdminPassword);
+            // The 15 s before going offline, shortened here.
+            typeof(SyrovioFormsApp).GetField("_delayBeforeGoingOffline", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(Xamarin.Forms.Application.Current, TimeSpan.FromSeconds(0.5));
+
+            AndroidHost.PressHome();
+            AppHarness.Idle();
+            Assert.Equal(ControllerState.Online, Controller.State);
+            AndroidHost.OpenFromRecents();
+            MainLoop.RunUntilIdle(TimeSpan.FromSeconds(0.8));
+            Assert.Equal(ControllerState.Online, Controller.State);
+
+            AndroidHost.PressHome();
+            MainLoop.RunUntilIdle(TimeSpan.FromSeconds(0.8));
+            Assert.Equal(ControllerState.Offline, Controller.State);
+        }
+
+        // Job 4 rules: the User app goes offline at once when it goes to sleep; the resume then
+        // searches for the favourite device and reconnects.
+        [Fact]
+        public void UserAppGoesOfflineAtOnceAndReconnectsOnResume()
+        {
+            StartConnected(AppType.User, DeviceMock.UserPassword);
+
+            AndroidHost.PressHome();
+            AppHarness.Idle();
+            Assert.Equal(ControllerState.Offline, Controller.State);
+
+            AndroidHost.OpenFromRecents();
+            MainLoop.RunUntilIdle(TimeSpan.FromSeconds(1));
+            Assert.Equal(ControllerState.Online, Controller.State);
+            Assert.Equal("Hall", Controller.DeviceInfo.Name);
+        }
+
+        private static void StartConnected(AppType flavour, string password)
+        {
+            AppHarness.Start(flavour, radio: new SimulatedRadio());
+            Gates.Pass();
+            Connect("Hall", password);
         }
 
         private static ILuxEyeController Controller => Mvx.Resolve<ILuxEyeControllerManager>().ActiveController;

@@ -63,6 +63,8 @@ namespace Android.StandIn
             Application = new Application(packageName, label, versionName, Path.Combine(homeDirectory, "data", packageName, "files"));
             Application.Context = Application;
             Plugin.Settings.CrossSettings.FilePath = Path.Combine(homeDirectory, "data", packageName, "shared_prefs", "settings.json");
+            // A new process: nobody is subscribed to Forms' messaging center yet.
+            typeof(Xamarin.Forms.MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             return Application;
         }
 
