@@ -23,7 +23,9 @@ using Plugin.Settings.Abstractions;
 using MvvmCross.Platform;
 using Syrovio.LUXeye.Core;
 using Syrovio.LUXeye.Core.Contracts;
+using Syrovio.LUXeye.Core.Controls.Cells;
 using Syrovio.LUXeye.Core.ViewModels;
+using Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard;
 using Syrovio.LUXeye.Core.Views;
 using Xamarin.Forms;
 using Xunit;
@@ -226,6 +228,84 @@ namespace LUXeye.Tests
             Connect("Hall", password);
         }
 
+        // Job 5: Settings -> Language lists the languages; tapping the chosen one again applies it,
+        // which reloads the master-detail page, and the choice is kept for the next start.
+        [Fact]
+        public void LanguageIsChosenFromSettingsAndKept()
+        {
+            var home = AppHarness.Start(AppType.User);
+            Gates.Pass();
+            Select("Settings");
+            var settings = (SettingsViewModel)AppHarness.Top;
+            Assert.Equal("ENGLISH", settings.LanguageName);
+            settings.OpenLanguageViewCommand.Execute(null);
+            AppHarness.Idle();
+            var languages = (LanguageViewModel)AppHarness.Top;
+            Assert.Equal(new[] { "ENGLISH" }, languages.Languages.Select(l => l.Name));
+            var rootBefore = AppHarness.Presenter.RootMasterDetailPage;
+
+            var list = Child<ListView>(AppHarness.Presenter.TryGetTopmostView());
+            list.NotifyRowTapped(0, null);
+            list.NotifyRowTapped(0, null);
+            AppHarness.Idle();
+
+            Assert.NotSame(rootBefore, AppHarness.Presenter.RootMasterDetailPage);
+            Assert.IsType<HomeViewModel>(AppHarness.Top);
+            AppHarness.Start(AppType.User, home);
+            Assert.Equal("en", Mvx.Resolve<ISettings>().GetValueOrDefault("language", ""));
+            Assert.Equal("en", Mvx.Resolve<ILocalizationService>().CurrentLanguage.CultureInfo.Name);
+        }
+
+        // Job 6: Menu -> About shows its page; the licences and the privacy agreement open from it.
+        [Fact]
+        public void AboutShowsItsPageAndOpensLicencesAndPrivacyAgreement()
+        {
+            AppHarness.Start();
+            Gates.Pass();
+            Select("About");
+            var about = Assert.IsType<AboutViewModel>(AppHarness.Top);
+            var page = (HtmlWebViewSource)Child<WebView>(AppHarness.Presenter.TryGetTopmostView()).Source;
+            Assert.Contains("<h2>LUXeye</h2>", page.Html);
+
+            about.GoToLicensesCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Contains("Third-party licences", Assert.IsType<LicencesViewModel>(AppHarness.Top).ThirdPartyLicences);
+            AppHarness.Presenter.RootMasterDetailPage.Detail.Navigation.PopAsync();
+            AppHarness.Idle();
+            about.GoToPrivacyAgreementCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Contains("The LUXeye configuration app", Assert.IsType<PrivacyAgreementViewModel>(AppHarness.Top).PrivacyAgreement);
+        }
+
+        // Job 7: the Settings entries shown without a device and with a demo device, per flavour.
+        [Theory]
+        [InlineData(AppType.Admin, "Language|User info", "Language|User info|Notification filters|Password|Device info|Presentation mode")]
+        [InlineData(AppType.User, "Language", "Language")]
+        public void SettingsShowTheEntriesOfTheControllerState(AppType flavour, string offline, string demo)
+        {
+            AppHarness.Start(flavour);
+            Gates.Pass();
+            Select("Settings");
+            Assert.Equal(offline, SettingsEntries());
+
+            Select("List of devices");
+            ((AvailableDevicesListViewModel)AppHarness.Top).GoInDemoModeCommand.Execute(null);
+            AppHarness.Idle();
+            ((SelectEsmxTypeViewModel)AppHarness.Top).SelectLeDDeviceCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal(ControllerState.Demo, Controller.State);
+            Select("Settings");
+            Assert.Equal(demo, SettingsEntries());
+        }
+
+        private static string SettingsEntries()
+        {
+            var entries = (StackLayout)Child<ScrollView>(AppHarness.Presenter.TryGetTopmostView()).Content;
+            return string.Join("|", entries.Children.Where(e => e.IsVisible).Select(e => ((ListItemView)e).Title));
+        }
+
+        private static T Child<T>(Page page) => ((Grid)((ContentPage)page).Content).Children.OfType<T>().Single();
+
         private static ILuxEyeController Controller => Mvx.Resolve<ILuxEyeControllerManager>().ActiveController;
 
         private static void Connect(string name, string password)
@@ -249,7 +329,7 @@ namespace LUXeye.Tests
         private static void Select(string title)
         {
             var master = (ContentPage)AppHarness.Presenter.RootMasterDetailPage.Master;
-            ((Grid)master.Content).Children.OfType<ListView>().Single().SelectedItem = Menu.MenuItems.Single(i => i.Title == title);
+            Child<ListView>(master).SelectedItem = Menu.MenuItems.Single(i => i.Title == title);
             AppHarness.Idle();
         }
     }
