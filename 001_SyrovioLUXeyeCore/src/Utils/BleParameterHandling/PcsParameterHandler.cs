@@ -321,8 +321,8 @@ namespace Syrovio.LUXeye.Core.Utils.BleParameterHandling
                     .ToArray();
                 totalDataSentSize += (uint) propertyPackageData.Data.Length;
                 totalDataToBeSendSize -= propertyPackageData.Data.Length;
-                // This is true while more data remains, so it is false on the final packet.
-                propertyPackageData.IsLastPacket = totalDataToBeSendSize > 0;
+                // True on the final packet, when no data remains.
+                propertyPackageData.IsLastPacket = totalDataToBeSendSize == 0;
 
                 await characteristic.WriteAsync(propertyPackageData);
                 var eventArgsPackageSent = new PackageTransmissionEventArgs(TransmissionError.NoError, (uint) totalDataToSend.Length,
