@@ -57,6 +57,7 @@ namespace Android.StandIn
             HomeDirectory = homeDirectory;
             Application = new Application(packageName, label, versionName, Path.Combine(homeDirectory, "data", packageName, "files"));
             Application.Context = Application;
+            Plugin.Settings.CrossSettings.FilePath = Path.Combine(homeDirectory, "data", packageName, "shared_prefs", "settings.json");
             return Application;
         }
 
