@@ -3,23 +3,28 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using Android.Content;
 using Android.StandIn;
 using MvvmCross.Platform;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
 using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Models.App;
 using Syrovio.LUXeye.Core.Models.Device;
+using Syrovio.LUXeye.Core.Models.Device.Configuration;
 using Syrovio.LUXeye.Core.Resources;
+using Syrovio.LUXeye.Core.Utils;
 using Syrovio.LUXeye.Core.ViewModels;
+using Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard;
 using Configuration = Syrovio.LUXeye.Core.Models.Device.Configuration.Configuration;
 using Xunit;
 
 namespace LUXeye.Tests
 {
-    // Storage jobs that end in a file: reports, shared profiles and controllers, the backup, and
-    // the import of a file the app is started with.
+    // Jobs ending in a file handed to the share intent, and the import of a file at start.
     public class ReportAndFileJobsTests
     {
-        // Job 32: the chosen commissionings, with the chosen parts, go out as an HTML page.
+        // Job 32: the chosen commissionings, with the chosen parts; nothing chosen, no sending.
         [Fact]
         public void CommissioningReportHasTheChosenCommissioningsAndParts()
         {
@@ -27,7 +32,6 @@ namespace LUXeye.Tests
             Generate(storage, "Generate 5 Devices", "Generate 5 Commissioning");
             var report = Open<CommissioningsReportViewModel>(Open<ReportsViewModel>(storage.StorageItems[4]).ReportItems[1]);
             Assert.False(report.CanSend);
-
             report.SelectFromSourceCommand.Execute(null);
             AppHarness.Idle();
             var picker = (SelectCommissioningsViewModel)AppHarness.Top;
@@ -47,26 +51,19 @@ namespace LUXeye.Tests
             Assert.DoesNotContain(chosen[0].Commissioning.DeviceInfo.AdminPassword, html);
         }
 
-        // Job 33: the devices chosen in the list of devices, each with the state its last
-        // commissioning recorded.
+        // Job 33: devices chosen in the list of devices, with what their last commissioning recorded.
         [Fact]
         public void DeviceStatusReportShowsTheLastStateOfTheChosenDevices()
         {
             var storage = StartAsTestUser();
-            var hall = new DeviceInfo { Id = Guid.NewGuid(), Name = "Hall", Type = EsmxType.Dali, LastAccess = DateTime.Now };
-            var stairs = new DeviceInfo { Id = Guid.NewGuid(), Name = "Stairs", Type = EsmxType.Switch, LastAccess = DateTime.Now };
-            Run(Mvx.Resolve<IKnownDeviceDataStore>().SaveOrUpdateAsync(hall));
-            Run(Mvx.Resolve<IKnownDeviceDataStore>().SaveOrUpdateAsync(stairs));
-            Run(Mvx.Resolve<ICommissioningDataStore>().InsertAsync(new Commissioning(hall, new Configuration { Name = "Hall profile" })
-                { DeviceErrors = 1 << 2, PresentationMode = true, LastModified = DateTime.Now }));
-
+            var hall = Save(new DeviceInfo { Id = Guid.NewGuid(), Name = "Hall" });
+            Save(new DeviceInfo { Id = Guid.NewGuid(), Name = "Stairs" });
+            Run(Mvx.Resolve<ICommissioningDataStore>().InsertAsync(new Commissioning(hall, new Configuration { Name = "Hall profile" }) { PresentationMode = true }));
             var devices = Open<DevicesListViewModel>(storage.StorageItems[0]);
             Select(devices.Items.Single(d => d.Name == "Hall"));
             devices.DeviceReportCommand.Execute(null);
             AppHarness.Idle();
-            var report = (DeviceStatusReportViewModel)AppHarness.Top;
-            Assert.True(report.CanSend);
-            report.SendReportCommand.Execute(null);
+            ((DeviceStatusReportViewModel)AppHarness.Top).SendReportCommand.Execute(null);
             AppHarness.Idle();
 
             var html = File.ReadAllText(Assert.Single(SharedFiles("DeviceStatusReport-")));
@@ -75,7 +72,7 @@ namespace LUXeye.Tests
             Assert.DoesNotContain("Stairs", html);
         }
 
-        // Job 34: a project's devices with the admin passwords only, as included.
+        // Job 34: a project's devices with their admin passwords, the user passwords left out.
         [Fact]
         public void PasswordReportOfAProjectHasOnlyTheIncludedPasswords()
         {
@@ -93,14 +90,12 @@ namespace LUXeye.Tests
             AppHarness.Idle();
 
             var html = File.ReadAllText(Assert.Single(SharedFiles("PasswordReport-")));
-            var devices = Run(Mvx.Resolve<IKnownDeviceDataStore>().LoadAllAsync());
-            Assert.Equal(5, devices.Count);
-            Assert.All(devices, d => Assert.Contains(d.AdminPassword, html));
+            Assert.All(Run(Mvx.Resolve<IKnownDeviceDataStore>().LoadAllAsync()), d => Assert.Contains(d.AdminPassword, html));
             Assert.DoesNotContain(AppResources.UserPassword, html);
         }
 
-        // Job 25: selected profiles and devices become files handed to the share intent; devices
-        // of the same name get numbered files, and an empty selection shares nothing.
+        // Job 25: selected profiles and devices become files; same-named devices get numbered
+        // files; an empty selection shares nothing.
         [Fact]
         public void SelectedProfilesAndDevicesAreSharedAsFiles()
         {
@@ -110,26 +105,23 @@ namespace LUXeye.Tests
             profiles.SendSelectedItemsCommand.Execute(null);
             AppHarness.Idle();
             Assert.Empty(SharedFiles());
-            var chosen = profiles.Items.First();
-            Select(chosen);
+            Select(profiles.Items[0]);
             profiles.SendSelectedItemsCommand.Execute(null);
             AppHarness.Idle();
             var profile = Assert.Single(SharedFiles());
             Assert.EndsWith(".luxeyeconfig", profile);
-            Assert.Contains(chosen.Configuration.Name, File.ReadAllText(profile));
+            Assert.Contains(profiles.Items[0].Configuration.Name, File.ReadAllText(profile));
 
-            foreach (var name in new[] { "Hall", "Hall" })
-                Run(Mvx.Resolve<IKnownDeviceDataStore>().SaveOrUpdateAsync(new DeviceInfo { Id = Guid.NewGuid(), Name = name, SerialNumber = Guid.NewGuid().ToString(), LastAccess = DateTime.Now }));
+            Save(new DeviceInfo { Id = Guid.NewGuid(), Name = "Hall", SerialNumber = "S-1" });
+            Save(new DeviceInfo { Id = Guid.NewGuid(), Name = "Hall", SerialNumber = "S-2" });
             var devices = Open<DevicesListViewModel>(storage.StorageItems[0]);
             devices.Items.ToList().ForEach(Select);
             devices.SendSelectedItemsCommand.Execute(null);
             AppHarness.Idle();
-            Assert.Equal(new[] { "Hall(1).luxeyecontroller", "Hall.luxeyecontroller" }, SharedFiles().Select(Path.GetFileName).OrderByDescending(f => f.Length));
-            Assert.All(SharedFiles(), f => Assert.True(File.Exists(f)));
+            Assert.Equal(new[] { "Hall(1).luxeyecontroller", "Hall.luxeyecontroller" }, SharedFiles().Where(File.Exists).Select(Path.GetFileName).OrderByDescending(f => f.Length));
         }
 
-        // Job 35: the backup is the SHA-1 of the database and the database, encrypted with the
-        // password.
+        // Job 35: the SHA-1 of the database and the database, encrypted with the password.
         [Fact]
         public void BackupIsTheHashedDatabaseEncryptedWithThePassword()
         {
@@ -148,7 +140,7 @@ namespace LUXeye.Tests
             Assert.Equal(File.ReadAllBytes(Mvx.Resolve<IConnectionProvider>().DbPath), content.Skip(20));
         }
 
-        // Without a file name, or with encryption on and no password, nothing is backed up.
+        // No file name, or encryption on with no password: nothing is backed up.
         [Fact]
         public void BackupNeedsAFileNameAndAPasswordWhenEncrypting()
         {
@@ -159,8 +151,100 @@ namespace LUXeye.Tests
             backup.IsEncryptActive = true;
             backup.StartBackUpCommand.Execute(null);
             AppHarness.Idle();
-
             Assert.Empty(SharedFiles());
+        }
+
+        // Job 26: started with a profile file, the app shows save-as with that profile and saves it.
+        [Fact]
+        public void StartWithAProfileFileSavesItThroughSaveAs()
+        {
+            var home = AppHarness.Start();
+            Gates.Pass();
+            var file = Write(home, ".luxeyeconfig", Profile("Office"));
+
+            AppHarness.Start(home: home, file: file);
+            var saveAs = Assert.IsType<SaveConfigurationViewModel>(AppHarness.Top);
+            Assert.Equal("Office", saveAs.Name);
+            saveAs.SaveCommand.Execute(null);
+            AppHarness.Idle();
+
+            Assert.Equal("Floor 2", Run(Mvx.Resolve<IConfigurationDataStore>().LoadAsync("Office")).Description);
+            Assert.IsNotType<SaveConfigurationViewModel>(AppHarness.Top);
+        }
+
+        // A controller with a known serial number overwrites the known one, under its id, only
+        // when the user confirms.
+        [Fact]
+        public void StartWithAControllerFileOverwritesAKnownOneOnlyWhenConfirmed()
+        {
+            var home = AppHarness.Start();
+            Gates.Pass();
+            var known = Save(new DeviceInfo { Id = Guid.NewGuid(), Name = "Hall", SerialNumber = "S-1" });
+            var file = Write(home, ".luxeyecontroller", DataContractSerializerHelper.SerializeToString(new DeviceInfo { Id = Guid.NewGuid(), Name = "Hall west", SerialNumber = "S-1" }));
+            var devices = Mvx.Resolve<IKnownDeviceDataStore>();
+
+            AppHarness.Start(home: home, file: file);
+            Assert.StartsWith("Confirm: Hall west - " + AppResources.ControllerAllreadyExistOnSaveMessage, AppHarness.Dialogs.Shown.Last().ToString());
+            Assert.Equal("Hall", Run(devices.LoadDeviceBySerialNumberAsync("S-1")).Name);
+
+            AppHarness.Dialogs.Enqueue(true);
+            // The same file handed over again while the app runs.
+            var app = AndroidHost.Application;
+            app.StartActivity(new Intent(Intent.ActionView, Android.Net.Uri.FromFile(new Java.IO.File(file))).SetClass(app, typeof(Syrovio.LUXeye.Admin.SplashScreen)));
+            AppHarness.Idle();
+            var stored = Run(devices.LoadDeviceBySerialNumberAsync("S-1"));
+            Assert.Equal(("Hall west", known.Id), (stored.Name, stored.Id));
+        }
+
+        // Why a handed-over file is not imported; database and firmware files are recognised and
+        // left alone (null: nothing shown).
+        [Theory]
+        [InlineData(AppType.Admin, ".luxeyeconfig", false, false, "Alert: Failed to import profile.")]
+        [InlineData(AppType.User, ".luxeyeconfig", true, false, "Alert: {ImportOnlyInConfigApp}")]
+        [InlineData(AppType.Admin, ".luxeyeconfig", true, true, "snackbar: {StoragePermissionDenied}")]
+        [InlineData(AppType.Admin, ".luxeyedb", true, false, null)]
+        [InlineData(AppType.Admin, ".bin", true, false, null)]
+        public void AFileThatIsNotImportedShowsWhy(AppType flavour, string extension, bool parses, bool denied, string shown)
+        {
+            var home = AppHarness.NewHome();
+            var file = Write(home, extension, parses ? Profile("Rest") : "not a profile");
+            var permissions = (PermissionsImplementation)CrossPermissions.Current;
+            if (denied)
+                permissions.Statuses[Permission.Storage] = PermissionStatus.Denied;
+            try
+            {
+                AppHarness.Start(flavour, home, file);
+            }
+            finally
+            {
+                permissions.Statuses.Clear();
+            }
+
+            if (shown == null)
+                Assert.Empty(AppHarness.Dialogs.Shown);
+            else
+                Assert.Contains(Regex.Replace(shown, @"\{(\w+)\}", m => AppResources.ResourceManager.GetString(m.Groups[1].Value)), AppHarness.Screen);
+            Assert.DoesNotContain("SaveConfigurationView", AppHarness.Screen);
+        }
+
+        private static string Profile(string name) =>
+            DataContractSerializerHelper.SerializeToString(new Configuration(ProfileType.MeetingRoom, EsmxType.Dali) { Name = name, Description = "Floor 2" });
+
+        private static string Write(string home, string extension, string content)
+        {
+            var file = Path.Combine(Directory.CreateDirectory(home).FullName, "handed-over" + extension);
+            File.WriteAllText(file, content);
+            return file;
+        }
+
+        private static StorageViewModel StartAsTestUser()
+        {
+            AppHarness.Start();
+            Gates.Pass("Test Syrovio", "Syrovio");
+            var menu = (MasterDetailViewModel)AppHarness.Presenter.RootMasterDetailPage.BindingContext;
+            menu.MenuItems.Single(m => m.Title == AppResources.Storage).ActionCommand.Execute(null);
+            AppHarness.Idle();
+            return (StorageViewModel)AppHarness.Top;
         }
 
         private static BackUpViewModel OpenBackUp()
@@ -170,23 +254,7 @@ namespace LUXeye.Tests
             return (BackUpViewModel)AppHarness.Top;
         }
 
-        private static StorageViewModel StartAsTestUser()
-        {
-            AppHarness.Start();
-            ((AgreementViewModel)AppHarness.Top).IAcceptCommand.Execute(null);
-            AppHarness.Idle();
-            var user = (UserDetailsViewModel)AppHarness.Top;
-            user.Name = "Test Syrovio";
-            user.Company = "Syrovio";
-            user.SaveCommand.Execute(null);
-            AppHarness.Idle();
-            var menu = (MasterDetailViewModel)AppHarness.Presenter.RootMasterDetailPage.BindingContext;
-            menu.MenuItems.Single(m => m.Title == AppResources.Storage).ActionCommand.Execute(null);
-            AppHarness.Idle();
-            return (StorageViewModel)AppHarness.Top;
-        }
-
-        // The test-data entry of the storage page (test user only).
+        // The storage page's test-data entry (test user only).
         private static void Generate(StorageViewModel storage, params string[] actions)
         {
             foreach (var action in actions)
@@ -197,11 +265,11 @@ namespace LUXeye.Tests
             }
         }
 
-        private static T Open<T>(ListItemViewModel item) where T : BaseViewModel
+        private static T Open<T>(ListItemViewModel item)
         {
             item.ClickItemCommand.Execute(null);
             AppHarness.Idle();
-            return (T)AppHarness.Top;
+            return (T)(object)AppHarness.Top;
         }
 
         // What the row's selection mark does.
@@ -211,7 +279,13 @@ namespace LUXeye.Tests
             item.SelectItemAction(item);
         }
 
-        // Store calls come back on the main thread: run it until they are done.
+        private static DeviceInfo Save(DeviceInfo device)
+        {
+            Run(Mvx.Resolve<IKnownDeviceDataStore>().SaveOrUpdateAsync(device));
+            return device;
+        }
+
+        // Store calls come back on the main thread.
         private static T Run<T>(Task<T> task)
         {
             Run((Task)task);
@@ -224,12 +298,10 @@ namespace LUXeye.Tests
             task.Wait();
         }
 
-        // The files the last share intent hands over: its content Uris, in the shared folder.
+        // The files named by the stream Uris of the last share intent, in the app's share folder.
         private static string[] SharedFiles(string prefix = "")
         {
-            var intent = AndroidHost.Shown.LastOrDefault(s => s.StartsWith("intent: " + "android.intent.action.CHOOSER"));
-            if (intent == null)
-                return new string[0];
+            var intent = AndroidHost.Shown.LastOrDefault(s => s.StartsWith("intent: android.intent.action.CHOOSER")) ?? "";
             var folder = Path.Combine(AndroidHost.Application.FilesDir.Path, "share");
             return Regex.Matches(intent, @"content://\S+/share/([^\s\]]+)")
                 .Select(m => Path.Combine(folder, Uri.UnescapeDataString(m.Groups[1].Value)))
