@@ -17,6 +17,7 @@ using Syrovio.LUXeye.Core.Utils;
 using Syrovio.LUXeye.Core.ViewModels;
 using Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard;
 using Configuration = Syrovio.LUXeye.Core.Models.Device.Configuration.Configuration;
+using Xamarin.Forms;
 using Xunit;
 
 namespace LUXeye.Tests
@@ -39,6 +40,7 @@ namespace LUXeye.Tests
             chosen.ForEach(Select);
             picker.OkCommand.Execute(null);
             AppHarness.Idle();
+            Assert.Same(report, AppHarness.Top);
             Assert.True(report.CanSend);
             report.IsAdminPasswordIncluded = false;
             report.SendReportCommand.Execute(null);
@@ -121,13 +123,21 @@ namespace LUXeye.Tests
             Assert.Equal(new[] { "Hall(1).luxeyecontroller", "Hall.luxeyecontroller" }, SharedFiles().Where(File.Exists).Select(Path.GetFileName).OrderByDescending(f => f.Length));
         }
 
-        // Job 35: the SHA-1 of the database and the database, encrypted with the password.
+        // Job 35: the SHA-1 of the database and the database, encrypted with the password; no
+        // file name, or encryption on with no password, backs up nothing.
         [Fact]
         public void BackupIsTheHashedDatabaseEncryptedWithThePassword()
         {
-            var backup = OpenBackUp();
+            StartAsTestUser().StartBackUpCommand.Execute(null);
+            AppHarness.Idle();
+            var backup = (BackUpViewModel)AppHarness.Top;
+            backup.FileName = "";
+            backup.StartBackUpCommand.Execute(null);
             backup.FileName = "site";
             backup.IsEncryptActive = true;
+            backup.StartBackUpCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Empty(SharedFiles());
             backup.Password = "secret";
             backup.StartBackUpCommand.Execute(null);
             AppHarness.Idle();
@@ -140,29 +150,11 @@ namespace LUXeye.Tests
             Assert.Equal(File.ReadAllBytes(Mvx.Resolve<IConnectionProvider>().DbPath), content.Skip(20));
         }
 
-        // No file name, or encryption on with no password: nothing is backed up.
-        [Fact]
-        public void BackupNeedsAFileNameAndAPasswordWhenEncrypting()
-        {
-            var backup = OpenBackUp();
-            backup.FileName = "";
-            backup.StartBackUpCommand.Execute(null);
-            backup.FileName = "site";
-            backup.IsEncryptActive = true;
-            backup.StartBackUpCommand.Execute(null);
-            AppHarness.Idle();
-            Assert.Empty(SharedFiles());
-        }
-
         // Job 26: started with a profile file, the app shows save-as with that profile and saves it.
         [Fact]
         public void StartWithAProfileFileSavesItThroughSaveAs()
         {
-            var home = AppHarness.Start();
-            Gates.Pass();
-            var file = Write(home, ".luxeyeconfig", Profile("Office"));
-
-            AppHarness.Start(home: home, file: file);
+            AppHarness.Start(file: Write(AppHarness.NewHome(), ".luxeyeconfig", Profile("Office")));
             var saveAs = Assert.IsType<SaveConfigurationViewModel>(AppHarness.Top);
             Assert.Equal("Office", saveAs.Name);
             saveAs.SaveCommand.Execute(null);
@@ -247,13 +239,6 @@ namespace LUXeye.Tests
             return (StorageViewModel)AppHarness.Top;
         }
 
-        private static BackUpViewModel OpenBackUp()
-        {
-            StartAsTestUser().StartBackUpCommand.Execute(null);
-            AppHarness.Idle();
-            return (BackUpViewModel)AppHarness.Top;
-        }
-
         // The storage page's test-data entry (test user only).
         private static void Generate(StorageViewModel storage, params string[] actions)
         {
@@ -272,11 +257,12 @@ namespace LUXeye.Tests
             return (T)(object)AppHarness.Top;
         }
 
-        // What the row's selection mark does.
+        // A tap on the icon of the item's row in the list of the page on top.
         private static void Select(ListItemViewModel item)
         {
-            item.SetSelected(true);
-            item.SelectItemAction(item);
+            var list = ((Grid)((ContentPage)AppHarness.Presenter.TryGetTopmostView()).Content).Children.OfType<ListView>().Single();
+            var row = (Grid)list.TemplatedItems.Cast<ViewCell>().Single(c => c.BindingContext == item).View;
+            ((TapGestureRecognizer)row.Children.OfType<Image>().First().GestureRecognizers[0]).Command.Execute(null);
         }
 
         private static DeviceInfo Save(DeviceInfo device)

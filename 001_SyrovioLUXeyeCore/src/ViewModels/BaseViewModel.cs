@@ -112,7 +112,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
         }
 
         /// <summary>
-        /// Closes the modal page of this view model's type.
+        /// Closes the modal page of this view model's type, else its page shown in a navigation.
         /// </summary>
         protected virtual void Cancel()
         {

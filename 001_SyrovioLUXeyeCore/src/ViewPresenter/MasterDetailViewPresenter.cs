@@ -195,7 +195,8 @@ namespace Syrovio.LUXeye.Core.ViewPresenter
 
         /// <summary>
         /// Closes the topmost modal page whose view model has the given type, with the modal pages
-        /// above it.
+        /// above it; without one, the page of that type shown in a navigation (a picker shown
+        /// non-modal).
         /// </summary>
         private async Task CloseModalAsync(Type viewModelType)
         {
@@ -209,7 +210,7 @@ namespace Syrovio.LUXeye.Core.ViewPresenter
                 }
             }
 
-            Mvx.Warning("No modal page of {0} to close", viewModelType.Name);
+            await ClosePageAsync(page => page.BindingContext?.GetType() == viewModelType);
         }
 
         private async Task ClosePageAsync(Func<Page, bool> isPageToClose)

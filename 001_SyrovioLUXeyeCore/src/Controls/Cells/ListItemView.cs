@@ -1,4 +1,5 @@
 using System.Windows.Input;
+using Syrovio.LUXeye.Core.ViewModels;
 using Xamarin.Forms;
 
 namespace Syrovio.LUXeye.Core.Controls.Cells
@@ -6,7 +7,8 @@ namespace Syrovio.LUXeye.Core.Controls.Cells
     /// <summary>
     /// One row of a list or a settings page: icon, title and description, a parameter view on the
     /// right, an arrow or a check mark, content shown below the row and a separator line.
-    /// A tap runs ClickItemCommand; inside a list the list handles taps and selection instead.
+    /// A tap runs ClickItemCommand; inside a list the list handles taps instead. A tap on the icon
+    /// selects or deselects a selectable row.
     /// </summary>
     public class ListItemView : Grid
     {
@@ -103,6 +105,7 @@ namespace Syrovio.LUXeye.Core.Controls.Cells
             _extendedContainer = new ContentView { IsVisible = false };
             _separatorLine = new BoxView { BackgroundColor = Color.FromRgb(240, 240, 240), HeightRequest = 1.0 };
             _tapGesture = new TapGestureRecognizer();
+            _iconImage.GestureRecognizers.Add(new TapGestureRecognizer { Command = new Command(ToggleSelection) });
 
             Children.Add(_iconImage, 0, 0);
             Children.Add(texts, 1, 0);
@@ -187,6 +190,22 @@ namespace Syrovio.LUXeye.Core.Controls.Cells
         {
             _checkMarkLabel.IsVisible = IsSelectable && IsSelectingAllowed && IsSelected;
             _arrowLabel.IsVisible = HasArrow && !_checkMarkLabel.IsVisible;
+        }
+
+        /// <summary>
+        /// A tap on the icon of a selectable row ticks or unticks its item, and the item's select
+        /// action follows the new state. Items without a select action are not selected.
+        /// </summary>
+        private void ToggleSelection()
+        {
+            var item = BindingContext as ListItemViewModel;
+            if (item?.SelectItemAction == null || !IsSelectable || !IsSelectingAllowed)
+            {
+                return;
+            }
+
+            item.SetSelected(!item.IsSelected);
+            item.SelectItemAction(item);
         }
 
         /// <summary>
