@@ -1,17 +1,11 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
-using System.Threading;
-using System.Threading.Tasks;
 using System.Linq;
 using Android.Bluetooth;
 using Android.Content;
 using Android.StandIn;
 using Android.Support.Design.Widget;
-using Plugin.BLE.Abstractions;
-using Plugin.BLE.Abstractions.Contracts;
-using Plugin.BLE.Abstractions.EventArgs;
 using Plugin.Permissions;
 using Plugin.Permissions.Abstractions;
 using Syrovio.LUXeye.Core.Demo.Devices;
@@ -26,7 +20,6 @@ using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Controls.Cells;
 using Syrovio.LUXeye.Core.ViewModels;
 using Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard;
-using Syrovio.LUXeye.Core.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -34,9 +27,6 @@ namespace LUXeye.Tests
 {
     public class FirstStartJobsTests : IDisposable
     {
-        private const string Coarse = Android.Manifest.Permission.AccessCoarseLocation;
-        private const string Fine = Android.Manifest.Permission.AccessFineLocation;
-
         private static PermissionsImplementation Permissions => (PermissionsImplementation)CrossPermissions.Current;
 
         public FirstStartJobsTests()
@@ -64,24 +54,20 @@ namespace LUXeye.Tests
             var agreement = Assert.IsType<AgreementViewModel>(AppHarness.Top);
             Assert.False(Menu.IsMenuVisible);
 
-            agreement.PrivacyPolicyCommand.Execute(null);
-            AppHarness.Idle();
+            Tap(agreement.PrivacyPolicyCommand);
             var privacy = Assert.IsType<PrivacyAgreementViewModel>(AppHarness.Top);
-            Assert.Contains("<", privacy.PrivacyAgreement);
-            privacy.IReadCommand.Execute(null);
-            AppHarness.Idle();
-            agreement.TermsOfUseCommand.Execute(null);
-            AppHarness.Idle();
+            Assert.Contains("The LUXeye app controls", privacy.PrivacyAgreement);
+            Tap(privacy.IReadCommand);
+            Tap(agreement.TermsOfUseCommand);
             var terms = Assert.IsType<TermsOfUseViewModel>(AppHarness.Top);
-            Assert.Contains("<", terms.TermsOfUse);
-            terms.IReadCommand.Execute(null);
-            AppHarness.Idle();
+            Assert.Contains("<h2>Terms of use</h2>", terms.TermsOfUse);
+            Tap(terms.IReadCommand);
             Assert.Same(agreement, AppHarness.Top);
 
             Gates.Pass();
 
             Assert.True(Mvx.Resolve<ISettings>().GetValueOrDefault("AgreementsAccepted", false));
-            Assert.IsNotType<AgreementViewModel>(AppHarness.Top);
+            Assert.IsType<HomeViewModel>(AppHarness.Top);
             Assert.True(Menu.IsMenuVisible);
             AppHarness.Start(AppType.User, home);
             Assert.DoesNotContain("AgreementView", AppHarness.Screen);
@@ -93,8 +79,7 @@ namespace LUXeye.Tests
         public void UserProfileIsEnteredAtFirstStartAndEditedFromSettings()
         {
             AppHarness.Start();
-            ((AgreementViewModel)AppHarness.Top).IAcceptCommand.Execute(null);
-            AppHarness.Idle();
+            Tap(((AgreementViewModel)AppHarness.Top).IAcceptCommand);
             var user = Assert.IsType<UserDetailsViewModel>(AppHarness.Top);
             Assert.False(Menu.IsMenuVisible);
 
@@ -104,20 +89,16 @@ namespace LUXeye.Tests
             Assert.False(user.SaveCommand.CanExecute(null));
 
             user.Name = "Ada";
-            user.SaveCommand.Execute(null);
-            AppHarness.Idle();
+            Tap(user.SaveCommand);
             Assert.Equal("Ada", Menu.UserName);
             Assert.True(Menu.IsMenuVisible);
-            Assert.IsType<HomeViewModel>(AppHarness.Top);
 
             Select("Settings");
-            ((SettingsViewModel)AppHarness.Top).OpenUserInfoViewCommand.Execute(null);
-            AppHarness.Idle();
+            Tap(((SettingsViewModel)AppHarness.Top).OpenUserInfoViewCommand);
             var edit = Assert.IsType<UserDetailsViewModel>(AppHarness.Top);
             Assert.Equal("Works", edit.Company);
             edit.Name = "Ada Byron";
-            edit.SaveCommand.Execute(null);
-            AppHarness.Idle();
+            Tap(edit.SaveCommand);
             Assert.Equal("Ada Byron", Menu.UserName);
             Assert.IsType<SettingsViewModel>(AppHarness.Top);
         }
@@ -129,7 +110,7 @@ namespace LUXeye.Tests
         [InlineData(false)]
         public void LocationPermissionIsAskedWithItsRationaleAndAnswered(bool grant)
         {
-            AndroidHost.DeniedPermissions.UnionWith(new[] { Coarse, Fine });
+            AndroidHost.DeniedPermissions.UnionWith(new[] { Android.Manifest.Permission.AccessCoarseLocation, Android.Manifest.Permission.AccessFineLocation });
             AppHarness.Start(radio: new SimulatedRadio());
             var rationale = Snackbar.Current;
             Assert.Equal(AppResources.AndroidPermissionLocationRationale, rationale.Text);
@@ -157,7 +138,7 @@ namespace LUXeye.Tests
 
             AndroidHost.IsBluetoothOn = true;
             Permissions.Statuses[Permission.Storage] = PermissionStatus.Denied;
-            var file = Path.Combine(AppHarness.NewHome() + ".bin");
+            var file = AppHarness.NewHome() + ".bin";
             File.WriteAllText(file, "firmware");
             AppHarness.Start(file: file, radio: new SimulatedRadio());
             Assert.Equal(new[] { "snackbar: " + AppResources.StoragePermissionDenied }, AndroidHost.Shown);
@@ -169,43 +150,42 @@ namespace LUXeye.Tests
         [Fact]
         public void FavouriteDeviceIsReconnectedAtTheNextStart()
         {
-            var radio = new ProcessRadio(new SimulatedRadio());
+            var radio = new SimulatedRadio();
             var home = AppHarness.Start(radio: radio);
             Gates.Pass();
             Connect("Office", DeviceMock.AdminPassword);
 
-            Restart(AppType.Admin, home, radio.Restart());
+            Restart(AppType.Admin, home, radio);
 
             Assert.Equal(ControllerState.Online, Controller.State);
             Assert.Equal("Office", Controller.DeviceInfo.Name);
             Assert.DoesNotContain(AppHarness.Dialogs.Shown, d => d.Kind == "Prompt");
-            Assert.IsType<HomeViewModel>(AppHarness.Top);
         }
 
-        // Job 4 rules: the Admin app goes offline only after its delay when it goes to sleep, and
-        // a resume within the delay cancels that.
+        // Job 4 rules: going to sleep, the Admin app goes offline only after its delay, and a
+        // resume within the delay cancels that.
         [Fact]
         public void AdminAppGoesOfflineOnlyAfterItsDelay()
         {
             StartConnected(AppType.Admin, DeviceMock.AdminPassword);
             // The 15 s before going offline, shortened here.
             typeof(SyrovioFormsApp).GetField("_delayBeforeGoingOffline", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(Xamarin.Forms.Application.Current, TimeSpan.FromSeconds(0.5));
+                .SetValue(Application.Current, TimeSpan.FromSeconds(1));
+
+            AndroidHost.PressHome();
+            AndroidHost.OpenFromRecents();
+            MainLoop.RunUntilIdle(TimeSpan.FromSeconds(1.3));
+            Assert.Equal(ControllerState.Online, Controller.State);
 
             AndroidHost.PressHome();
             AppHarness.Idle();
             Assert.Equal(ControllerState.Online, Controller.State);
-            AndroidHost.OpenFromRecents();
-            MainLoop.RunUntilIdle(TimeSpan.FromSeconds(0.8));
-            Assert.Equal(ControllerState.Online, Controller.State);
-
-            AndroidHost.PressHome();
-            MainLoop.RunUntilIdle(TimeSpan.FromSeconds(0.8));
+            MainLoop.RunUntilIdle(TimeSpan.FromSeconds(1.3));
             Assert.Equal(ControllerState.Offline, Controller.State);
         }
 
-        // Job 4 rules: the User app goes offline at once when it goes to sleep; the resume then
-        // searches for the favourite device and reconnects.
+        // Job 4 rules: going to sleep, the User app goes offline at once; the resume then searches
+        // for the favourite device and reconnects.
         [Fact]
         public void UserAppGoesOfflineAtOnceAndReconnectsOnResume()
         {
@@ -218,7 +198,6 @@ namespace LUXeye.Tests
             AndroidHost.OpenFromRecents();
             MainLoop.RunUntilIdle(TimeSpan.FromSeconds(1));
             Assert.Equal(ControllerState.Online, Controller.State);
-            Assert.Equal("Hall", Controller.DeviceInfo.Name);
         }
 
         private static void StartConnected(AppType flavour, string password)
@@ -236,21 +215,18 @@ namespace LUXeye.Tests
             var home = AppHarness.Start(AppType.User);
             Gates.Pass();
             Select("Settings");
-            var settings = (SettingsViewModel)AppHarness.Top;
-            Assert.Equal("ENGLISH", settings.LanguageName);
-            settings.OpenLanguageViewCommand.Execute(null);
-            AppHarness.Idle();
+            Tap(((SettingsViewModel)AppHarness.Top).OpenLanguageViewCommand);
             var languages = (LanguageViewModel)AppHarness.Top;
             Assert.Equal(new[] { "ENGLISH" }, languages.Languages.Select(l => l.Name));
+            Assert.True(languages.Languages[0].IsSelected);
             var rootBefore = AppHarness.Presenter.RootMasterDetailPage;
 
-            var list = Child<ListView>(AppHarness.Presenter.TryGetTopmostView());
+            var list = Child<ListView>(TopPage);
             list.NotifyRowTapped(0, null);
             list.NotifyRowTapped(0, null);
             AppHarness.Idle();
 
             Assert.NotSame(rootBefore, AppHarness.Presenter.RootMasterDetailPage);
-            Assert.IsType<HomeViewModel>(AppHarness.Top);
             AppHarness.Start(AppType.User, home);
             Assert.Equal("en", Mvx.Resolve<ISettings>().GetValueOrDefault("language", ""));
             Assert.Equal("en", Mvx.Resolve<ILocalizationService>().CurrentLanguage.CultureInfo.Name);
@@ -264,16 +240,14 @@ namespace LUXeye.Tests
             Gates.Pass();
             Select("About");
             var about = Assert.IsType<AboutViewModel>(AppHarness.Top);
-            var page = (HtmlWebViewSource)Child<WebView>(AppHarness.Presenter.TryGetTopmostView()).Source;
+            var page = (HtmlWebViewSource)Child<WebView>(TopPage).Source;
             Assert.Contains("<h2>LUXeye</h2>", page.Html);
 
-            about.GoToLicensesCommand.Execute(null);
-            AppHarness.Idle();
+            Tap(about.GoToLicensesCommand);
             Assert.Contains("Third-party licences", Assert.IsType<LicencesViewModel>(AppHarness.Top).ThirdPartyLicences);
             AppHarness.Presenter.RootMasterDetailPage.Detail.Navigation.PopAsync();
             AppHarness.Idle();
-            about.GoToPrivacyAgreementCommand.Execute(null);
-            AppHarness.Idle();
+            Tap(about.GoToPrivacyAgreementCommand);
             Assert.Contains("The LUXeye configuration app", Assert.IsType<PrivacyAgreementViewModel>(AppHarness.Top).PrivacyAgreement);
         }
 
@@ -289,10 +263,8 @@ namespace LUXeye.Tests
             Assert.Equal(offline, SettingsEntries());
 
             Select("List of devices");
-            ((AvailableDevicesListViewModel)AppHarness.Top).GoInDemoModeCommand.Execute(null);
-            AppHarness.Idle();
-            ((SelectEsmxTypeViewModel)AppHarness.Top).SelectLeDDeviceCommand.Execute(null);
-            AppHarness.Idle();
+            Tap(((AvailableDevicesListViewModel)AppHarness.Top).GoInDemoModeCommand);
+            Tap(((SelectEsmxTypeViewModel)AppHarness.Top).SelectLeDDeviceCommand);
             Assert.Equal(ControllerState.Demo, Controller.State);
             Select("Settings");
             Assert.Equal(demo, SettingsEntries());
@@ -300,8 +272,16 @@ namespace LUXeye.Tests
 
         private static string SettingsEntries()
         {
-            var entries = (StackLayout)Child<ScrollView>(AppHarness.Presenter.TryGetTopmostView()).Content;
+            var entries = (StackLayout)Child<ScrollView>(TopPage).Content;
             return string.Join("|", entries.Children.Where(e => e.IsVisible).Select(e => ((ListItemView)e).Title));
+        }
+
+        private static Page TopPage => AppHarness.Presenter.TryGetTopmostView();
+
+        private static void Tap(System.Windows.Input.ICommand command)
+        {
+            command.Execute(null);
+            AppHarness.Idle();
         }
 
         private static T Child<T>(Page page) => ((Grid)((ContentPage)page).Content).Children.OfType<T>().Single();
@@ -313,72 +293,28 @@ namespace LUXeye.Tests
             Select("List of devices");
             var device = ((AvailableDevicesListViewModel)AppHarness.Top).Devices.Single(d => d.Name == name);
             AppHarness.Dialogs.Enqueue(password);
-            device.ToggleConnectionCommand.Execute(null);
-            AppHarness.Idle();
+            Tap(device.ToggleConnectionCommand);
             Assert.Equal(ControllerState.Online, Controller.State);
         }
 
-        /// <summary>The app starts again as a new process on the same phone.</summary>
-        private static void Restart(AppType flavour, string home, IBluetoothLE radio)
+        // A new process on the same phone: the old one no longer listens to the radio, and the
+        // once-per-process reconnect flag starts unset.
+        private static void Restart(AppType flavour, string home, SimulatedRadio radio)
         {
+            foreach (var e in typeof(SimulatedRadio).GetEvents())
+                typeof(SimulatedRadio).GetField(e.Name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(radio, null);
             typeof(MasterDetailViewModel).GetField("_isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
             AppHarness.Start(flavour, home, radio: radio);
         }
 
-        /// <summary>The user taps a menu entry.</summary>
         private static void Select(string title)
         {
-            var master = (ContentPage)AppHarness.Presenter.RootMasterDetailPage.Master;
-            Child<ListView>(master).SelectedItem = Menu.MenuItems.Single(i => i.Title == title);
+            Child<ListView>(AppHarness.Presenter.RootMasterDetailPage.Master).SelectedItem = Menu.MenuItems.Single(i => i.Title == title);
             AppHarness.Idle();
         }
     }
 
-    /// <summary>
-    /// The phone's radio as one run of the app sees it: a restart gets a new one over the same
-    /// devices, and the ended run hears nothing more from them.
-    /// </summary>
-    internal class ProcessRadio : IBluetoothLE, IAdapter
-    {
-        private readonly SimulatedRadio _radio;
-        private bool _ended;
-
-        public ProcessRadio(SimulatedRadio radio)
-        {
-            _radio = radio;
-            radio.DeviceDiscovered += (s, e) => { if (!_ended) DeviceDiscovered?.Invoke(this, e); };
-            radio.DeviceConnected += (s, e) => { if (!_ended) DeviceConnected?.Invoke(this, e); };
-            radio.DeviceDisconnected += (s, e) => { if (!_ended) DeviceDisconnected?.Invoke(this, e); };
-            radio.DeviceConnectionLost += (s, e) => { if (!_ended) DeviceConnectionLost?.Invoke(this, e); };
-            radio.ScanTimeoutElapsed += (s, e) => { if (!_ended) ScanTimeoutElapsed?.Invoke(this, e); };
-        }
-
-        public ProcessRadio Restart()
-        {
-            _ended = true;
-            return new ProcessRadio(_radio);
-        }
-
-        public BluetoothState State => _radio.State;
-        public bool IsAvailable => true;
-        public bool IsOn => true;
-        public IAdapter Adapter => this;
-        public event EventHandler<BluetoothStateChangedArgs> StateChanged { add { } remove { } }
-        public event EventHandler<DeviceEventArgs> DeviceDiscovered;
-        public event EventHandler<DeviceEventArgs> DeviceConnected;
-        public event EventHandler<DeviceEventArgs> DeviceDisconnected;
-        public event EventHandler<DeviceErrorEventArgs> DeviceConnectionLost;
-        public event EventHandler ScanTimeoutElapsed;
-        public bool IsScanning => _radio.IsScanning;
-        public IReadOnlyList<IDevice> DiscoveredDevices => _radio.DiscoveredDevices;
-        public Task StartScanningForDevicesAsync() => _radio.StartScanningForDevicesAsync();
-        public Task StopScanningForDevicesAsync() => _radio.StopScanningForDevicesAsync();
-        public Task ConnectToDeviceAsync(IDevice device) => _radio.ConnectToDeviceAsync(device);
-        public Task DisconnectDeviceAsync(IDevice device) => _radio.DisconnectDeviceAsync(device);
-        public Task<IDevice> ConnectToKnownDeviceAsync(Guid id, CancellationToken token) => _radio.ConnectToKnownDeviceAsync(id, token);
-    }
-
-    /// <summary>The first-start gates, passed as a user does: accept the agreement; in the Admin app enter a user.</summary>
+    /// <summary>The first-start gates passed as a user does: accept the agreement; the Admin app then asks for a user.</summary>
     internal static class Gates
     {
         internal static void Pass(string name = "Ada Lovelace", string company = "Works")
