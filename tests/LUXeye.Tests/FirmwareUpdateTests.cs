@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Android.StandIn;
 using MvvmCross.Platform;
+using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Demo.Characteristics;
 using Syrovio.LUXeye.Core.Demo.Devices;
 using Syrovio.LUXeye.Core.Demo.Services;
@@ -47,6 +48,96 @@ namespace LUXeye.Tests
             Assert.True(device.Storage.ContainsKey(0x0803));
         }
 
+        // Part of another image (CRC16 differs) is offered as paused, but sending starts again at
+        // page 0; cut offline in page 1, the transfer resumes on reconnect after page 0.
+        [Fact]
+        public void CutTransferResumesOnReconnectAndAMismatchStartsAgain()
+        {
+            var device = Connect(new Version(2, 2, 5));
+            var other = new byte[16];
+            BitConverter.GetBytes(Image.Length).CopyTo(other, 0);
+            other[6] = 2; other[7] = 3; other[11] = 1;
+            device.Storage[0x0800] = other;
+            var cut = false;
+            device.Answer = (page, block) =>
+            {
+                if (page == 0 || cut)
+                    return true;
+                cut = true;
+                MainLoop.Post(() => _radio.LoseConnection(device.Phone));
+                return null;
+            };
+
+            var item = FirmwareItem();
+            Assert.Equal(AppResources.ResumeFwUpdate, item.Name);
+            Assert.Contains("50.00", item.Description);
+            item.OnResolveCommand.Execute(null);
+            Until(() => AppHarness.Screen.Contains("SearchingDeviceView"));
+
+            Until(() => Texts().Contains(AppResources.FirmwareTransmissionSuccessful));
+            Assert.Equal(128, device.Taken[0]);
+            Assert.Equal(Image, device.Received);
+        }
+
+        // Stop while the device holds back a block of page 1; Start resumes at page 1, where a block
+        // error makes the app send the block again, and a received file whose CRC16 fails ends in
+        // the transmission error without the perform-update command.
+        [Fact]
+        public void StopCancelsABlockErrorIsSentAgainAndABadStatusFails()
+        {
+            var device = Connect(new Version(2, 2, 5));
+            var answers = new Queue<bool?>(new bool?[] { null, false });
+            var asked = 0;
+            device.Answer = (page, block) =>
+            {
+                if (page == 0)
+                    return true;
+                asked++;
+                if (answers.Count > 0)
+                    return answers.Dequeue();
+                device.Received[0] ^= 0xFF;
+                return true;
+            };
+            FirmwareItem().OnResolveCommand.Execute(null);
+            AppHarness.Idle();
+            Press(AppResources.StartUpdate);
+            Until(() => asked == 1);
+
+            Press(AppResources.StopUpdating);
+            Until(() => Texts().Contains(string.Format(AppResources.FirmWareResumeStatus, "50.00")));
+            Assert.False(Mvx.Resolve<IImprovedFirmwareUpdateService>().IsUpdating);
+            Press(AppResources.StartUpdate);
+            Until(() => Texts().Contains(AppResources.FwTransmissionError));
+
+            Assert.Equal(3, asked);
+            Assert.Equal(128, device.Taken[0]);
+            Assert.False(device.Storage.ContainsKey(0x0803));
+        }
+
+        // Normal user: above 2.1.4 and below the new version (2.2.5 in the first test); test user:
+        // above 2.1.4 up to the new version; special user: on 2.1.4 only.
+        [Fact]
+        public void VersionRulesDecideWhetherTheItemShows()
+        {
+            var device = Connect(new Version(2, 1, 4));
+            Assert.Null(FirmwareItem());
+            SwitchUser("Force Update", "Syrovio");
+            Assert.NotNull(FirmwareItem());
+            SwitchUser("Test Syrovio", "Acme");
+            Assert.Null(FirmwareItem());
+
+            device.SetVersion(new Version(2, 3, 0));
+            AppHarness.Idle();
+            MainLoop.Post(() => _radio.LoseConnection(device.Phone));
+            Until(() => AppHarness.Screen.Contains("SearchingDeviceView"));
+            Until(() => !AppHarness.Screen.Contains("SearchingDeviceView") && Mvx.Resolve<ILuxEyeControllerManager>().ActiveController.State == ControllerState.Online);
+            Assert.NotNull(FirmwareItem());
+            SwitchUser("Force Update", "Syrovio");
+            Assert.Null(FirmwareItem());
+            SwitchUser("Ann", "Acme");
+            Assert.Null(FirmwareItem());
+        }
+
         // --- the app, started as on a phone, with the device connected ---
 
         private static SimulatedRadio _radio;
@@ -68,7 +159,7 @@ namespace LUXeye.Tests
             var list = (AvailableDevicesListViewModel)AppHarness.Top;
             Until(() => list.Devices.Any(d => d.Name.Contains("Hall")), 10);
             var hall = list.Devices.First(d => d.Name.Contains("Hall"));
-            var device = new FirmwareDevice(SimulatedRadio.Simulation(hall.Device), version);
+            var device = new FirmwareDevice(SimulatedRadio.Simulation(hall.Device), version) { Phone = hall.Device };
             AppHarness.Dialogs.Enqueue(DeviceMock.AdminPassword);
             hall.ToggleConnectionCommand.Execute(null);
             Until(() => AppHarness.Top is HomeViewModel home && home.IsCurrentDeviceOnline, 10);
@@ -100,7 +191,7 @@ namespace LUXeye.Tests
             var end = DateTime.Now.AddSeconds(seconds);
             while (!done())
             {
-                Assert.True(DateTime.Now < end, "Timed out; the app shows:\n" + AppHarness.Screen);
+                Assert.True(DateTime.Now < end, "Timed out; the app shows:\n" + AppHarness.Screen + (Application.Current.NavigationProxy.ModalStack.Count > 0 ? Texts() : ""));
                 MainLoop.RunUntilIdle(TimeSpan.FromMilliseconds(300), TimeSpan.FromMilliseconds(20));
             }
         }
@@ -147,7 +238,7 @@ namespace LUXeye.Tests
             {
                 Storage = device.PropertyStorage;
                 Storage[0x0800] = new byte[16];
-                Storage[0x0103] = BitConverter.GetBytes((short)version.Build).Concat(new[] { (byte)version.Minor, (byte)version.Major }).ToArray();
+                SetVersion(version);
                 var service = (ConfigurationServiceMock)device.GetServiceAsync(UuidRegistry.Gatt.Service.Configuration).Result;
                 _notification = service.PropertyNotification;
                 var index = service.Characteristics.IndexOf(service.Characteristics.OfType<PropertyMediumCharacteristicMock>().Single());
@@ -155,6 +246,11 @@ namespace LUXeye.Tests
             }
 
             public IDictionary<int, byte[]> Storage { get; }
+
+            public void SetVersion(Version version) =>
+                Storage[0x0103] = BitConverter.GetBytes((short)version.Build).Concat(new[] { (byte)version.Minor, (byte)version.Major }).ToArray();
+
+            public Plugin.BLE.Abstractions.Contracts.IDevice Phone { get; set; }
 
             public byte[] Received { get; private set; } = new byte[0];
 
