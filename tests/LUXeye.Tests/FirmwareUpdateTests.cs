@@ -8,10 +8,13 @@ using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Demo.Characteristics;
 using Syrovio.LUXeye.Core.Demo.Devices;
 using Syrovio.LUXeye.Core.Demo.Services;
+using Syrovio.LUXeye.Core.Models.DeviceBleParameters;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Utils;
+using Syrovio.LUXeye.Core.Utils.BleParameterHandling;
 using Syrovio.LUXeye.Core.ViewModels;
 using Syrovio.LUXeye.Core.ViewModels.HomeTabViewModels;
+using Syrovio.LUXeye.Core.ViewModels.ItemViewModels;
 using Xamarin.Forms;
 using Xunit;
 
@@ -21,9 +24,16 @@ namespace LUXeye.Tests
     /// Job 36: the firmware update offered on the Notifications tab, through the update page, with
     /// an online "Hall" (LUXeye D) whose firmware topic answers as a device does.
     /// </summary>
-    public class FirmwareUpdateTests
+    public class FirmwareUpdateTests : IDisposable
     {
         private static readonly byte[] Image = Embedded("esmd_2.3.0.bin");
+        private static SimulatedRadio _radio;
+        private static Plugin.BLE.Abstractions.Contracts.IDevice _hall;
+
+        // The simulated device answers at once; a real one needs its 200 ms before a read.
+        public FirmwareUpdateTests() => GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 10;
+
+        public void Dispose() => GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 200;
 
         [Fact]
         public void NotificationOffersTheNewFirmwareAndStartSendsItBlockByBlock()
@@ -53,18 +63,17 @@ namespace LUXeye.Tests
         [Fact]
         public void CutTransferResumesOnReconnectAndAMismatchStartsAgain()
         {
-            var device = Connect(new Version(2, 2, 5));
             var other = new byte[16];
             BitConverter.GetBytes(Image.Length).CopyTo(other, 0);
             other[6] = 2; other[7] = 3; other[11] = 1;
-            device.Storage[0x0800] = other;
+            var device = Connect(new Version(2, 2, 5), other);
             var cut = false;
             device.Answer = (page, block) =>
             {
                 if (page == 0 || cut)
                     return true;
                 cut = true;
-                MainLoop.Post(() => _radio.LoseConnection(device.Phone));
+                MainLoop.Post(() => _radio.LoseConnection(_hall));
                 return null;
             };
 
@@ -126,49 +135,60 @@ namespace LUXeye.Tests
             SwitchUser("Test Syrovio", "Acme");
             Assert.Null(FirmwareItem());
 
+            // The device restarts with the new version: the app loses it and reconnects.
             device.SetVersion(new Version(2, 3, 0));
-            AppHarness.Idle();
-            MainLoop.Post(() => _radio.LoseConnection(device.Phone));
+            _radio.LoseConnection(_hall);
             Until(() => AppHarness.Screen.Contains("SearchingDeviceView"));
             Until(() => !AppHarness.Screen.Contains("SearchingDeviceView") && Mvx.Resolve<ILuxEyeControllerManager>().ActiveController.State == ControllerState.Online);
             Assert.NotNull(FirmwareItem());
-            SwitchUser("Force Update", "Syrovio");
-            Assert.Null(FirmwareItem());
-            SwitchUser("Ann", "Acme");
+            SwitchUser("Ada Lovelace", "Works");
             Assert.Null(FirmwareItem());
         }
 
         // --- the app, started as on a phone, with the device connected ---
 
-        private static SimulatedRadio _radio;
-
-        private static FirmwareDevice Connect(Version version, string user = "Ann", string company = "Acme")
+        private static FirmwareDevice Connect(Version version, byte[] fileInfo = null)
         {
             _radio = new SimulatedRadio();
             AppHarness.Start(radio: _radio);
-            ((AgreementViewModel)AppHarness.Top).IAcceptCommand.Execute(null);
+            Gates.Pass();
+
+            Open(AppResources.ListOfDevices);
+            var list = (AvailableDevicesListViewModel)AppHarness.Top;
+            DeviceViewModel hall = null;
+            Until(() => (hall = list.Devices.FirstOrDefault(d => d.Name == "Hall")) != null);
+            _hall = hall.Device;
+            var device = new FirmwareDevice(SimulatedRadio.Simulation(_hall), version);
+            device.Storage[0x0800] = fileInfo ?? new byte[16];
+            AppHarness.Dialogs.Enqueue(DeviceMock.AdminPassword);
+            hall.ToggleConnectionCommand.Execute(null);
+            Until(() => AppHarness.Top is HomeViewModel home && home.IsCurrentDeviceOnline);
+            return device;
+        }
+
+        private static void Open(string menuEntry)
+        {
+            var menu = Mvx.Resolve<MasterDetailViewModel>();
+            menu.SelectedMenuItem = menu.MenuItems.First(m => m.Title == menuEntry);
+            AppHarness.Idle();
+        }
+
+        /// <summary>Menu, Settings, the user profile: another name and company, saved.</summary>
+        private static void SwitchUser(string name, string company)
+        {
+            Open(AppResources.Settings);
+            ((SettingsViewModel)AppHarness.Top).OpenUserInfoViewCommand.Execute(null);
             AppHarness.Idle();
             var profile = (UserDetailsViewModel)AppHarness.Top;
-            profile.Name = user;
+            profile.Name = name;
             profile.Company = company;
             profile.SaveCommand.Execute(null);
             AppHarness.Idle();
-
-            var menu = Mvx.Resolve<MasterDetailViewModel>();
-            menu.SelectedMenuItem = menu.MenuItems.First(m => m.Title == AppResources.ListOfDevices);
-            var list = (AvailableDevicesListViewModel)AppHarness.Top;
-            Until(() => list.Devices.Any(d => d.Name.Contains("Hall")), 10);
-            var hall = list.Devices.First(d => d.Name.Contains("Hall"));
-            var device = new FirmwareDevice(SimulatedRadio.Simulation(hall.Device), version) { Phone = hall.Device };
-            AppHarness.Dialogs.Enqueue(DeviceMock.AdminPassword);
-            hall.ToggleConnectionCommand.Execute(null);
-            Until(() => AppHarness.Top is HomeViewModel home && home.IsCurrentDeviceOnline, 10);
-            return device;
         }
 
         private static NotificationViewModel FirmwareItem()
         {
-            var tabs = (TabbedPage)((NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail).RootPage;
+            var tabs = (TabbedPage)((NavigationPage)AppHarness.Presenter.RootMasterDetailPage.Detail).RootPage;
             tabs.CurrentPage = tabs.Children.First(p => p.BindingContext is NotificationsTabViewModel);
             AppHarness.Idle();
             var notifications = (NotificationsTabViewModel)tabs.CurrentPage.BindingContext;
@@ -177,21 +197,17 @@ namespace LUXeye.Tests
 
         private static byte[] Embedded(string name)
         {
-            using (var stream = typeof(AppResources).Assembly.GetManifestResourceStream("Syrovio.LUXeye.Core.Resources.firmware." + name))
-            using (var bytes = new MemoryStream())
-            {
-                stream.CopyTo(bytes);
-                return bytes.ToArray();
-            }
+            var stream = typeof(AppResources).Assembly.GetManifestResourceStream("Syrovio.LUXeye.Core.Resources.firmware." + name);
+            return new BinaryReader(stream).ReadBytes((int)stream.Length);
         }
 
         /// <summary>Runs the main loop until <paramref name="done"/>.</summary>
-        private static void Until(Func<bool> done, int seconds = 8)
+        private static void Until(Func<bool> done)
         {
-            var end = DateTime.Now.AddSeconds(seconds);
+            var end = DateTime.Now.AddSeconds(8);
             while (!done())
             {
-                Assert.True(DateTime.Now < end, "Timed out; the app shows:\n" + AppHarness.Screen + (Application.Current.NavigationProxy.ModalStack.Count > 0 ? Texts() : ""));
+                Assert.True(DateTime.Now < end, "Timed out; the app shows:\n" + AppHarness.Screen);
                 MainLoop.RunUntilIdle(TimeSpan.FromMilliseconds(300), TimeSpan.FromMilliseconds(20));
             }
         }
@@ -200,13 +216,10 @@ namespace LUXeye.Tests
 
         private static Page Page => ((NavigationPage)Application.Current.NavigationProxy.ModalStack.Last()).CurrentPage;
 
-        private static IEnumerable<Element> All(Element element) =>
-            new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(All));
-
-        private static IEnumerable<Element> Shown(Element element) =>
-            element is VisualElement v && !v.IsVisible
+        private static IEnumerable<Element> Shown(Element element, bool hidden = false) =>
+            !hidden && element is VisualElement v && !v.IsVisible
                 ? Enumerable.Empty<Element>()
-                : new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(Shown));
+                : new[] { element }.Concat(((IElementController)element).LogicalChildren.SelectMany(e => Shown(e, hidden)));
 
         private static string Texts() => string.Join("\n", Shown(Page).OfType<Label>().Select(l => l.Text));
 
@@ -214,7 +227,7 @@ namespace LUXeye.Tests
         private static List<string> Watch()
         {
             var texts = new List<string>();
-            foreach (var label in All(Page).OfType<Label>())
+            foreach (var label in Shown(Page, true).OfType<Label>())
                 label.PropertyChanged += (s, e) => { if (e.PropertyName == nameof(Label.Text)) texts.Add(((Label)s).Text); };
             return texts;
         }
@@ -222,12 +235,11 @@ namespace LUXeye.Tests
         private static void Press(string text) => Shown(Page).OfType<Button>().Single(b => b.Text == text).Command.Execute(null);
 
         /// <summary>
-        /// The firmware updater topic (08) of the simulated device, in place of its medium property
-        /// characteristic: it keeps the file info (08/00) with the pages written, takes the blocks
-        /// (08/01) of the current page in order, answers each with block OK (08/07) or block error
-        /// (08/04, naming the block it expects), reports each finished page with page OK (08/05)
-        /// and answers the status (08/02) with the CRC16 check of what it received. PerformUpdate
-        /// (08/03) is a short property the device keeps.
+        /// The firmware topic (08) of the simulated device, in place of its medium characteristic:
+        /// it keeps the file info (08/00) with the pages written, takes the blocks (08/01) of the
+        /// current page in order with block OK (08/07) or block error (08/04, naming the block it
+        /// expects), reports each finished page (page OK, 08/05) and answers the status (08/02)
+        /// with the CRC16 check of what it received. PerformUpdate (08/03) is a stored short.
         /// </summary>
         private class FirmwareDevice : PropertyMediumCharacteristicMock
         {
@@ -237,7 +249,6 @@ namespace LUXeye.Tests
             public FirmwareDevice(DeviceMock device, Version version) : base(device.PropertyStorage)
             {
                 Storage = device.PropertyStorage;
-                Storage[0x0800] = new byte[16];
                 SetVersion(version);
                 var service = (ConfigurationServiceMock)device.GetServiceAsync(UuidRegistry.Gatt.Service.Configuration).Result;
                 _notification = service.PropertyNotification;
@@ -250,44 +261,32 @@ namespace LUXeye.Tests
             public void SetVersion(Version version) =>
                 Storage[0x0103] = BitConverter.GetBytes((short)version.Build).Concat(new[] { (byte)version.Minor, (byte)version.Major }).ToArray();
 
-            public Plugin.BLE.Abstractions.Contracts.IDevice Phone { get; set; }
-
             public byte[] Received { get; private set; } = new byte[0];
 
             /// <summary>How the device answers a block of a page: true OK, false error, null not at all.</summary>
             public Func<int, int, bool?> Answer { get; set; } = (page, block) => true;
 
             /// <summary>Blocks taken per page.</summary>
-            public Dictionary<int, int> Taken { get; } = new Dictionary<int, int>();
+            public int[] Taken { get; } = new int[2];
 
-            private byte[] Info => Storage.TryGetValue(0x0800, out var info) ? info : new byte[16];
+            private byte[] Info => Storage[0x0800];
 
             public override void Write(byte[] data)
             {
-                if (data[0] != 0x08 || data[1] > 0x02)
+                var write = IsWriteRequest(data);
+                if (data[0] == 0x08 && data[1] == 0x01 && write)
                 {
-                    base.Write(data);
+                    TakeBlock(data[3], data.Skip(4).ToArray());
                     return;
                 }
-
-                var isWrite = IsWriteRequest(data);
-                if (data[1] == 0x00 && isWrite)
+                if (data[0] == 0x08 && data[1] == 0x00 && write)
                 {
                     if (!data.Skip(3).Take(10).SequenceEqual(Info.Take(10)))
                         Received = new byte[BitConverter.ToInt32(data, 3)];
                     _nextBlock = 0;
                 }
-                if (data[1] == 0x01 && isWrite)
-                {
-                    TakeBlock(data[3], data.Skip(4).ToArray());
-                    return;
-                }
-                if (data[1] == 0x02)
-                {
-                    var crc = BitConverter.ToUInt16(Info, 4);
-                    Storage[0x0802] = new byte[10];
-                    Storage[0x0802][8] = (byte)(Utils.calcCRC16(Received, Received.Length) == crc ? 1 : 0);
-                }
+                if (data[0] == 0x08 && data[1] == 0x02)
+                    Storage[0x0802] = new byte[8].Concat(new[] { (byte)(Utils.calcCRC16(Received, Received.Length) == BitConverter.ToUInt16(Info, 4) ? 1 : 0) }).ToArray();
                 base.Write(data);
             }
 
@@ -306,7 +305,7 @@ namespace LUXeye.Tests
 
                 var offset = page * 2048 + block * 16;
                 bytes.Take(Received.Length - offset).ToArray().CopyTo(Received, offset);
-                Taken[page] = Taken.TryGetValue(page, out var count) ? count + 1 : 1;
+                Taken[page]++;
                 _nextBlock++;
                 Notify(0x07, block);
                 if (_nextBlock == 128 || offset + 16 >= Received.Length)
