@@ -1,0 +1,274 @@
+using System;
+using System.Linq;
+using System.Text;
+using System.Threading.Tasks;
+using MvvmCross.Platform;
+using Syrovio.LUXeye.Core.Contracts;
+using Syrovio.LUXeye.Core.Demo.Devices;
+using Syrovio.LUXeye.Core.Models.Device;
+using Syrovio.LUXeye.Core.Models.DeviceBleParameters;
+using Syrovio.LUXeye.Core.Models.DeviceBleParameters.Errors;
+using Syrovio.LUXeye.Core.Resources;
+using Syrovio.LUXeye.Core.ViewModels;
+using Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard;
+using Syrovio.LUXeye.Core.ViewModels.HomeTabViewModels;
+using Xamarin.Forms;
+using Xunit;
+using States = Syrovio.LUXeye.Core.Demo.Devices.DeviceMock.DeviceInfoStates;
+
+namespace LUXeye.Tests
+{
+    // Jobs 13-16: the device section of Settings (device info, passwords, errors filter,
+    // presentation mode) on a connected device.
+    public class DeviceSettingsJobsTests
+    {
+        private DeviceMock _device;
+
+        // Job 13: the device info is read from the device; the edited name and description, kept to
+        // the characters and lengths the app allows, go to the device and to the known-device row.
+        [Fact]
+        public void DeviceInfoEditIsWrittenToTheDeviceAndTheKnownDevice()
+        {
+            ConnectOnline("Hall", States.IsNotFactoryNewAdminPwdUserPwd);
+            var info = Open<DeviceInfoViewModel>(s => s.OpenDeviceInfoViewCommand);
+            Assert.Equal(("Hall", "Demo device", "4000000000028", "2.1.5", DeviceMock.AdminPassword, DeviceMock.UserPassword),
+                (info.Name, info.Description, info.DeviceInfo.Gtin, info.FwVersion, info.AdminPassword, info.UserPassword));
+            Assert.Equal(Text(DeviceInfoPropertyIds.SerialNumber), info.DeviceInfo.SerialNumber);
+
+            info.Name = "Stair\u00e4 well north side";
+            info.Description = "Lamp \u00fcnder the stairs";
+            info.SaveCommand.Execute(null);
+            AppHarness.Idle();
+
+            Assert.Equal(("Stair well north", "Lamp nder the stairs"), (Text(DeviceInfoPropertyIds.Name), Text(DeviceInfoPropertyIds.Description)));
+            var row = Wait(Mvx.Resolve<IKnownDeviceDataStore>().LoadDeviceBySerialNumberAsync(info.DeviceInfo.SerialNumber));
+            Assert.Equal(("Stair well north", "Lamp nder the stairs"), (row.Name, row.Description));
+            Assert.Contains(AppHarness.Dialogs.Shown, d => d.Kind == "Success" && d.Message == AppResources.IsSavedToDevice);
+        }
+
+        // Saving with nothing changed, or with the name emptied, shows the mandatory-fields message
+        // and writes nothing.
+        [Fact]
+        public void DeviceInfoRefusesAnUnchangedOrEmptyName()
+        {
+            ConnectDemo(EsmxType.Dali);
+            var info = Open<DeviceInfoViewModel>(s => s.OpenDeviceInfoViewCommand);
+
+            info.SaveCommand.Execute(null);
+            info.Name = "";
+            info.SaveCommand.Execute(null);
+            AppHarness.Idle();
+
+            Assert.Equal(2, AppHarness.Dialogs.Shown.Count(d => d.Kind == "Alert" && d.Message == AppResources.MandatoryFieldsError));
+            Assert.Same(info, AppHarness.Top);
+            Assert.Equal(AppResources.ESMDNameShort, Text(DeviceInfoPropertyIds.Name));
+        }
+
+        // Job 14: after a connect to a device without admin password the Admin app opens the
+        // password page (Skip); the prompt asks again for a character it doesn't allow and for a
+        // password too long; the new password goes to the device and to the local copy.
+        [Fact]
+        public void ConnectWithoutAdminPasswordOpensThePasswordPageToSetOne()
+        {
+            ConnectOnline("Office", States.IsNotFactoryNewNoAdminPwdNoUserPwd);
+            var page = Assert.IsType<DevicePasswordViewModel>(AppHarness.Top);
+            Assert.True(page.IsInfoForSetAdminPwdVisible);
+            Assert.Equal(AppResources.Skip, page.ContinueButtonText);
+
+            foreach (var entry in new[] { "Pass\u00e9", "abcdefghijklmnopq", "Secret1" })
+                AppHarness.Dialogs.Enqueue(entry);
+            page.ChangeAdminPasswordCommand.Execute(null);
+            AppHarness.Idle();
+
+            var prompts = AppHarness.Dialogs.Shown.Where(d => d.Kind == "Prompt" && d.Title == AppResources.DeviceAdminPassword).ToList();
+            Assert.Equal(new[] { null, AppResources.PasswordNotAllowedCharacter, AppResources.PasswordTooLong },
+                prompts.Select(d => string.IsNullOrEmpty(d.Message) ? null : d.Message));
+            Assert.Equal("Secret1", Text(DeviceInfoPropertyIds.AdminPassword));
+            var id = Mvx.Resolve<ILuxEyeControllerManager>().ActiveController.Id;
+            Assert.Equal("Secret1", Wait(Mvx.Resolve<IPasswordDataStore>().GetAdminPasswordAsync(id)));
+            Assert.Equal(AppResources.Continue, page.ContinueButtonText);
+
+            page.ExitCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.IsType<HomeViewModel>(AppHarness.Top);
+        }
+
+        // Generate and reset ask first (no keeps the password); a password of more than 10
+        // characters is dropped; the lock switch sets the device's user-password lock.
+        [Fact]
+        public void PasswordChangesAskFirstAndTheLockIsWritten()
+        {
+            ConnectDemo(EsmxType.Switch);
+            var page = Open<DevicePasswordViewModel>(s => s.OpenDevicePasswordViewCommand);
+
+            AppHarness.Dialogs.Enqueue(false);
+            page.GenerateNewUserPasswordCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal("", Text(DeviceInfoPropertyIds.UserPassword));
+            AppHarness.Dialogs.Enqueue(true);
+            page.GenerateNewUserPasswordCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal(8, Text(DeviceInfoPropertyIds.UserPassword).Length);
+            Assert.Equal(page.UserPassword, page.UserPasswordPreview);
+
+            AppHarness.Dialogs.Enqueue(true);
+            page.ResetUserPasswordCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal("", Text(DeviceInfoPropertyIds.UserPassword));
+
+            AppHarness.Dialogs.Enqueue("Secret12345");
+            page.ChangeAdminPasswordCommand.Execute(null);
+            AppHarness.Idle();
+            page.IsUserPasswordLocked = true;
+            AppHarness.Idle();
+            Assert.Equal("", Text(DeviceInfoPropertyIds.AdminPassword));
+            Assert.Equal(1, Stored(TopicIds.DeviceInfo, DeviceInfoPropertyIds.UserPasswordLockedState)[0]);
+            Assert.Equal(3, AppHarness.Dialogs.Shown.Count(d => d.Kind == "Confirm"));
+        }
+
+        // Job 15: the four DALI errors are listed; muting one sets its bit in the mute flags and
+        // its notification goes; unmuting brings it back.
+        [Fact]
+        public void MutingADaliErrorHidesItsNotificationUntilUnmuted()
+        {
+            ConnectOnline("Hall", States.IsNotFactoryNewAdminPwdUserPwd,
+                d => d.PropertyStorage[Key(TopicIds.LiveData, LiveDataPropertyIds.DeviceErrors)] = new byte[] { 1 << (int)ErrorIndex.DaliUartShortcut });
+            Assert.Contains(ErrorIndex.DaliUartShortcut, NotificationErrors());
+            var filter = Open<ErrorsFilterListViewModel>(s => s.OpenErrorFiltersListCommand);
+            Assert.Equal(4, filter.ErrorsFilterList.Count(f => f.IsEnabled));
+            var shortcut = filter.ErrorsFilterList.Single(f => f.Error == ErrorIndex.DaliUartShortcut);
+
+            shortcut.IsEnabled = false;
+            AppHarness.Idle();
+            Assert.Equal(1 << (int)ErrorIndex.DaliUartShortcut, Stored(TopicIds.ConfigurationParameter, ConfigurationParameterPropertyIds.ErrorFilter)[0]);
+            Assert.DoesNotContain(ErrorIndex.DaliUartShortcut, NotificationErrors());
+
+            shortcut.IsEnabled = true;
+            AppHarness.Idle();
+            Assert.Equal(0, Stored(TopicIds.ConfigurationParameter, ConfigurationParameterPropertyIds.ErrorFilter)[0]);
+            Assert.Contains(ErrorIndex.DaliUartShortcut, NotificationErrors());
+        }
+
+        // A switch device has no errors to filter.
+        [Fact]
+        public void ErrorsFilterIsEmptyForASwitchDevice()
+        {
+            ConnectDemo(EsmxType.Switch);
+            Assert.Empty(Open<ErrorsFilterListViewModel>(s => s.OpenErrorFiltersListCommand).ErrorsFilterList);
+        }
+
+        // Job 16: the switch asks first; no leaves it off; yes applies the fixed profile, sets the
+        // flag and shows the notification; stopping takes the flag and the notification away.
+        [Fact]
+        public void PresentationModeAsksThenAppliesAndStops()
+        {
+            ConnectDemo(EsmxType.Switch);
+            var settings = Open<SettingsViewModel>(null);
+            byte Flag() => Stored(TopicIds.ConfigurationParameter, ConfigurationParameterPropertyIds.PresentationMode)[0];
+            ushort Regulation() => BitConverter.ToUInt16(Stored(TopicIds.ConfigurationParameterExtended, ConfigurationParameterPropertyIdExtendedPropertyIds.RegulationValue), 0);
+            bool Shown() => Notifications().Notifications.Any(n => n.Type == NotificationType.PresentationMode);
+
+            AppHarness.Dialogs.Enqueue(false);
+            settings.IsPresentationModeActive = true;
+            AppHarness.Idle();
+            Assert.False(settings.IsPresentationModeActive);
+            Assert.Equal(0, Flag());
+
+            AppHarness.Dialogs.Enqueue(true);
+            settings.IsPresentationModeActive = true;
+            AppHarness.Idle();
+            Assert.True(settings.IsPresentationModeActive);
+            Assert.Equal((1, 30, 1, true), (Flag(), Regulation(), Stored(TopicIds.DeviceInfo, DeviceInfoPropertyIds.FactoryNewState)[0], Shown()));
+
+            AppHarness.Dialogs.Enqueue(true);
+            settings.IsPresentationModeActive = false;
+            AppHarness.Idle();
+            Assert.False(settings.IsPresentationModeActive);
+            Assert.Equal(0, Flag());
+            Assert.NotEqual(30, Regulation());
+            Assert.False(Shown());
+        }
+
+        // The first-start gates of the Admin app: accept the agreement, enter the user.
+        private static void PassGates(SimulatedRadio radio = null)
+        {
+            AppHarness.Start(radio: radio);
+            ((AgreementViewModel)AppHarness.Top).IAcceptCommand.Execute(null);
+            AppHarness.Idle();
+            var user = (UserDetailsViewModel)AppHarness.Top;
+            user.Name = "Max";
+            user.Company = "Acme";
+            user.SaveCommand.Execute(null);
+            AppHarness.Idle();
+        }
+
+        private static void ShowMenu(string title)
+        {
+            Mvx.Resolve<MasterDetailViewModel>().MenuItems.First(m => m.Title == title).ActionCommand.Execute(null);
+            AppHarness.Idle();
+        }
+
+        private void ConnectDemo(EsmxType type)
+        {
+            PassGates();
+            ShowMenu(AppResources.ListOfDevices);
+            ((AvailableDevicesListViewModel)AppHarness.Top).GoInDemoModeCommand.Execute(null);
+            AppHarness.Idle();
+            var select = (SelectEsmxTypeViewModel)AppHarness.Top;
+            (type == EsmxType.Dali ? select.SelectLeDDeviceCommand : select.SelectLeSDeviceCommand).Execute(null);
+            AppHarness.Idle();
+            _device = (DeviceMock)Mvx.Resolve<ILuxEyeControllerManager>().ActiveController.BleDevice;
+        }
+
+        // Connects through the device list as the Connect button does, answering the admin
+        // password prompt when the device has one.
+        private void ConnectOnline(string name, States state, Action<DeviceMock> prepare = null)
+        {
+            PassGates(radio: new SimulatedRadio(state));
+            ShowMenu(AppResources.ListOfDevices);
+            var item = ((AvailableDevicesListViewModel)AppHarness.Top).Devices.Single(d => d.Name == name);
+            _device = SimulatedRadio.Simulation(item.Device);
+            prepare?.Invoke(_device);
+            if (state == States.IsNotFactoryNewAdminPwdUserPwd)
+                AppHarness.Dialogs.Enqueue(DeviceMock.AdminPassword);
+            item.ToggleConnectionCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal(ControllerState.Online, Mvx.Resolve<ILuxEyeControllerManager>().ActiveController.State);
+        }
+
+        private static T Open<T>(Func<SettingsViewModel, System.Windows.Input.ICommand> entry) where T : BaseViewModel
+        {
+            ShowMenu(AppResources.Settings);
+            if (entry != null)
+            {
+                entry((SettingsViewModel)AppHarness.Top).Execute(null);
+                AppHarness.Idle();
+            }
+            return Assert.IsType<T>(AppHarness.Top);
+        }
+
+        private static NotificationsTabViewModel Notifications()
+        {
+            var detail = (NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail;
+            return (NotificationsTabViewModel)((TabbedPage)detail.RootPage).Children[1].BindingContext;
+        }
+
+        private static ErrorIndex[] NotificationErrors() =>
+            Notifications().Notifications.Where(n => n.Type == NotificationType.DeviceError).Select(n => n.ErrorIndex).ToArray();
+
+        private static int Key(TopicIds topic, Enum property) => ((int)topic << 8) | Convert.ToByte(property);
+
+        private byte[] Stored(TopicIds topic, Enum property) => _device.PropertyStorage[Key(topic, property)];
+
+        private string Text(DeviceInfoPropertyIds property) =>
+            Encoding.UTF8.GetString(Stored(TopicIds.DeviceInfo, property).TakeWhile(b => b != 0).ToArray());
+
+        // Runs the main thread until a data-store task (whose awaits come back to it) completes.
+        private static T Wait<T>(Task<T> task)
+        {
+            while (!task.IsCompleted)
+                AppHarness.Idle();
+            return task.Result;
+        }
+    }
+}
