@@ -1,0 +1,397 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Linq;
+using Android.Bluetooth;
+using Android.Content;
+using Android.StandIn;
+using Android.Support.Design.Widget;
+using Plugin.BLE.Abstractions;
+using Plugin.BLE.Abstractions.Contracts;
+using Plugin.BLE.Abstractions.EventArgs;
+using Plugin.Permissions;
+using Plugin.Permissions.Abstractions;
+using Syrovio.LUXeye.Core.Demo.Devices;
+using Syrovio.LUXeye.Core.Droid.Services;
+using Syrovio.LUXeye.Core.Resources;
+using Syrovio.LUXeye.Core.Utils.BleParameterHandling;
+using Syrovio.LUXeye.Core.Models.DeviceBleParameters;
+using Plugin.Settings.Abstractions;
+using MvvmCross.Platform;
+using Syrovio.LUXeye.Core;
+using Syrovio.LUXeye.Core.Contracts;
+using Syrovio.LUXeye.Core.Controls.Cells;
+using Syrovio.LUXeye.Core.ViewModels;
+using Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard;
+using Syrovio.LUXeye.Core.Views;
+using Xamarin.Forms;
+using Xunit;
+
+namespace LUXeye.Tests
+{
+    public class FirstStartJobsTests : IDisposable
+    {
+        private const string Coarse = Android.Manifest.Permission.AccessCoarseLocation;
+        private const string Fine = Android.Manifest.Permission.AccessFineLocation;
+
+        private static PermissionsImplementation Permissions => (PermissionsImplementation)CrossPermissions.Current;
+
+        public FirstStartJobsTests()
+        {
+            // The simulated devices answer at once; a real one needs its 200 ms before a read.
+            GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 10;
+        }
+
+        public void Dispose()
+        {
+            AndroidHost.DeniedPermissions.Clear();
+            AndroidHost.IsBluetoothOn = true;
+            Permissions.Statuses.Clear();
+            GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 200;
+        }
+
+        private static MasterDetailViewModel Menu => (MasterDetailViewModel)AppHarness.Presenter.RootMasterDetailPage.BindingContext;
+
+        // Job 1: the agreement modal hides the menu until accepted; its links show their texts;
+        // accepting stores it, and the next start does not ask again.
+        [Fact]
+        public void AgreementGateOpensTheMenuAndStaysAccepted()
+        {
+            var home = AppHarness.Start(AppType.User);
+            var agreement = Assert.IsType<AgreementViewModel>(AppHarness.Top);
+            Assert.False(Menu.IsMenuVisible);
+
+            agreement.PrivacyPolicyCommand.Execute(null);
+            AppHarness.Idle();
+            var privacy = Assert.IsType<PrivacyAgreementViewModel>(AppHarness.Top);
+            Assert.Contains("<", privacy.PrivacyAgreement);
+            privacy.IReadCommand.Execute(null);
+            AppHarness.Idle();
+            agreement.TermsOfUseCommand.Execute(null);
+            AppHarness.Idle();
+            var terms = Assert.IsType<TermsOfUseViewModel>(AppHarness.Top);
+            Assert.Contains("<", terms.TermsOfUse);
+            terms.IReadCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Same(agreement, AppHarness.Top);
+
+            Gates.Pass();
+
+            Assert.True(Mvx.Resolve<ISettings>().GetValueOrDefault("AgreementsAccepted", false));
+            Assert.IsNotType<AgreementViewModel>(AppHarness.Top);
+            Assert.True(Menu.IsMenuVisible);
+            AppHarness.Start(AppType.User, home);
+            Assert.DoesNotContain("AgreementView", AppHarness.Screen);
+        }
+
+        // Job 2: the Admin app asks for the user after the agreement; an empty name is refused;
+        // the saved user shows in the menu header and is edited later from Settings -> User.
+        [Fact]
+        public void UserProfileIsEnteredAtFirstStartAndEditedFromSettings()
+        {
+            AppHarness.Start();
+            ((AgreementViewModel)AppHarness.Top).IAcceptCommand.Execute(null);
+            AppHarness.Idle();
+            var user = Assert.IsType<UserDetailsViewModel>(AppHarness.Top);
+            Assert.False(Menu.IsMenuVisible);
+
+            user.Name = "";
+            user.Company = "Works";
+            Assert.Equal("Name is required.", Assert.Single(user.ValidationResults).ErrorMessage);
+            Assert.False(user.SaveCommand.CanExecute(null));
+
+            user.Name = "Ada";
+            user.SaveCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal("Ada", Menu.UserName);
+            Assert.True(Menu.IsMenuVisible);
+            Assert.IsType<HomeViewModel>(AppHarness.Top);
+
+            Select("Settings");
+            ((SettingsViewModel)AppHarness.Top).OpenUserInfoViewCommand.Execute(null);
+            AppHarness.Idle();
+            var edit = Assert.IsType<UserDetailsViewModel>(AppHarness.Top);
+            Assert.Equal("Works", edit.Company);
+            edit.Name = "Ada Byron";
+            edit.SaveCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal("Ada Byron", Menu.UserName);
+            Assert.IsType<SettingsViewModel>(AppHarness.Top);
+        }
+
+        // Job 3: on a phone where location was denied before, the start shows the rationale; its
+        // OK asks again and the answer comes back as a snackbar.
+        [Theory]
+        [InlineData(true)]
+        [InlineData(false)]
+        public void LocationPermissionIsAskedWithItsRationaleAndAnswered(bool grant)
+        {
+            AndroidHost.DeniedPermissions.UnionWith(new[] { Coarse, Fine });
+            AppHarness.Start(radio: new SimulatedRadio());
+            var rationale = Snackbar.Current;
+            Assert.Equal(AppResources.AndroidPermissionLocationRationale, rationale.Text);
+
+            if (grant)
+                AndroidHost.DeniedPermissions.Clear();
+            rationale.Action(rationale.View);
+            AppHarness.Idle();
+
+            Assert.Equal(grant ? AppResources.AndroidPermissionLocationAvailable : AppResources.AndroidPermissionLocationDenied, Snackbar.Current.Text);
+        }
+
+        // Job 3 rules: Bluetooth that is off is asked for on a phone only, and a refusal shows its
+        // snackbar; a granted location is not asked for again; a file handed over without storage
+        // permission is dropped with a snackbar.
+        [Fact]
+        public void BluetoothIsAskedForOnAPhoneOnlyAndStorageDenialIsShown()
+        {
+            AndroidHost.IsBluetoothOn = false;
+            AppHarness.Start();
+            Assert.Empty(AndroidHost.Shown);
+
+            AppHarness.Start(radio: new SimulatedRadio());
+            Assert.Equal(new[] { "intent: " + new Intent(BluetoothAdapter.ActionRequestEnable), "snackbar: " + AppResources.AndroidBluetoothDisabled }, AndroidHost.Shown);
+
+            AndroidHost.IsBluetoothOn = true;
+            Permissions.Statuses[Permission.Storage] = PermissionStatus.Denied;
+            var file = Path.Combine(AppHarness.NewHome() + ".bin");
+            File.WriteAllText(file, "firmware");
+            AppHarness.Start(file: file, radio: new SimulatedRadio());
+            Assert.Equal(new[] { "snackbar: " + AppResources.StoragePermissionDenied }, AndroidHost.Shown);
+            Assert.False(StartupState.HasData);
+        }
+
+        // Job 4: the favourite device (the last one online) is searched for and reconnected at
+        // the next start of the app, with its stored password.
+        [Fact]
+        public void FavouriteDeviceIsReconnectedAtTheNextStart()
+        {
+            var radio = new ProcessRadio(new SimulatedRadio());
+            var home = AppHarness.Start(radio: radio);
+            Gates.Pass();
+            Connect("Office", DeviceMock.AdminPassword);
+
+            Restart(AppType.Admin, home, radio.Restart());
+
+            Assert.Equal(ControllerState.Online, Controller.State);
+            Assert.Equal("Office", Controller.DeviceInfo.Name);
+            Assert.DoesNotContain(AppHarness.Dialogs.Shown, d => d.Kind == "Prompt");
+            Assert.IsType<HomeViewModel>(AppHarness.Top);
+        }
+
+        // Job 4 rules: the Admin app goes offline only after its delay when it goes to sleep, and
+        // a resume within the delay cancels that.
+        [Fact]
+        public void AdminAppGoesOfflineOnlyAfterItsDelay()
+        {
+            StartConnected(AppType.Admin, DeviceMock.AdminPassword);
+            // The 15 s before going offline, shortened here.
+            typeof(SyrovioFormsApp).GetField("_delayBeforeGoingOffline", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(Xamarin.Forms.Application.Current, TimeSpan.FromSeconds(0.5));
+
+            AndroidHost.PressHome();
+            AppHarness.Idle();
+            Assert.Equal(ControllerState.Online, Controller.State);
+            AndroidHost.OpenFromRecents();
+            MainLoop.RunUntilIdle(TimeSpan.FromSeconds(0.8));
+            Assert.Equal(ControllerState.Online, Controller.State);
+
+            AndroidHost.PressHome();
+            MainLoop.RunUntilIdle(TimeSpan.FromSeconds(0.8));
+            Assert.Equal(ControllerState.Offline, Controller.State);
+        }
+
+        // Job 4 rules: the User app goes offline at once when it goes to sleep; the resume then
+        // searches for the favourite device and reconnects.
+        [Fact]
+        public void UserAppGoesOfflineAtOnceAndReconnectsOnResume()
+        {
+            StartConnected(AppType.User, DeviceMock.UserPassword);
+
+            AndroidHost.PressHome();
+            AppHarness.Idle();
+            Assert.Equal(ControllerState.Offline, Controller.State);
+
+            AndroidHost.OpenFromRecents();
+            MainLoop.RunUntilIdle(TimeSpan.FromSeconds(1));
+            Assert.Equal(ControllerState.Online, Controller.State);
+            Assert.Equal("Hall", Controller.DeviceInfo.Name);
+        }
+
+        private static void StartConnected(AppType flavour, string password)
+        {
+            AppHarness.Start(flavour, radio: new SimulatedRadio());
+            Gates.Pass();
+            Connect("Hall", password);
+        }
+
+        // Job 5: Settings -> Language lists the languages; tapping the chosen one again applies it,
+        // which reloads the master-detail page, and the choice is kept for the next start.
+        [Fact]
+        public void LanguageIsChosenFromSettingsAndKept()
+        {
+            var home = AppHarness.Start(AppType.User);
+            Gates.Pass();
+            Select("Settings");
+            var settings = (SettingsViewModel)AppHarness.Top;
+            Assert.Equal("ENGLISH", settings.LanguageName);
+            settings.OpenLanguageViewCommand.Execute(null);
+            AppHarness.Idle();
+            var languages = (LanguageViewModel)AppHarness.Top;
+            Assert.Equal(new[] { "ENGLISH" }, languages.Languages.Select(l => l.Name));
+            var rootBefore = AppHarness.Presenter.RootMasterDetailPage;
+
+            var list = Child<ListView>(AppHarness.Presenter.TryGetTopmostView());
+            list.NotifyRowTapped(0, null);
+            list.NotifyRowTapped(0, null);
+            AppHarness.Idle();
+
+            Assert.NotSame(rootBefore, AppHarness.Presenter.RootMasterDetailPage);
+            Assert.IsType<HomeViewModel>(AppHarness.Top);
+            AppHarness.Start(AppType.User, home);
+            Assert.Equal("en", Mvx.Resolve<ISettings>().GetValueOrDefault("language", ""));
+            Assert.Equal("en", Mvx.Resolve<ILocalizationService>().CurrentLanguage.CultureInfo.Name);
+        }
+
+        // Job 6: Menu -> About shows its page; the licences and the privacy agreement open from it.
+        [Fact]
+        public void AboutShowsItsPageAndOpensLicencesAndPrivacyAgreement()
+        {
+            AppHarness.Start();
+            Gates.Pass();
+            Select("About");
+            var about = Assert.IsType<AboutViewModel>(AppHarness.Top);
+            var page = (HtmlWebViewSource)Child<WebView>(AppHarness.Presenter.TryGetTopmostView()).Source;
+            Assert.Contains("<h2>LUXeye</h2>", page.Html);
+
+            about.GoToLicensesCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Contains("Third-party licences", Assert.IsType<LicencesViewModel>(AppHarness.Top).ThirdPartyLicences);
+            AppHarness.Presenter.RootMasterDetailPage.Detail.Navigation.PopAsync();
+            AppHarness.Idle();
+            about.GoToPrivacyAgreementCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Contains("The LUXeye configuration app", Assert.IsType<PrivacyAgreementViewModel>(AppHarness.Top).PrivacyAgreement);
+        }
+
+        // Job 7: the Settings entries shown without a device and with a demo device, per flavour.
+        [Theory]
+        [InlineData(AppType.Admin, "Language|User info", "Language|User info|Notification filters|Password|Device info|Presentation mode")]
+        [InlineData(AppType.User, "Language", "Language")]
+        public void SettingsShowTheEntriesOfTheControllerState(AppType flavour, string offline, string demo)
+        {
+            AppHarness.Start(flavour);
+            Gates.Pass();
+            Select("Settings");
+            Assert.Equal(offline, SettingsEntries());
+
+            Select("List of devices");
+            ((AvailableDevicesListViewModel)AppHarness.Top).GoInDemoModeCommand.Execute(null);
+            AppHarness.Idle();
+            ((SelectEsmxTypeViewModel)AppHarness.Top).SelectLeDDeviceCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal(ControllerState.Demo, Controller.State);
+            Select("Settings");
+            Assert.Equal(demo, SettingsEntries());
+        }
+
+        private static string SettingsEntries()
+        {
+            var entries = (StackLayout)Child<ScrollView>(AppHarness.Presenter.TryGetTopmostView()).Content;
+            return string.Join("|", entries.Children.Where(e => e.IsVisible).Select(e => ((ListItemView)e).Title));
+        }
+
+        private static T Child<T>(Page page) => ((Grid)((ContentPage)page).Content).Children.OfType<T>().Single();
+
+        private static ILuxEyeController Controller => Mvx.Resolve<ILuxEyeControllerManager>().ActiveController;
+
+        private static void Connect(string name, string password)
+        {
+            Select("List of devices");
+            var device = ((AvailableDevicesListViewModel)AppHarness.Top).Devices.Single(d => d.Name == name);
+            AppHarness.Dialogs.Enqueue(password);
+            device.ToggleConnectionCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal(ControllerState.Online, Controller.State);
+        }
+
+        /// <summary>The app starts again as a new process on the same phone.</summary>
+        private static void Restart(AppType flavour, string home, IBluetoothLE radio)
+        {
+            typeof(MasterDetailViewModel).GetField("_isInitialized", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+            AppHarness.Start(flavour, home, radio: radio);
+        }
+
+        /// <summary>The user taps a menu entry.</summary>
+        private static void Select(string title)
+        {
+            var master = (ContentPage)AppHarness.Presenter.RootMasterDetailPage.Master;
+            Child<ListView>(master).SelectedItem = Menu.MenuItems.Single(i => i.Title == title);
+            AppHarness.Idle();
+        }
+    }
+
+    /// <summary>
+    /// The phone's radio as one run of the app sees it: a restart gets a new one over the same
+    /// devices, and the ended run hears nothing more from them.
+    /// </summary>
+    internal class ProcessRadio : IBluetoothLE, IAdapter
+    {
+        private readonly SimulatedRadio _radio;
+        private bool _ended;
+
+        public ProcessRadio(SimulatedRadio radio)
+        {
+            _radio = radio;
+            radio.DeviceDiscovered += (s, e) => { if (!_ended) DeviceDiscovered?.Invoke(this, e); };
+            radio.DeviceConnected += (s, e) => { if (!_ended) DeviceConnected?.Invoke(this, e); };
+            radio.DeviceDisconnected += (s, e) => { if (!_ended) DeviceDisconnected?.Invoke(this, e); };
+            radio.DeviceConnectionLost += (s, e) => { if (!_ended) DeviceConnectionLost?.Invoke(this, e); };
+            radio.ScanTimeoutElapsed += (s, e) => { if (!_ended) ScanTimeoutElapsed?.Invoke(this, e); };
+        }
+
+        public ProcessRadio Restart()
+        {
+            _ended = true;
+            return new ProcessRadio(_radio);
+        }
+
+        public BluetoothState State => _radio.State;
+        public bool IsAvailable => true;
+        public bool IsOn => true;
+        public IAdapter Adapter => this;
+        public event EventHandler<BluetoothStateChangedArgs> StateChanged { add { } remove { } }
+        public event EventHandler<DeviceEventArgs> DeviceDiscovered;
+        public event EventHandler<DeviceEventArgs> DeviceConnected;
+        public event EventHandler<DeviceEventArgs> DeviceDisconnected;
+        public event EventHandler<DeviceErrorEventArgs> DeviceConnectionLost;
+        public event EventHandler ScanTimeoutElapsed;
+        public bool IsScanning => _radio.IsScanning;
+        public IReadOnlyList<IDevice> DiscoveredDevices => _radio.DiscoveredDevices;
+        public Task StartScanningForDevicesAsync() => _radio.StartScanningForDevicesAsync();
+        public Task StopScanningForDevicesAsync() => _radio.StopScanningForDevicesAsync();
+        public Task ConnectToDeviceAsync(IDevice device) => _radio.ConnectToDeviceAsync(device);
+        public Task DisconnectDeviceAsync(IDevice device) => _radio.DisconnectDeviceAsync(device);
+        public Task<IDevice> ConnectToKnownDeviceAsync(Guid id, CancellationToken token) => _radio.ConnectToKnownDeviceAsync(id, token);
+    }
+
+    /// <summary>The first-start gates, passed as a user does: accept the agreement; in the Admin app enter a user.</summary>
+    internal static class Gates
+    {
+        internal static void Pass(string name = "Ada Lovelace", string company = "Works")
+        {
+            ((AgreementViewModel)AppHarness.Top).IAcceptCommand.Execute(null);
+            AppHarness.Idle();
+            if (AppHarness.Top is UserDetailsViewModel user)
+            {
+                user.Name = name;
+                user.Company = company;
+                user.SaveCommand.Execute(null);
+                AppHarness.Idle();
+            }
+        }
+    }
+}
