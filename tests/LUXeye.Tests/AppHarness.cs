@@ -31,8 +31,6 @@ namespace LUXeye.Tests
             if (radio != null)
                 CrossBluetoothLE.Current = radio;
             UserDialogs.Instance = new RecordingUserDialogs();
-            // The app's settings belong to the device home, not to the user running the tests.
-            Plugin.Settings.CrossSettings.FilePath = Path.Combine(home, "settings.json");
             var launcher = flavour == AppType.Admin ? typeof(Syrovio.LUXeye.Admin.SplashScreen) : typeof(Syrovio.LUXeye.User.SplashScreen);
             Launcher.Start(launcher, file, home);
             Idle();

@@ -9,8 +9,8 @@ using Syrovio.LUXeye.Core.Models.Device;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters.Errors;
 using Syrovio.LUXeye.Core.Resources;
+using Syrovio.LUXeye.Core.Utils.BleParameterHandling;
 using Syrovio.LUXeye.Core.ViewModels;
-using Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard;
 using Syrovio.LUXeye.Core.ViewModels.HomeTabViewModels;
 using Xamarin.Forms;
 using Xunit;
@@ -20,16 +20,21 @@ namespace LUXeye.Tests
 {
     // Jobs 13-16: the device section of Settings (device info, passwords, errors filter,
     // presentation mode) on a connected device.
-    public class DeviceSettingsJobsTests
+    public class DeviceSettingsJobsTests : IDisposable
     {
         private DeviceMock _device;
+
+        // The simulated devices answer at once; a real one needs its 200 ms before a read.
+        public DeviceSettingsJobsTests() => GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 10;
+
+        public void Dispose() => GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 200;
 
         // Job 13: the device info is read from the device; the edited name and description, kept to
         // the characters and lengths the app allows, go to the device and to the known-device row.
         [Fact]
         public void DeviceInfoEditIsWrittenToTheDeviceAndTheKnownDevice()
         {
-            ConnectOnline("Hall", States.IsNotFactoryNewAdminPwdUserPwd);
+            _device = SimulatedRadio.Simulation(Devices.OnlineController(new SimulatedRadio()).BleDevice);
             var info = Open<DeviceInfoViewModel>(s => s.OpenDeviceInfoViewCommand);
             Assert.Equal(("Hall", "Demo device", "4000000000028", "2.1.5", DeviceMock.AdminPassword, DeviceMock.UserPassword),
                 (info.Name, info.Description, info.DeviceInfo.Gtin, info.FwVersion, info.AdminPassword, info.UserPassword));
@@ -189,59 +194,29 @@ namespace LUXeye.Tests
             Assert.False(Shown());
         }
 
-        // The first-start gates of the Admin app: accept the agreement, enter the user.
-        private static void PassGates(SimulatedRadio radio = null)
-        {
-            AppHarness.Start(radio: radio);
-            ((AgreementViewModel)AppHarness.Top).IAcceptCommand.Execute(null);
-            AppHarness.Idle();
-            var user = (UserDetailsViewModel)AppHarness.Top;
-            user.Name = "Max";
-            user.Company = "Acme";
-            user.SaveCommand.Execute(null);
-            AppHarness.Idle();
-        }
-
-        private static void ShowMenu(string title)
-        {
-            Mvx.Resolve<MasterDetailViewModel>().MenuItems.First(m => m.Title == title).ActionCommand.Execute(null);
-            AppHarness.Idle();
-        }
-
-        private void ConnectDemo(EsmxType type)
-        {
-            PassGates();
-            ShowMenu(AppResources.ListOfDevices);
-            ((AvailableDevicesListViewModel)AppHarness.Top).GoInDemoModeCommand.Execute(null);
-            AppHarness.Idle();
-            var select = (SelectEsmxTypeViewModel)AppHarness.Top;
-            (type == EsmxType.Dali ? select.SelectLeDDeviceCommand : select.SelectLeSDeviceCommand).Execute(null);
-            AppHarness.Idle();
-            _device = (DeviceMock)Mvx.Resolve<ILuxEyeControllerManager>().ActiveController.BleDevice;
-        }
+        private void ConnectDemo(EsmxType type) =>
+            _device = (DeviceMock)Devices.DemoController(dali: type == EsmxType.Dali).BleDevice;
 
         // Connects through the device list as the Connect button does, answering the admin
         // password prompt when the device has one.
         private void ConnectOnline(string name, States state, Action<DeviceMock> prepare = null)
         {
-            PassGates(radio: new SimulatedRadio(state));
-            ShowMenu(AppResources.ListOfDevices);
-            var item = ((AvailableDevicesListViewModel)AppHarness.Top).Devices.Single(d => d.Name == name);
+            var item = Devices.DeviceList(radio: new SimulatedRadio(state)).Devices.Single(d => d.Name == name);
             _device = SimulatedRadio.Simulation(item.Device);
             prepare?.Invoke(_device);
             if (state == States.IsNotFactoryNewAdminPwdUserPwd)
                 AppHarness.Dialogs.Enqueue(DeviceMock.AdminPassword);
             item.ToggleConnectionCommand.Execute(null);
+            Assert.True(Devices.Until(() => Mvx.Resolve<ILuxEyeControllerManager>().ActiveController?.State == ControllerState.Online));
             AppHarness.Idle();
-            Assert.Equal(ControllerState.Online, Mvx.Resolve<ILuxEyeControllerManager>().ActiveController.State);
         }
 
         private static T Open<T>(Func<SettingsViewModel, System.Windows.Input.ICommand> entry) where T : BaseViewModel
         {
-            ShowMenu(AppResources.Settings);
+            var settings = (SettingsViewModel)Devices.Menu(AppResources.Settings);
             if (entry != null)
             {
-                entry((SettingsViewModel)AppHarness.Top).Execute(null);
+                entry(settings).Execute(null);
                 AppHarness.Idle();
             }
             return Assert.IsType<T>(AppHarness.Top);
