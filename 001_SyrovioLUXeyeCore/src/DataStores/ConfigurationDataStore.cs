@@ -52,6 +52,18 @@ namespace Syrovio.LUXeye.Core.DataStores
             return await this.Connection.FindAsync<Configuration>(c => c.Name.Equals(someKey));
         }
 
+        /// <summary>
+        /// The row is written through a copy; its new key goes back to the caller's instance, so
+        /// a later update of that instance finds the row.
+        /// </summary>
+        public override async Task InsertAsync(Configuration entity)
+        {
+            var persistable = this.CreatePersistableAdapter(entity);
+            await EnsureTableCreated;
+            await this.Connection.InsertAsync(persistable);
+            entity.Id = persistable.Id;
+        }
+
         public IReadOnlyList<Configuration> GetPresetConfigurations(EsmxType type)
         {
             // The first request for a type builds its preset list. Later calls return the same
