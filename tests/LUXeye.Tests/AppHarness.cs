@@ -31,6 +31,8 @@ namespace LUXeye.Tests
             if (radio != null)
                 CrossBluetoothLE.Current = radio;
             UserDialogs.Instance = new RecordingUserDialogs();
+            // A new process: nothing is handed over between view models yet.
+            BaseViewModel.MemoryCache.Clear();
             var launcher = flavour == AppType.Admin ? typeof(Syrovio.LUXeye.Admin.SplashScreen) : typeof(Syrovio.LUXeye.User.SplashScreen);
             Launcher.Start(launcher, file, home);
             Idle();

@@ -142,7 +142,9 @@ namespace LUXeye.Tests
             Generate(storage, Commissionings5);
             Assert.Equal("Add some devices before", AppHarness.Dialogs.Shown.Last().Message);
             Generate(storage, Devices5, "Generate 5 Configurations", Commissionings5, Project5);
-            Assert.Equal(new[] { 10, 5, 5, 1 }, Counts());
+            var counts = Counts();
+            Assert.Equal(new[] { 10, 5, 1 }, new[] { counts[0], counts[2], counts[3] });
+            Assert.InRange(counts[1], 1, 5); // a generated name may repeat, which the unique names refuse
             Assert.Equal(5, Db(() => Projects.LoadWithDevicesAsync(Db(Projects.LoadAllAsync)[0].Id)).Devices.Count);
             Assert.Equal(Project5, AppHarness.Dialogs.Shown.Last().Message);
 
@@ -156,6 +158,115 @@ namespace LUXeye.Tests
             var storage = Storage("Ada Lovelace");
             Assert.Equal(5, storage.StorageItems.Count);
             Assert.DoesNotContain(storage.StorageItems, i => i.Name == AppResources.GenerateDatabaseForTesting);
+        }
+
+        // Commissioning history: lists the records, a day filter narrows list and counts, an item opens device info and status, delete removes it.
+        [Fact]
+        public void CommissioningHistoryIsFilteredOpenedAndDeleted()
+        {
+            var storage = Storage();
+            Generate(storage, Devices5, Commissionings5, Commissionings5);
+            var all = Db(History.LoadAllAsync);
+            var history = Open<CommissioningsListViewModel>(storage, AppResources.StorageTitleCommissioningHistory);
+            Assert.Equal(all.Select(c => c.LastModified).OrderByDescending(d => d), history.Items.Select(i => i.Date));
+
+            var filter = Filter(history);
+            Assert.Equal("Found 10/10 results", filter.ResultStatus);
+            AppHarness.Dialogs.Enqueue(AppResources.Day);
+            filter.SelectPeriodCommand.Execute(null);
+            var day = all[3].LastModified.Date;
+            AppHarness.Dialogs.Enqueue(day);
+            filter.SelectFromCommand.Execute(null);
+            AppHarness.Idle();
+            var onThatDay = all.Where(c => c.LastModified.Date == day).ToList();
+            Assert.Equal($"Found {onThatDay.Count}/10 results", filter.ResultStatus);
+            filter.Close();
+            AppHarness.Idle();
+            Assert.True(history.IsFilterSet);
+            Assert.Equal(onThatDay.Select(c => c.Id).OrderBy(i => i), history.Items.Select(i => i.Commissioning.Id).OrderBy(i => i));
+
+            var item = history.Items[0];
+            AppHarness.Dialogs.Enqueue(AppResources.DeviceInfo);
+            var info = Tap<DeviceInfoViewModel>(item);
+            Assert.True(info.IsReadOnly);
+            Assert.Equal(item.Commissioning.DeviceInfo.Id, info.DeviceInfo.Id);
+            info.Close();
+            AppHarness.Idle();
+            AppHarness.Dialogs.Enqueue(AppResources.DeviceStatus);
+            Assert.Equal("NotificationInfoViewModel", Tap<BaseViewModel>(item).GetType().Name);
+            AppHarness.Top.Close();
+            AppHarness.Idle();
+
+            history.DeleteItemCommand.Execute(history.Items[0]);
+            AppHarness.Idle();
+            Assert.Equal(onThatDay.Count - 1, history.Items.Count);
+            Assert.Equal(9, Db(History.CountAllAsync));
+            history.ResetFilterCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.False(history.IsFilterSet);
+            Assert.Equal(9, history.Items.Count);
+        }
+
+        // The filter's period, device type, devices and projects narrow its count; reset counts all again; a device's info page shows only its commissionings.
+        [Fact]
+        public void FilterCriteriaNarrowTheCountAndADevicesInfoShowsOnlyItsCommissionings()
+        {
+            var storage = Storage();
+            Generate(storage, Project5, Project5, Commissionings5, Commissionings5);
+            var all = Db(History.LoadAllAsync);
+            var projectOf = Db(Mvx.Resolve<IKnownDeviceDataStore>().LoadAllAsync).ToDictionary(d => d.Id, d => d.ProjectId);
+            var history = Open<CommissioningsListViewModel>(storage, AppResources.StorageTitleCommissioningHistory);
+            var filter = Filter(history);
+            void Expect(Func<Commissioning, bool> match) => Assert.Equal($"Found {all.Count(match)}/10 results", filter.ResultStatus);
+
+            var last = all.Max(c => c.LastModified).Date;
+            AppHarness.Dialogs.Enqueue(AppResources.Period);
+            filter.SelectPeriodCommand.Execute(null);
+            AppHarness.Dialogs.Enqueue(last.AddDays(-200));
+            filter.SelectToCommand.Execute(null);
+            AppHarness.Idle();
+            Expect(c => c.LastModified < last.AddDays(-199));
+
+            AppHarness.Dialogs.Enqueue(AppResources.ESMDName);
+            filter.SelectDeviceTypeCommand.Execute(null);
+            AppHarness.Idle();
+            Expect(c => c.Type == EsmxType.Dali);
+
+            filter.ResetFilterCommand.Execute(null);
+            filter.SelectFromDevicesCommand.Execute(null);
+            AppHarness.Idle();
+            var pick = (SelectDeviceViewModel)AppHarness.Top;
+            Select(pick.Devices.Single(d => d.DeviceInfo.Id == all[0].DeviceId));
+            pick.OkCommand.Execute(null);
+            AppHarness.Idle();
+            Expect(c => c.DeviceId != all[0].DeviceId);
+
+            filter.ResetFilterCommand.Execute(null);
+            filter.SelectProjectsCommand.Execute(null);
+            AppHarness.Idle();
+            var projects = (SelectProjectViewModel)AppHarness.Top;
+            var dropped = projects.Projects.Single(p => p.Project.Id == projectOf[all[0].DeviceId]);
+            Select(dropped);
+            projects.OkCommand.Execute(null);
+            AppHarness.Idle();
+            Expect(c => projectOf[c.DeviceId] != dropped.Project.Id);
+            filter.ResetFilterCommand.Execute(null);
+            AppHarness.Idle();
+            Expect(c => true);
+            filter.Close();
+            AppHarness.Idle();
+            history.Close();
+            AppHarness.Idle();
+
+            var device = Open<DevicesListViewModel>(storage, AppResources.StorageTitleListOfDevices).Items.Single(i => i.DeviceInfo.Id == all[0].DeviceId);
+            var info = Tap<DeviceInfoViewModel>(device);
+            Assert.Equal(all.Count(c => c.DeviceId == all[0].DeviceId).ToString(), info.CommissioningsCount);
+            info.OpenCommissioningsCommand.Execute(null);
+            AppHarness.Idle();
+            var own = (CommissioningsListViewModel)AppHarness.Top;
+            Assert.False(own.ShowFilterUi);
+            Assert.Equal(info.CommissioningsCount, own.Items.Count.ToString());
+            Assert.All(own.Items, i => Assert.Equal(all[0].DeviceId, i.Commissioning.DeviceId));
         }
 
         private static StorageViewModel Storage(string user = "Test Syrovio")
@@ -173,6 +284,7 @@ namespace LUXeye.Tests
                 AppHarness.Dialogs.Enqueue(action);
                 storage.StorageItems.Last().ClickItemCommand.Execute(null);
                 AppHarness.Idle();
+                Devices.Until(() => !AppHarness.Dialogs.IsLoading);
             }
         }
 
@@ -185,6 +297,7 @@ namespace LUXeye.Tests
         {
             item.ClickItemCommand.Execute(null);
             AppHarness.Idle();
+            Devices.Until(() => !AppHarness.Dialogs.IsLoading);
             return (T)AppHarness.Top;
         }
 
@@ -196,7 +309,16 @@ namespace LUXeye.Tests
             ((TapGestureRecognizer)row.Children.OfType<Image>().First().GestureRecognizers[0]).Command.Execute(null);
         }
 
+        private static CommissioningFilterViewModel Filter(CommissioningsListViewModel history)
+        {
+            history.OpenFilterCommand.Execute(null);
+            AppHarness.Idle();
+            return (CommissioningFilterViewModel)AppHarness.Top;
+        }
+
         private static IProjectDataStore Projects => Mvx.Resolve<IProjectDataStore>();
+
+        private static ICommissioningDataStore History => Mvx.Resolve<ICommissioningDataStore>();
 
         private static int[] Counts() => new[]
         {
