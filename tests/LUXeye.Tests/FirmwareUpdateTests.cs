@@ -14,7 +14,6 @@ using Syrovio.LUXeye.Core.Utils;
 using Syrovio.LUXeye.Core.Utils.BleParameterHandling;
 using Syrovio.LUXeye.Core.ViewModels;
 using Syrovio.LUXeye.Core.ViewModels.HomeTabViewModels;
-using Syrovio.LUXeye.Core.ViewModels.ItemViewModels;
 using Xamarin.Forms;
 using Xunit;
 
@@ -35,6 +34,8 @@ namespace LUXeye.Tests
 
         public void Dispose() => GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 200;
 
+        // Job 36: on 2.2.5 the item offers 2.3.0; Start sends the 129 blocks with progress, the
+        // status CRC16 holds, the perform-update command follows and the success text shows.
         [Fact]
         public void NotificationOffersTheNewFirmwareAndStartSendsItBlockByBlock()
         {
@@ -52,8 +53,8 @@ namespace LUXeye.Tests
             Press(AppResources.StartUpdate);
             Until(() => Texts().Contains(AppResources.FirmwareTransmissionSuccessful));
 
-            Assert.Contains("0.78%", progress);
-            Assert.Contains("100.00%", progress);
+            Assert.Contains(string.Format("{0:F}%", 100d / 129), progress);
+            Assert.Contains(string.Format("{0:F}%", 100d), progress);
             Assert.Equal(Image, device.Received);
             Assert.True(device.Storage.ContainsKey(0x0803));
         }
@@ -79,7 +80,7 @@ namespace LUXeye.Tests
 
             var item = FirmwareItem();
             Assert.Equal(AppResources.ResumeFwUpdate, item.Name);
-            Assert.Contains("50.00", item.Description);
+            Assert.Contains(50f.ToString("F"), item.Description);
             item.OnResolveCommand.Execute(null);
             Until(() => AppHarness.Screen.Contains("SearchingDeviceView"));
 
@@ -113,7 +114,7 @@ namespace LUXeye.Tests
             Until(() => asked == 1);
 
             Press(AppResources.StopUpdating);
-            Until(() => Texts().Contains(string.Format(AppResources.FirmWareResumeStatus, "50.00")));
+            Until(() => Texts().Contains(string.Format(AppResources.FirmWareResumeStatus, 50f.ToString("F"))));
             Assert.False(Mvx.Resolve<IImprovedFirmwareUpdateService>().IsUpdating);
             Press(AppResources.StartUpdate);
             Until(() => Texts().Contains(AppResources.FwTransmissionError));
@@ -150,13 +151,7 @@ namespace LUXeye.Tests
         private static FirmwareDevice Connect(Version version, byte[] fileInfo = null)
         {
             _radio = new SimulatedRadio();
-            AppHarness.Start(radio: _radio);
-            Gates.Pass();
-
-            Open(AppResources.ListOfDevices);
-            var list = (AvailableDevicesListViewModel)AppHarness.Top;
-            DeviceViewModel hall = null;
-            Until(() => (hall = list.Devices.FirstOrDefault(d => d.Name == "Hall")) != null);
+            var hall = Devices.DeviceList(radio: _radio).Devices.First(d => d.Name == "Hall");
             _hall = hall.Device;
             var device = new FirmwareDevice(SimulatedRadio.Simulation(_hall), version);
             device.Storage[0x0800] = fileInfo ?? new byte[16];
@@ -166,18 +161,10 @@ namespace LUXeye.Tests
             return device;
         }
 
-        private static void Open(string menuEntry)
-        {
-            var menu = Mvx.Resolve<MasterDetailViewModel>();
-            menu.SelectedMenuItem = menu.MenuItems.First(m => m.Title == menuEntry);
-            AppHarness.Idle();
-        }
-
         /// <summary>Menu, Settings, the user profile: another name and company, saved.</summary>
         private static void SwitchUser(string name, string company)
         {
-            Open(AppResources.Settings);
-            ((SettingsViewModel)AppHarness.Top).OpenUserInfoViewCommand.Execute(null);
+            ((SettingsViewModel)Devices.Menu(AppResources.Settings)).OpenUserInfoViewCommand.Execute(null);
             AppHarness.Idle();
             var profile = (UserDetailsViewModel)AppHarness.Top;
             profile.Name = name;
@@ -201,16 +188,7 @@ namespace LUXeye.Tests
             return new BinaryReader(stream).ReadBytes((int)stream.Length);
         }
 
-        /// <summary>Runs the main loop until <paramref name="done"/>.</summary>
-        private static void Until(Func<bool> done)
-        {
-            var end = DateTime.Now.AddSeconds(8);
-            while (!done())
-            {
-                Assert.True(DateTime.Now < end, "Timed out; the app shows:\n" + AppHarness.Screen);
-                MainLoop.RunUntilIdle(TimeSpan.FromMilliseconds(300), TimeSpan.FromMilliseconds(20));
-            }
-        }
+        private static void Until(Func<bool> done) => Assert.True(Devices.Until(done, 8), "Timed out; the app shows:\n" + AppHarness.Screen);
 
         // --- the update page as the user sees it: the texts and buttons shown ---
 
