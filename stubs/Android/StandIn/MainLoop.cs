@@ -21,10 +21,16 @@ namespace Android.StandIn
 
         /// <summary>
         /// Makes the calling thread the main thread: posted work runs there, and awaits started
-        /// there come back to it.
+        /// there come back to it. Work and timers left by an earlier run are dropped: this is a
+        /// new process.
         /// </summary>
         public static void Attach()
         {
+            lock (Gate)
+            {
+                Queue.Clear();
+                Timers.Clear();
+            }
             Thread = Thread.CurrentThread;
             SynchronizationContext.SetSynchronizationContext(new MainLoopSynchronizationContext());
         }
