@@ -36,8 +36,8 @@ namespace LUXeye.Tests
         {
             _device = SimulatedRadio.Simulation(Devices.OnlineController(new SimulatedRadio()).BleDevice);
             var info = Open<DeviceInfoViewModel>(s => s.OpenDeviceInfoViewCommand);
-            Assert.Equal(("Hall", "Demo device", "4000000000028", "2.1.5", DeviceMock.AdminPassword, DeviceMock.UserPassword),
-                (info.Name, info.Description, info.DeviceInfo.Gtin, info.FwVersion, info.AdminPassword, info.UserPassword));
+            Assert.Equal(("Hall", "Demo device", "4000000000028", "2.1.5", "1.0.0", DeviceMock.AdminPassword, DeviceMock.UserPassword),
+                (info.Name, info.Description, info.DeviceInfo.Gtin, info.FwVersion, info.DeviceInfo.HwVersion, info.AdminPassword, info.UserPassword));
             Assert.Equal(Text(DeviceInfoPropertyIds.SerialNumber), info.DeviceInfo.SerialNumber);
 
             info.Name = "Stair\u00e4 well north side";
