@@ -9,6 +9,7 @@ using Syrovio.LUXeye.Core.Models.Device;
 using Syrovio.LUXeye.Core.Models.Device.Configuration;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Utils.BleParameterHandling;
+using Syrovio.LUXeye.Core.Controls;
 using Syrovio.LUXeye.Core.ViewModels;
 using Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard;
 using Syrovio.LUXeye.Core.Views;
@@ -124,6 +125,10 @@ namespace LUXeye.Tests
             Assert.True(editor.IsLightSensorGroupModified);
             Assert.False(editor.IsMotionDetectionGroupModified);
             Assert.True(editor.CanSave);
+            var markers = Descendants(AppHarness.Presenter.TryGetTopmostView()).OfType<ModifyMarkerLabel>();
+            // name, description, light sensor and motion groups (the advanced group differs from
+            // the preset on the simulated LUXeye D: its push button dims)
+            Assert.Equal(new[] { false, false, true, false }, markers.Take(4).Select(m => m.IsVisible));
 
             var level = Run<SwitchOnLevelViewModel>(editor.SetManuallyCommand);
             level.LightLevel = 40;
@@ -190,11 +195,10 @@ namespace LUXeye.Tests
             var select = Run<SelectConfigurationViewModel>(editor.SelectBasisConfigurationCommand);
             Assert.Equal(new[] { 6, 1 }, select.ProfileList.Select(g => g.Count));
             AppHarness.Dialogs.Enqueue(true);
-            select.SelectedProfile = select.ProfileList[0].First(p => p.Configuration.Name == nameof(ProfileType.Corridors));
-            AppHarness.Idle();
+            Choose(nameof(ProfileType.Corridors));
 
             Assert.Same(editor, AppHarness.Top);
-            Assert.Contains(AppHarness.Dialogs.Shown, d => d.Title == AppResources.ConfirmApplyProfile);
+            Assert.Single(AppHarness.Dialogs.Shown, d => d.Title == AppResources.ConfirmApplyProfile);
             Assert.Equal(nameof(ProfileType.Corridors), Encoding.UTF8.GetString(device.PropertyStorage[0x0300]).TrimEnd('\0'));
             Assert.Equal(300, Stored(device, 0x05, 0x00, 2));
             Assert.Equal(ProfileType.Corridors.GetLocalizedProfileTypeName(), editor.CurrentConfigurationName);
@@ -259,5 +263,167 @@ namespace LUXeye.Tests
             var row = Await(Store.LoadAllAsync()).Single();
             Assert.Equal(("Mine", "Kept", (ushort)80), (row.Name, row.Description, row.RegulationValue));
         }
+    
+        // Job 21: auto-calibration asks, then starts the device's calibration (the configuration
+        // is read again after the device's 7 s).
+        [Fact]
+        public void AutoCalibrationStartsTheDevicesCalibration()
+        {
+            var device = (DeviceMock)Devices.DemoController().BleDevice;
+            var editor = LocalParameters();
+            AppHarness.Dialogs.Enqueue(true);
+
+            editor.AutoCalibrateCommand.Execute(null);
+            AppHarness.Idle();
+
+            Assert.Contains(AppHarness.Dialogs.Shown, d => d.Title == AppResources.AutoCalibrationTitle);
+            Assert.Equal(1, Stored(device, 0x02, 0x02));
+            Assert.Equal(AppResources.PleaseWait, AppHarness.Dialogs.LoadingTitle);
+        }
+
+        // Job 21: the advanced calibration of a LUXeye D writes the chosen level (at least 10) as
+        // regulation value; a negative calculated value on closing leaves it.
+        [Fact]
+        public void AdvancedCalibrationWritesTheChosenRegulationValue()
+        {
+            var device = (DeviceMock)Devices.DemoController().BleDevice;
+            device.PropertyStorage[0x0708] = BitConverter.GetBytes(-1);
+            var editor = LocalParameters();
+
+            var advanced = Run<AdvancedLightCalibrationViewModel>(editor.AdvancedCommand);
+            Devices.Until(() => !AppHarness.Dialogs.IsLoading);
+            advanced.LightLevel = 4;
+            advanced.SaveCommand.Execute(null);
+            Devices.Until(() => false, 1);
+
+            Assert.Same(editor, AppHarness.Top);
+            Assert.Equal(1, Stored(device, 0x02, 0x02));
+            Assert.Equal(10, Stored(device, 0x05, 0x02, 2));
+        }
+
+        // Job 21: the advanced calibration of a LUXeye S shows its two limits in percent pickers.
+        [Fact]
+        public void AdvancedCalibrationOfALuxEyeSShowsItsLimits()
+        {
+            Devices.DemoController(dali: false);
+            var editor = LocalParameters();
+
+            var advanced = Run<AdvancedLightCalibrationLuxEyeSViewModel>(editor.AdvancedCommand);
+            var page = AppHarness.Presenter.MvxFormsApp.MainPage.Navigation.ModalStack.Last();
+            Assert.Equal(new[] { 100, 125 }, Descendants(page).OfType<PercentPicker>().Select(p => p.Percent));
+
+            advanced.SaveCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Same(editor, AppHarness.Top);
+        }
+
+        // Job 22: the motion test asks, starts the device's PIR test and shows its dialog until
+        // Stop, which stops the test; "stop test mode" sets the switch-off delay back to 900 s.
+        [Fact]
+        public void MotionTestRunsUntilStopped()
+        {
+            var device = (DeviceMock)Devices.DemoController().BleDevice;
+            var editor = LocalParameters();
+            AppHarness.Dialogs.Enqueue(true);
+
+            editor.MotionDetectionTestCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Contains(AppHarness.Dialogs.Shown, d => d.Title == AppResources.MotionDetectionTestTitle);
+            Assert.Equal(1, Stored(device, 0x02, 0x03));
+            Assert.Equal(AppResources.MotionDetectionTestActive, AppHarness.Dialogs.LoadingTitle);
+            Assert.False(device.PropertyStorage.ContainsKey(0x0204));
+
+            AppHarness.Dialogs.PressCancel();
+            AppHarness.Idle();
+            Assert.Equal(1, Stored(device, 0x02, 0x04));
+            Assert.False(AppHarness.Dialogs.IsLoading);
+
+            editor.SwitchOffDelayValue.Value = 32767;
+            AppHarness.Idle();
+            Assert.True(editor.IsTestMode);
+            editor.StopTestModeCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal(900, Stored(device, 0x05, 0x00, 2));
+            Assert.False(editor.IsTestMode);
+        }
+
+        // Storage → My configurations, with the given profiles stored, offline.
+        private static ManageConfigurationsViewModel MyConfigurations(params string[] names)
+        {
+            AppHarness.Start();
+            Devices.PastGates();
+            foreach (var name in names)
+                Await(Store.InsertAsync(new Configuration(ProfileType.Corridors, EsmxType.Switch) { Name = name }).ContinueWith(t => 0));
+            var storage = Assert.IsType<StorageViewModel>(Devices.Menu(AppResources.Storage));
+            return Run<ManageConfigurationsViewModel>(storage.StorageItems.First(i => i.Name == AppResources.MyConfigurations).ClickItemCommand);
+        }
+
+        // Job 23: + → type → starting profile → edit → save as: a new row; without a change
+        // saving is not offered.
+        [Fact]
+        public void ANewProfileIsMadeOffline()
+        {
+            var list = MyConfigurations();
+
+            var type = Run<SelectEsmxTypeViewModel>(list.AddNewConfigurationCommand);
+            var start = Run<SelectConfigurationViewModel>(type.SelectLeDDeviceCommand);
+            Assert.Equal(new[] { 6 }, start.ProfileList.Select(g => g.Count));
+            Choose(nameof(ProfileType.Stairs));
+            var editor = Assert.IsType<ConfigurationViewModel>(AppHarness.Top);
+            Assert.Equal(ProfileType.Stairs.GetLocalizedProfileTypeName(), editor.CurrentConfigurationName);
+            Assert.False(editor.CanSave);
+            Assert.False(editor.SaveCommand.CanExecute(null));
+
+            editor.StandByTime.Value = 120;
+            Assert.True(editor.IsAdvancedSettingsGroupModified);
+            var saveAs = Run<SaveConfigurationViewModel>(editor.SaveCommand);
+            saveAs.Name = "Stairs B";
+            saveAs.SaveCommand.Execute(null);
+            AppHarness.Idle();
+
+            Assert.Same(list, AppHarness.Top);
+            var row = Await(Store.LoadAsync("Stairs B"));
+            Assert.Equal((EsmxType.Dali, (ushort)50, (ushort)120), (row.Type, row.StandByLevel, row.StandByTime));
+            Assert.Equal(new[] { "Stairs B" }, list.Items.Select(i => i.Name));
+        }
+
+        // Job 24: the profiles are listed by name and searched; one or the selected ones are
+        // deleted from the store.
+        [Fact]
+        public void MyConfigurationsListsSearchesAndDeletesProfiles()
+        {
+            var list = MyConfigurations("Stairs B", "Alpha", "Office", "Hall");
+
+            Assert.Equal(new[] { "Alpha", "Hall", "Office", "Stairs B" }, list.Items.Select(i => i.Name));
+            list.SearchText = "OFF";
+            Assert.Equal(new[] { "Office" }, list.Items.Select(i => i.Name));
+            list.SearchText = "";
+
+            list.DeleteItemCommand.Execute(list.Items[0]);
+            AppHarness.Idle();
+            foreach (var item in list.Items.Skip(1))
+            {
+                item.SetSelected(true);
+                item.SelectItemAction(item);
+            }
+            Assert.True(list.ShowDeleteToolBarItem);
+            list.DeleteSelectedItemsCommand.Execute(null);
+            AppHarness.Idle();
+
+            Assert.Equal(new[] { "Hall" }, list.Items.Select(i => i.Name));
+            Assert.Equal(new[] { "Hall" }, Await(Store.LoadAllAsync()).Select(c => c.Name));
+        }
+
+        // Taps the profile in the list of the select-configuration page shown.
+        private static void Choose(string name)
+        {
+            var page = AppHarness.Presenter.TryGetTopmostView();
+            var profiles = ((SelectConfigurationViewModel)page.BindingContext).ProfileList.SelectMany(g => g);
+            Descendants(page).OfType<ListView>().Single().SelectedItem = profiles.First(p => p.Configuration.Name == name);
+            AppHarness.Idle();
+        }
+
+        private static System.Collections.Generic.IEnumerable<Element> Descendants(Element element) =>
+            ((IElementController)element).LogicalChildren.SelectMany(child => new[] { child }.Concat(Descendants(child)));
     }
 }
