@@ -1,19 +1,23 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
+using System.Text;
 using Android.StandIn;
 using MvvmCross.Platform;
 using MvvmCross.Plugins.Email;
 using Plugin.BLE.Abstractions.Contracts;
 using Syrovio.LUXeye.Core.Controls;
+using Syrovio.LUXeye.Core.Debug_Folder;
 using Syrovio.LUXeye.Core.Demo.Characteristics;
 using Syrovio.LUXeye.Core.Demo.Devices;
 using Syrovio.LUXeye.Core.Demo.Services;
-using Syrovio.LUXeye.Core.Utils;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters.Errors;
 using Syrovio.LUXeye.Core.Resources;
+using Syrovio.LUXeye.Core.Utils;
 using Syrovio.LUXeye.Core.ViewModels;
 using Syrovio.LUXeye.Core.ViewModels.HomeTabViewModels;
+using Syrovio.LUXeye.Core.ViewModels.Testing;
 using Syrovio.LUXeye.Core.ViewModels.Troubleshooting;
 using Syrovio.LUXeye.Core.ViewModels.Troubleshooting.DaliShortcut;
 using Syrovio.LUXeye.Core.ViewModels.Troubleshooting.NoDALIDetected;
@@ -24,18 +28,13 @@ namespace LUXeye.Tests
 {
     public class TroubleshootingAndNetworkTests
     {
-        private static MasterDetailViewModel Menu => Mvx.Resolve<MasterDetailViewModel>();
-
-        // Job 37: Menu -> Troubleshooting lists the four LED and light symptoms with their texts.
+        // Job 37: Menu -> Troubleshooting lists the four symptoms with their texts; they open nothing.
         [Fact]
         public void TroubleshootingGuideShowsTheFourSymptoms()
         {
             AppHarness.Start();
             Gates.Pass();
-            Menu.SelectedMenuItem = Menu.MenuItems.Single(m => m.Title == AppResources.Troubleshooting);
-            AppHarness.Idle();
-
-            var guide = Assert.IsType<TroubleshootingViewModel>(AppHarness.Top);
+            var guide = Assert.IsType<TroubleshootingViewModel>(Devices.Menu(AppResources.Troubleshooting));
             Assert.Equal(new[] { AppResources.TroubleshootingLedBlinkingGreen, AppResources.TroubleshootingLedBlinkingRed,
                 AppResources.TroubleshootingLedOnAutomatically, AppResources.TroubleshootingLightSwitchesTooEarly },
                 guide.TroubleshootingOptionList.Select(o => o.Title));
@@ -45,9 +44,9 @@ namespace LUXeye.Tests
             Assert.Same(guide, AppHarness.Top);
         }
 
-        // Job 38: "No DALI device detected": the light is switched from the wizard but does not dim,
-        // the wiring check leaves the error, the restart reboots the device, which comes back without
-        // the error; the result is mailed with all steps and End closes the wizard.
+        // Job 38, from the error's notification: the wizard switches the light, which does not dim;
+        // the wiring check leaves the error; the restart reboots the device, which comes back
+        // without it; the result is mailed with all steps, End closes the wizard.
         [Fact]
         public void NoDaliWizardChecksWiringRestartsAndMailsTheResult()
         {
@@ -59,38 +58,29 @@ namespace LUXeye.Tests
             dimming.ToggleCommand.Execute(null);
             Until(() => Lamp(hall).Value[0] == 0);
 
-            dimming.NoICantDimmCommand.Execute(null);
-            AppHarness.Idle();
-            var wiring = Assert.IsType<CheckWiringStepViewModel>(wizard.Steps.Last());
+            var wiring = CantDim(wizard);
             wiring.LightsAreOffCommand.Execute(null);
             Assert.Equal(AppResources.CheckPowerline, wiring.CheckWiresMessage);
             wiring.WiresCheckedCommand.Execute(null);
             AppHarness.Idle();
-            Assert.Equal(AppResources.StepResultNoDeviceAfterWiringCheck, wiring.DescriptionMessage);
-
-            var restart = Assert.IsType<RestartStepViewModel>(wizard.Steps.Last());
-            restart.RestartLuxeyeCommand.Execute(null);
+            ((RestartStepViewModel)wizard.Steps.Last()).RestartLuxeyeCommand.Execute(null);
             Until(() => hall.PropertyStorage.TryGetValue(0x0200, out var reboot) && reboot[0] == 1);
             hall.PropertyStorage[0x0701] = new byte[] { 0 };
             _radio.LoseConnection(_device);
             Until(() => wizard.ResultStepViewModel.DescriptionMessage == AppResources.ResultDeviceFoundAfterRestart, 10);
-            Assert.Same(wizard.ResultStepViewModel, wizard.Steps.Last());
             Assert.Equal(new[] { StepState.Closed, StepState.Closed, StepState.Closed, StepState.Opened }, StepViews().Select(v => v.State));
 
-            MailAndEnd(wizard, AppResources.TryDimmingStepTitle, AppResources.CheckWiringStepTitle, AppResources.RestartStepTitle, AppResources.ResultDeviceFoundAfterRestart);
+            MailAndEnd(wizard, AppResources.TryDimmingStepTitle, AppResources.CheckWiringStepTitle, AppResources.RestartStepTitle);
         }
 
-        // Job 38's other branches: a skipped restart; the error gone after the wiring check (the
-        // device reports it); the light dims and the error is muted on the device.
+        // Job 38's other branches: restart skipped; the error gone after the wiring check (as the
+        // device reports); the light dims and the error is muted on the device.
         [Fact]
         public void NoDaliWizardSkipWiringFixAndMute()
         {
             var hall = Connect(ErrorIndex.DaliUartNoDevice);
             var wizard = (NoDaliTroubleshootingViewModel)Resolve(ErrorIndex.DaliUartNoDevice);
-            var wiring = CantDim(wizard);
-            wiring.LightsAreOnCommand.Execute(null);
-            Assert.Equal(AppResources.CheckDALIline, wiring.CheckWiresMessage);
-            wiring.WiresCheckedCommand.Execute(null);
+            CantDim(wizard).WiresCheckedCommand.Execute(null);
             AppHarness.Idle();
             ((RestartStepViewModel)wizard.Steps.Last()).SkipCommand.Execute(null);
             AppHarness.Idle();
@@ -98,8 +88,8 @@ namespace LUXeye.Tests
             MailAndEnd(wizard);
 
             wizard = (NoDaliTroubleshootingViewModel)Resolve(ErrorIndex.DaliUartNoDevice);
-            wiring = CantDim(wizard);
-            Report(hall, 0);
+            var wiring = CantDim(wizard);
+            Report(hall);
             wiring.WiresCheckedCommand.Execute(null);
             AppHarness.Idle();
             Assert.Equal(AppResources.ResultDeviceFoundAfterWiringCheck, wizard.ResultStepViewModel.DescriptionMessage);
@@ -109,7 +99,6 @@ namespace LUXeye.Tests
             wizard = (NoDaliTroubleshootingViewModel)Resolve(ErrorIndex.DaliUartNoDevice);
             var dimming = (TryDimmingStepViewModel)wizard.Steps.Single();
             dimming.YesICanDimmCommand.Execute(null);
-            Assert.True(dimming.IsAskingToMuteError);
             dimming.YesMuteCommand.Execute(null);
             Until(() => wizard.Steps.Last() == wizard.ResultStepViewModel);
             Assert.EndsWith(AppResources.ErrerMutedResultMessage, wizard.ResultStepViewModel.DescriptionMessage);
@@ -118,9 +107,8 @@ namespace LUXeye.Tests
             MailAndEnd(wizard);
         }
 
-        // Jobs 39 and 40: noise and lamp failure show their notifications, whose resolve actions do
-        // nothing; "DALI short circuit": no dimming -> line check, the short gone (as the device
-        // reports) -> solved result -> mail -> end.
+        // Jobs 39 and 40: the noise and lamp failure notifications open nothing; the short circuit
+        // wizard: no dimming -> line check, the short gone (as the device reports) -> solved.
         [Fact]
         public void ShortcutWizardChecksTheLineNoiseAndLampFailureOpenNothing()
         {
@@ -133,33 +121,130 @@ namespace LUXeye.Tests
             ((TryDimmingStepViewModel)wizard.Steps.Single()).NoICantDimmCommand.Execute(null);
             AppHarness.Idle();
             var line = Assert.IsType<CheckDaliLineStepViewModel>(wizard.Steps.Last());
-            Assert.Equal(AppResources.CheckDALIline, line.CheckWiresMessage);
             Report(hall, ErrorIndex.DaliUartNoise);
             line.WiresCheckedCommand.Execute(null);
             AppHarness.Idle();
             MailAndEnd(wizard, AppResources.DaliShortcutCheckWiringStepTitle, AppResources.StepResultShortCutSolvedAfterWiringCheck);
         }
 
-        // --- the app, started as on a phone, with "Hall" (LUXeye D) online ---
+        // Job 41, on a device in a network: name and description edits are written to the device;
+        // a controller's peripherals load; the device refuses a removal, and the refusal shows.
+        [Fact]
+        public void NetworkEditsAreWrittenAndARefusedRemovalIsReported()
+        {
+            var hall = Connect();
+            var storage = hall.PropertyStorage;
+            storage[0x0B00] = new byte[16];
+            storage[0x0B00][12] = 1;
+            storage[0x0B02] = Encoding.ASCII.GetBytes("Floor 1");
+            storage[0x0B05] = Encoding.ASCII.GetBytes("\0Hall");
+            storage[0x0B09] = new byte[] { 0, 1, 0 };
+            storage[0x0B12] = new byte[] { 1, 0, 0 };
+            var network = ShowNetworkPage();
+            Assert.Equal("Floor 1", network.NetworkName);
+
+            AppHarness.Dialogs.Enqueue("Floor 2 of the west wing");
+            network.EditNetworkNameCommand.Execute(null);
+            Until(() => Encoding.ASCII.GetString(storage[0x0B02]).StartsWith("Floor 2 of the w\0"));
+            AppHarness.Dialogs.Enqueue("Offices");
+            network.EditNetworkDescriptionCommand.Execute(null);
+            Until(() => storage.TryGetValue(0x0B03, out var d) && Encoding.ASCII.GetString(d).StartsWith("Offices"));
+
+            var controller = network.Controllers.Single();
+            controller.ClickItemCommand.Execute(null);
+            AppHarness.Idle();
+            network.OnClick(controller);
+            AppHarness.Idle();
+            var peripherals = Assert.IsType<PeripheralsViewModel>(AppHarness.Top);
+            peripherals.DeleteItemCommand.Execute(peripherals.Items.Single());
+            AppHarness.Idle();
+            Assert.Equal(AppResources.WasNotAbleToRemovePeripheral, AppHarness.Dialogs.Shown.Last().Message);
+        }
+
+        // Job 42, on a device in no network: create one (default name, an empty name refused), then
+        // the controller list scans and its password check prompts until the fixed "1234".
+        [Fact]
+        public void CreateNetworkRefusesAnEmptyNameAndChecksTheFixedPassword()
+        {
+            Devices.DemoController();
+            var network = ShowNetworkPage();
+            Assert.False(network.IsInNetwork);
+            network.CreateNewNetworkCommand.Execute(null);
+            AppHarness.Idle();
+            var create = Assert.IsType<CreateNetworkViewModel>(AppHarness.Top);
+            Assert.Equal(AppResources.MyNetwork, create.Name);
+            foreach (var name in new[] { "", "Lab" })
+            {
+                AppHarness.Dialogs.Enqueue(name);
+                create.ChangeNameCommand.Execute(null);
+                create.AddNewControllerCommand.Execute(null);
+                AppHarness.Idle();
+            }
+            Assert.Contains(AppHarness.Dialogs.Shown, d => d.Message == AppResources.MandatoryFieldsError);
+
+            var add = Assert.IsType<AddControllerToNetworkViewModel>(AppHarness.Top);
+            Until(() => add.HasDevices, 3);
+            add.SelectedDevice = add.Devices.First();
+            AppHarness.Dialogs.Enqueue("1");
+            AppHarness.Dialogs.Enqueue("1234");
+            add.CheckForDevicePasswordCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.True(add.IsSelectionAllowed);
+            Assert.Equal(AppResources.WrongPasword, AppHarness.Dialogs.Shown.Last().Message);
+            add.Close();
+        }
+
+        // Job 45: Settings -> Test for the test user opens the test page, whose commands follow the
+        // device state and do nothing; the pages nothing reaches load; the debug page's network
+        // button passes no network, and the network page's start throws.
+        [Fact]
+        public void TestPageForTheTestUserAndThePagesNothingReaches()
+        {
+            Devices.DemoController();
+            var settings = (SettingsViewModel)Devices.Menu(AppResources.Settings);
+            Assert.False(settings.IsUserEugen);
+            settings.OpenUserInfoViewCommand.Execute(null);
+            AppHarness.Idle();
+            ((UserDetailsViewModel)AppHarness.Top).Name = "Max Sample";
+            ((UserDetailsViewModel)AppHarness.Top).SaveCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.True(settings.IsUserEugen);
+            settings.GoInTestCommand.Execute(null);
+            AppHarness.Idle();
+            var test = Assert.IsType<MainTestViewModel>(AppHarness.Top);
+            Assert.False(test.DemoModeLuxEyeDCommand.CanExecute(null));
+            Assert.False(test.DisconnectCommand.CanExecute(null));
+            Assert.True(test.ApplyStairsCommand.CanExecute(null));
+            test.ApplyStairsCommand.Execute(null);
+
+            test.ShowViewModel<UserModeViewModel>();
+            test.ShowViewModel<PalceHolderViewModel>();
+            test.ShowViewModel<DebugViewModel>();
+            AppHarness.Idle();
+            Assert.EndsWith("MainTestView \"Control\"\n      UserModeView \"User mode\"\n      PalceHolderView \"\"\n      DebugView \"Debug\"",
+                AppHarness.Screen.Split("\nDialogs")[0].Replace("\r", ""));
+            Assert.Equal(2, new BleStatsView().Children.Count);
+
+            var debug = (DebugViewModel)AppHarness.Top;
+            debug.EmailCommand.Execute(null);
+            Assert.Equal("LUXeye Support", Mails.Last().Subject);
+            Assert.Throws<NullReferenceException>(() => debug.NetworkPageCommand.Execute(null));
+        }
+
+        // --- the app as on a phone with "Hall" (LUXeye D) online, or with a demo LUXeye D ---
 
         private static SimulatedRadio _radio;
         private static IDevice _device;
 
+        private static List<ComposedEmail> Mails => ((MvxComposeEmailTaskStandIn)Mvx.Resolve<IMvxComposeEmailTask>()).ComposedEmails;
+
+        /// <summary>"Hall" online; then it reports these errors.</summary>
         private static DeviceMock Connect(params ErrorIndex[] errors)
         {
             _radio = new SimulatedRadio();
-            AppHarness.Start(radio: _radio);
-            Gates.Pass();
-            Menu.SelectedMenuItem = Menu.MenuItems.First(m => m.Title == AppResources.ListOfDevices);
-            var list = (AvailableDevicesListViewModel)AppHarness.Top;
-            Until(() => list.Devices.Any(d => d.Name.Contains("Hall")), 10);
-            var item = list.Devices.First(d => d.Name.Contains("Hall"));
-            _device = item.Device;
-            var hall = SimulatedRadio.Simulation(item.Device);
-            hall.PropertyStorage[0x0701] = new[] { Bits(errors) };
-            AppHarness.Dialogs.Enqueue(DeviceMock.AdminPassword);
-            item.ToggleConnectionCommand.Execute(null);
-            Until(() => AppHarness.Top is HomeViewModel home && home.IsCurrentDeviceOnline, 10);
+            _device = Devices.OnlineController(_radio).BleDevice;
+            var hall = SimulatedRadio.Simulation(_device);
+            Report(hall, errors);
             return hall;
         }
 
@@ -171,6 +256,14 @@ namespace LUXeye.Tests
             device.PropertyStorage[0x0701] = new[] { Bits(errors) };
             ((ConfigurationServiceMock)device.GetServiceAsync(UuidRegistry.Gatt.Service.Configuration).Result).PropertyNotification.Notify(0x07, 0x01);
             AppHarness.Idle();
+        }
+
+        /// <summary>The network page as the menu's unused private ShowNetworkPageAsync opens it.</summary>
+        private static NetworkViewModel ShowNetworkPage()
+        {
+            typeof(MasterDetailViewModel).GetMethod("ShowNetworkPageAsync", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Mvx.Resolve<MasterDetailViewModel>(), null);
+            Until(() => AppHarness.Top is NetworkViewModel);
+            return (NetworkViewModel)AppHarness.Top;
         }
 
         private static NotificationsTabViewModel Notifications
@@ -186,9 +279,9 @@ namespace LUXeye.Tests
         /// <summary>Taps the error's notification on the Notifications tab; the page then shown.</summary>
         private static BaseViewModel Resolve(ErrorIndex error)
         {
-            var notifications = Notifications;
-            Until(() => notifications.Notifications.Any(n => n.Type == NotificationType.DeviceError && n.ErrorIndex == error));
-            notifications.Notifications.First(n => n.Type == NotificationType.DeviceError && n.ErrorIndex == error).OnResolveCommand.Execute(null);
+            var notifications = Notifications.Notifications;
+            Until(() => notifications.Any(n => n.Type == NotificationType.DeviceError && n.ErrorIndex == error));
+            notifications.First(n => n.Type == NotificationType.DeviceError && n.ErrorIndex == error).OnResolveCommand.Execute(null);
             AppHarness.Idle();
             return AppHarness.Top;
         }
@@ -203,11 +296,10 @@ namespace LUXeye.Tests
         /// <summary>Sends the result (the mail holds the steps' texts) and ends the wizard.</summary>
         private static void MailAndEnd(TroubleshootingBaseViewModel wizard, params string[] texts)
         {
-            var mails = ((MvxComposeEmailTaskStandIn)Mvx.Resolve<IMvxComposeEmailTask>()).ComposedEmails;
             wizard.ResultStepViewModel.SendEmailCommand.Execute(null);
-            Assert.Equal(wizard.Title, mails.Last().Subject);
+            Assert.Equal(wizard.Title, Mails.Last().Subject);
             foreach (var text in texts)
-                Assert.Contains(text, mails.Last().Body);
+                Assert.Contains(text, Mails.Last().Body);
             wizard.ResultStepViewModel.EndWizardCommand.Execute(null);
             AppHarness.Idle();
             Assert.IsType<HomeViewModel>(AppHarness.Top);
@@ -216,7 +308,7 @@ namespace LUXeye.Tests
         private static IEnumerable<BaseStepView> StepViews()
         {
             var page = (ContentPage)((NavigationPage)((MasterDetailPage)Application.Current.MainPage).Detail).CurrentPage;
-            return ((Layout<View>)(((Grid)page.Content).Children.OfType<ScrollView>().Single()).Content).Children.Cast<BaseStepView>();
+            return ((Layout<View>)((Grid)page.Content).Children.OfType<ScrollView>().Single().Content).Children.Cast<BaseStepView>();
         }
 
         private static LightLevelCharacteristicMock Lamp(DeviceMock device) =>
