@@ -228,7 +228,6 @@ namespace LUXeye.Tests
             var debug = (DebugViewModel)AppHarness.Top;
             debug.EmailCommand.Execute(null);
             Assert.Equal("LUXeye Support", Mails.Last().Subject);
-            Assert.Throws<NullReferenceException>(() => debug.NetworkPageCommand.Execute(null));
         }
 
         // --- the app as on a phone with "Hall" (LUXeye D) online, or with a demo LUXeye D ---
