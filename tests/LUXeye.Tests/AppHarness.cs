@@ -35,6 +35,12 @@ namespace LUXeye.Tests
             BaseViewModel.MemoryCache.Clear();
             var launcher = flavour == AppType.Admin ? typeof(Syrovio.LUXeye.Admin.SplashScreen) : typeof(Syrovio.LUXeye.User.SplashScreen);
             Launcher.Start(launcher, file, home);
+            // The splash screen runs the setup off the main thread, which is quiet meanwhile: wait
+            // for the main activity (on a loaded machine the setup can take a while).
+            var end = DateTime.Now.AddSeconds(60);
+            do
+                Idle();
+            while (!(AndroidHost.CurrentActivity is Syrovio.LUXeye.Core.Droid.MainActivity) && DateTime.Now < end);
             Idle();
             return home;
         }
