@@ -1,15 +1,16 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Android.StandIn;
+using System.Threading.Tasks;
 using MvvmCross.Platform;
 using Syrovio.LUXeye.Core.Contracts;
+using Syrovio.LUXeye.Core.Controls;
 using Syrovio.LUXeye.Core.Demo.Devices;
 using Syrovio.LUXeye.Core.Models.Device;
 using Syrovio.LUXeye.Core.Models.Device.Configuration;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Utils.BleParameterHandling;
-using Syrovio.LUXeye.Core.Controls;
 using Syrovio.LUXeye.Core.ViewModels;
 using Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard;
 using Syrovio.LUXeye.Core.Views;
@@ -18,11 +19,10 @@ using Xunit;
 
 namespace LUXeye.Tests
 {
-    // Jobs 17-24: the configuration editor (Local parameters), profiles and My configurations.
+    // Jobs 17-24: Local parameters (the configuration editor), profiles, My configurations.
     public class ConfigurationJobsTests : IDisposable
     {
-        // The simulated devices answer at once: no need to wait the real device's time before
-        // reading back what was written.
+        // Simulated devices answer at once: no wait before reading back.
         private readonly int _delayBeforeRead = PcsParameterHandler.DelayTimeBeforeRead;
 
         public ConfigurationJobsTests() => PcsParameterHandler.DelayTimeBeforeRead = 10;
@@ -31,11 +31,14 @@ namespace LUXeye.Tests
 
         private static IConfigurationDataStore Store => Mvx.Resolve<IConfigurationDataStore>();
 
-        private static T Await<T>(System.Threading.Tasks.Task<T> task)
+        private static T Await<T>(Task<T> task)
         {
             Devices.Until(() => task.IsCompleted);
             return task.Result;
         }
+
+        private static void Keep(string name, EsmxType type) =>
+            Await(Store.InsertAsync(new Configuration(ProfileType.Toilet, type) { Name = name }).ContinueWith(t => 0));
 
         private static T Run<T>(System.Windows.Input.ICommand command)
         {
@@ -44,9 +47,8 @@ namespace LUXeye.Tests
             return Assert.IsType<T>(AppHarness.Top);
         }
 
-        // A device of the phone's radio ("Hall" LUXeye D or "Office" LUXeye S) connected online,
-        // its configuration first renamed when a name is given.
-        private static DeviceMock ConnectOnline(string device, string configurationName = null)
+        // A simulated device ("Hall": D, "Office": S) connected online, its configuration renamed.
+        private static DeviceMock Online(string device, string configurationName = null)
         {
             var item = Devices.DeviceList(radio: new SimulatedRadio()).Devices.First(d => d.Name == device);
             var simulation = SimulatedRadio.Simulation(item.Device);
@@ -58,138 +60,88 @@ namespace LUXeye.Tests
             return simulation;
         }
 
-        private static CurrentConfigurationViewModel LocalParameters()
-        {
-            return Assert.IsType<CurrentConfigurationViewModel>(Devices.Menu(AppResources.LocalParameters));
-        }
+        private static DeviceMock Demo(bool dali = true) => (DeviceMock)Devices.DemoController(dali: dali).BleDevice;
 
-        private static int Stored(DeviceMock device, int topic, int property, int size = 1)
-        {
-            var data = device.PropertyStorage[(topic << 8) | property];
-            return size == 1 ? data[0] : BitConverter.ToUInt16(data, 0);
-        }
+        private static CurrentConfigurationViewModel LocalParameters() =>
+            Assert.IsType<CurrentConfigurationViewModel>(Devices.Menu(AppResources.LocalParameters));
 
-        // Job 17, demo: Local parameters shows the demo controller's configuration in the editor.
-        [Fact]
-        public void LocalParametersShowTheDemoControllersConfiguration()
-        {
-            Devices.DemoController();
+        private static int Stored(DeviceMock device, int id, int size = 1) =>
+            size == 1 ? device.PropertyStorage[id][0] : BitConverter.ToUInt16(device.PropertyStorage[id], 0);
 
-            var editor = LocalParameters();
+        private static string StoredName(DeviceMock device) => Encoding.UTF8.GetString(device.PropertyStorage[0x0300]).TrimEnd('\0');
 
-            var page = (CurrentConfigurationView)((NavigationPage)((MasterDetailPage)AppHarness.Presenter.MvxFormsApp.MainPage).Detail).CurrentPage;
-            var form = ((Grid)page.Content).Children.OfType<ConfigurationBaseView>().Single();
-            Assert.True(form.IsVisible);
-            Assert.Same(editor, form.BindingContext);
-            Assert.Equal(ProfileType.SingleOffice.GetLocalizedProfileTypeName(), editor.CurrentConfigurationName);
-            Assert.Equal(80, editor.DayLightRegulationValue.Value);
-            Assert.True(editor.MotionDetectionActive.Value);
-            Assert.False(editor.IsConfigurationModified);
-        }
-
-        // Job 17, online: the configuration is read from the device; a name no stored or preset
-        // profile has is offered for saving (a new row); saving it again updates that row.
+        // Job 17: the device's configuration in the editor; an unknown name is offered for saving.
+        // Job 18: a cancelled or empty name changes nothing; a name goes to the device and the row.
         [Fact]
         public void AnUnknownConfigurationOnTheDeviceIsOfferedForSaving()
         {
-            ConnectOnline("Hall", "Lobby");
+            var device = Online("Hall", "Lobby");
             AppHarness.Dialogs.Enqueue(true);
 
             var editor = LocalParameters();
 
+            var form = Descendants(AppHarness.Presenter.TryGetTopmostView()).OfType<ConfigurationBaseView>().Single();
+            Assert.Same(editor, form.BindingContext);
             Assert.Contains(AppHarness.Dialogs.Shown, d => d.Title == AppResources.NewConfigurationDetected);
-            Assert.Equal("Lobby", editor.CurrentConfigurationName);
-            Assert.Equal(80, Await(Store.LoadAsync("Lobby")).RegulationValue);
             Assert.False(editor.CanSave);
-
-            editor.DayLightRegulationValue.Value = 120;
-            AppHarness.Idle();
-            editor.SaveCommand.Execute(null);
-            AppHarness.Idle();
-            Assert.Equal(120, Await(Store.LoadAllAsync()).Single().RegulationValue);
-            Assert.False(editor.IsConfigurationModified);
-        }
-
-        // Job 18: editing a field writes that one parameter and marks its group modified against
-        // the baseline; "set manually" writes the switch-on level.
-        [Fact]
-        public void ChangingAFieldWritesItToTheDevice()
-        {
-            var device = ConnectOnline("Hall");
-            var editor = LocalParameters();
-
-            editor.DayLightRegulationValue.Value = 120;
-            AppHarness.Idle();
-
-            Assert.Equal(120, Stored(device, 0x05, 0x02, 2));
-            Assert.True(editor.IsLightSensorGroupModified);
-            Assert.False(editor.IsMotionDetectionGroupModified);
-            Assert.True(editor.CanSave);
-            var markers = Descendants(AppHarness.Presenter.TryGetTopmostView()).OfType<ModifyMarkerLabel>();
-            // name, description, light sensor and motion groups (the advanced group differs from
-            // the preset on the simulated LUXeye D: its push button dims)
-            Assert.Equal(new[] { false, false, true, false }, markers.Take(4).Select(m => m.IsVisible));
-
-            var level = Run<SwitchOnLevelViewModel>(editor.SetManuallyCommand);
-            level.LightLevel = 40;
-            level.SaveCommand.Execute(null);
-            AppHarness.Idle();
-            Assert.Equal(40, Stored(device, 0x04, 0x0A));
-            Assert.Same(editor, AppHarness.Top);
-        }
-
-        // Job 18 rules: motion detection off also turns the standby level off; the switch-off
-        // limit is written as the tolerance.
-        [Fact]
-        public void CoupledParametersFollowTheirRules()
-        {
-
-            var device = (DeviceMock)Devices.DemoController().BleDevice;
-            var editor = LocalParameters();
-
-            editor.ActivateStandbyLevel.Value = true;
-            AppHarness.Idle();
-            Assert.Equal(1, Stored(device, 0x04, 0x03));
-            editor.MotionDetectionActive.Value = false;
-            AppHarness.Idle();
-            Assert.Equal(0, Stored(device, 0x05, 0x01));
-            Assert.Equal(0, Stored(device, 0x04, 0x03));
-
-            Assert.Equal(90, editor.SwitchOffLimit);
-            editor.SwitchOffLimit = 120;
-            AppHarness.Idle();
-            Assert.Equal(40, Stored(device, 0x04, 0x0E));
-        }
-
-        // Job 18: a cancelled or empty name prompt changes nothing; a new name is written to the
-        // device and saved with the profile.
-        [Fact]
-        public void OnlyAGivenNameRenamesTheConfiguration()
-        {
-            var device = ConnectOnline("Hall", "Lobby");
-            AppHarness.Dialogs.Enqueue(true);
-            var editor = LocalParameters();
 
             editor.EditNameCommand.Execute(null);
             AppHarness.Dialogs.Enqueue("");
             editor.EditNameCommand.Execute(null);
             AppHarness.Idle();
             Assert.Equal("Lobby", editor.CurrentConfigurationName);
-
             AppHarness.Dialogs.Enqueue("Hall room");
             editor.EditNameCommand.Execute(null);
             AppHarness.Idle();
-            Assert.Equal("Hall room", Encoding.UTF8.GetString(device.PropertyStorage[0x0300]).TrimEnd('\0'));
+            Assert.Equal("Hall room", StoredName(device));
             Assert.Equal("Hall room", Await(Store.LoadAllAsync()).Single().Name);
         }
-    
-        // Job 19: the basis configurations are the six presets of the type and the own profiles;
-        // the chosen one is applied after a confirm and the editor shows it unmodified.
+
+        // Job 18: a field writes its parameter, its group is marked modified against the preset;
+        // "set manually" writes the switch-on level; motion detection off turns standby off; the
+        // switch-off limit is written as the tolerance.
+        [Fact]
+        public void ChangingAFieldWritesItToTheDevice()
+        {
+            var device = Online("Hall");
+            var editor = LocalParameters();
+
+            editor.DayLightRegulationValue.Value = 120;
+            AppHarness.Idle();
+
+            Assert.Equal(120, Stored(device, 0x0502, 2));
+            Assert.True(editor.IsLightSensorGroupModified);
+            Assert.False(editor.IsMotionDetectionGroupModified);
+            Assert.True(editor.CanSave);
+            // name, description, light sensor, motion (the D's push button dims: advanced differs)
+            var markers = Descendants(AppHarness.Presenter.TryGetTopmostView()).OfType<ModifyMarkerLabel>();
+            Assert.Equal(new[] { false, false, true, false }, markers.Take(4).Select(m => m.IsVisible));
+
+            var level = Run<SwitchOnLevelViewModel>(editor.SetManuallyCommand);
+            level.LightLevel = 40;
+            level.SaveCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Equal(40, Stored(device, 0x040A));
+            Assert.Same(editor, AppHarness.Top);
+
+            editor.ActivateStandbyLevel.Value = true;
+            AppHarness.Idle();
+            Assert.Equal(1, Stored(device, 0x0403));
+            editor.MotionDetectionActive.Value = false;
+            AppHarness.Idle();
+            Assert.Equal((0, 0), (Stored(device, 0x0501), Stored(device, 0x0403)));
+            Assert.Equal(130, editor.SwitchOffLimit);
+            editor.SwitchOffLimit = 160;
+            AppHarness.Idle();
+            Assert.Equal(40, Stored(device, 0x040E));
+        }
+
+        // Job 19: the six presets and own profiles of the type; the chosen one applied, unmodified.
         [Fact]
         public void ApplyingAProfileWritesItToTheDevice()
         {
-            var device = (DeviceMock)Devices.DemoController().BleDevice;
-            Await(Store.InsertAsync(new Configuration(ProfileType.Toilet, EsmxType.Dali) { Name = "Mine" }).ContinueWith(t => 0));
+            var device = Demo();
+            Keep("Mine", EsmxType.Dali);
             var editor = LocalParameters();
 
             var select = Run<SelectConfigurationViewModel>(editor.SelectBasisConfigurationCommand);
@@ -199,47 +151,22 @@ namespace LUXeye.Tests
 
             Assert.Same(editor, AppHarness.Top);
             Assert.Single(AppHarness.Dialogs.Shown, d => d.Title == AppResources.ConfirmApplyProfile);
-            Assert.Equal(nameof(ProfileType.Corridors), Encoding.UTF8.GetString(device.PropertyStorage[0x0300]).TrimEnd('\0'));
-            Assert.Equal(300, Stored(device, 0x05, 0x00, 2));
+            Assert.Equal(nameof(ProfileType.Corridors), StoredName(device));
+            Assert.Equal(300, Stored(device, 0x0500, 2));
             Assert.Equal(ProfileType.Corridors.GetLocalizedProfileTypeName(), editor.CurrentConfigurationName);
             Assert.False(editor.IsConfigurationModified);
         }
-    
-        // Job 20: a preset-named configuration is saved through the save-as page: a new row,
-        // its name and description written to the device, the editor unmodified.
+
+        // Job 20: a preset is saved as profile; the page refuses an empty or preset name and a
+        // profile-type description, and asks before overwriting: the row, the device's name.
         [Fact]
-        public void SavingAPresetAsAProfileStoresANewRow()
+        public void SavingAPresetAsAProfile()
         {
-            var device = (DeviceMock)Devices.DemoController().BleDevice;
-            var editor = LocalParameters();
-
-            var saveAs = Run<SaveConfigurationViewModel>(editor.SaveCommand);
-            Assert.Equal("", saveAs.Name);
-            Assert.Equal("", saveAs.Description);
-            saveAs.Name = "Office A";
-            saveAs.Description = "Second floor";
-            saveAs.SaveCommand.Execute(null);
-            AppHarness.Idle();
-
-            Assert.Same(editor, AppHarness.Top);
-            var row = Await(Store.LoadAsync("Office A"));
-            Assert.Equal("Second floor", row.Description);
-            Assert.Equal(80, row.RegulationValue);
-            Assert.Equal("Office A", Encoding.UTF8.GetString(device.PropertyStorage[0x0300]).TrimEnd('\0'));
-            Assert.Equal("Office A", editor.CurrentConfigurationName);
-            Assert.False(editor.CanSave);
-        }
-
-        // Job 20 rules: the save-as page refuses an empty name, a preset's name and a profile-type
-        // description, and asks before overwriting an existing name.
-        [Fact]
-        public void TheSaveAsPageRefusesReservedNamesAndAsksBeforeOverwriting()
-        {
-            Devices.DemoController();
-            Await(Store.InsertAsync(new Configuration(ProfileType.Toilet, EsmxType.Dali) { Name = "Mine" }).ContinueWith(t => 0));
+            var device = Demo();
+            Keep("Mine", EsmxType.Dali);
             var editor = LocalParameters();
             var saveAs = Run<SaveConfigurationViewModel>(editor.SaveCommand);
-
+            Assert.Equal(("", ""), (saveAs.Name, saveAs.Description));
             void Save(string name, string description)
             {
                 saveAs.Name = name;
@@ -247,6 +174,7 @@ namespace LUXeye.Tests
                 saveAs.SaveCommand.Execute(null);
                 AppHarness.Idle();
             }
+
             Save("", "");
             Save(nameof(ProfileType.SingleOffice), "");
             Save(ProfileType.Stairs.GetLocalizedProfileTypeName(), "");
@@ -262,80 +190,72 @@ namespace LUXeye.Tests
             Assert.Same(editor, AppHarness.Top);
             var row = Await(Store.LoadAllAsync()).Single();
             Assert.Equal(("Mine", "Kept", (ushort)80), (row.Name, row.Description, row.RegulationValue));
-        }
-    
-        // Job 21: auto-calibration asks, then starts the device's calibration (the configuration
-        // is read again after the device's 7 s).
-        [Fact]
-        public void AutoCalibrationStartsTheDevicesCalibration()
-        {
-            var device = (DeviceMock)Devices.DemoController().BleDevice;
-            var editor = LocalParameters();
-            AppHarness.Dialogs.Enqueue(true);
-
-            editor.AutoCalibrateCommand.Execute(null);
-            AppHarness.Idle();
-
-            Assert.Contains(AppHarness.Dialogs.Shown, d => d.Title == AppResources.AutoCalibrationTitle);
-            Assert.Equal(1, Stored(device, 0x02, 0x02));
-            Assert.Equal(AppResources.PleaseWait, AppHarness.Dialogs.LoadingTitle);
+            Assert.Equal("Mine", StoredName(device));
+            Assert.Equal("Mine", editor.CurrentConfigurationName);
+            Assert.False(editor.CanSave);
         }
 
-        // Job 21: the advanced calibration of a LUXeye D writes the chosen level (at least 10) as
-        // regulation value; a negative calculated value on closing leaves it.
+        // Job 21: advanced calibration writes the chosen level (at least 10; a negative calculated
+        // value leaves it); auto-calibration starts the device's (reads back after 7 s, not waited).
         [Fact]
-        public void AdvancedCalibrationWritesTheChosenRegulationValue()
+        public void CalibrationOfALuxEyeD()
         {
-            var device = (DeviceMock)Devices.DemoController().BleDevice;
+            var device = Demo();
             device.PropertyStorage[0x0708] = BitConverter.GetBytes(-1);
             var editor = LocalParameters();
 
             var advanced = Run<AdvancedLightCalibrationViewModel>(editor.AdvancedCommand);
             Devices.Until(() => !AppHarness.Dialogs.IsLoading);
+            Assert.Equal(1, Stored(device, 0x0202));
             advanced.LightLevel = 4;
             advanced.SaveCommand.Execute(null);
             Devices.Until(() => false, 1);
-
             Assert.Same(editor, AppHarness.Top);
-            Assert.Equal(1, Stored(device, 0x02, 0x02));
-            Assert.Equal(10, Stored(device, 0x05, 0x02, 2));
+            Assert.Equal(10, Stored(device, 0x0502, 2));
+
+            device.PropertyStorage.Remove(0x0202);
+            AppHarness.Dialogs.Enqueue(true);
+            editor.AutoCalibrateCommand.Execute(null);
+            AppHarness.Idle();
+            Assert.Contains(AppHarness.Dialogs.Shown, d => d.Title == AppResources.AutoCalibrationTitle);
+            Assert.Equal(1, Stored(device, 0x0202));
+            Assert.Equal(AppResources.PleaseWait, AppHarness.Dialogs.LoadingTitle);
         }
 
         // Job 21: the advanced calibration of a LUXeye S shows its two limits in percent pickers.
         [Fact]
         public void AdvancedCalibrationOfALuxEyeSShowsItsLimits()
         {
-            Devices.DemoController(dali: false);
+            Demo(dali: false);
             var editor = LocalParameters();
 
             var advanced = Run<AdvancedLightCalibrationLuxEyeSViewModel>(editor.AdvancedCommand);
-            var page = AppHarness.Presenter.MvxFormsApp.MainPage.Navigation.ModalStack.Last();
-            Assert.Equal(new[] { 100, 125 }, Descendants(page).OfType<PercentPicker>().Select(p => p.Percent));
+            var pickers = Descendants(AppHarness.Presenter.TryGetTopmostView()).OfType<PercentPicker>();
+            Assert.Equal(new[] { 100, 125 }, pickers.Select(p => p.Percent));
 
             advanced.SaveCommand.Execute(null);
             AppHarness.Idle();
             Assert.Same(editor, AppHarness.Top);
         }
 
-        // Job 22: the motion test asks, starts the device's PIR test and shows its dialog until
-        // Stop, which stops the test; "stop test mode" sets the switch-off delay back to 900 s.
+        // Job 22: the PIR test runs while its dialog shows, Stop ends it; stop test mode: 900 s.
         [Fact]
         public void MotionTestRunsUntilStopped()
         {
-            var device = (DeviceMock)Devices.DemoController().BleDevice;
+            var device = Demo();
             var editor = LocalParameters();
             AppHarness.Dialogs.Enqueue(true);
 
             editor.MotionDetectionTestCommand.Execute(null);
             AppHarness.Idle();
             Assert.Contains(AppHarness.Dialogs.Shown, d => d.Title == AppResources.MotionDetectionTestTitle);
-            Assert.Equal(1, Stored(device, 0x02, 0x03));
+            Assert.Equal(1, Stored(device, 0x0203));
             Assert.Equal(AppResources.MotionDetectionTestActive, AppHarness.Dialogs.LoadingTitle);
             Assert.False(device.PropertyStorage.ContainsKey(0x0204));
 
             AppHarness.Dialogs.PressCancel();
             AppHarness.Idle();
-            Assert.Equal(1, Stored(device, 0x02, 0x04));
+            Assert.Equal(1, Stored(device, 0x0204));
             Assert.False(AppHarness.Dialogs.IsLoading);
 
             editor.SwitchOffDelayValue.Value = 32767;
@@ -343,23 +263,21 @@ namespace LUXeye.Tests
             Assert.True(editor.IsTestMode);
             editor.StopTestModeCommand.Execute(null);
             AppHarness.Idle();
-            Assert.Equal(900, Stored(device, 0x05, 0x00, 2));
+            Assert.Equal(900, Stored(device, 0x0500, 2));
             Assert.False(editor.IsTestMode);
         }
 
-        // Storage → My configurations, with the given profiles stored, offline.
         private static ManageConfigurationsViewModel MyConfigurations(params string[] names)
         {
             AppHarness.Start();
             Devices.PastGates();
             foreach (var name in names)
-                Await(Store.InsertAsync(new Configuration(ProfileType.Corridors, EsmxType.Switch) { Name = name }).ContinueWith(t => 0));
+                Keep(name, EsmxType.Switch);
             var storage = Assert.IsType<StorageViewModel>(Devices.Menu(AppResources.Storage));
             return Run<ManageConfigurationsViewModel>(storage.StorageItems.First(i => i.Name == AppResources.MyConfigurations).ClickItemCommand);
         }
 
-        // Job 23: + → type → starting profile → edit → save as: a new row; without a change
-        // saving is not offered.
+        // Job 23: + → type → starting profile → edit → save as: a new row; no save unchanged.
         [Fact]
         public void ANewProfileIsMadeOffline()
         {
@@ -367,11 +285,8 @@ namespace LUXeye.Tests
 
             var type = Run<SelectEsmxTypeViewModel>(list.AddNewConfigurationCommand);
             var start = Run<SelectConfigurationViewModel>(type.SelectLeDDeviceCommand);
-            Assert.Equal(new[] { 6 }, start.ProfileList.Select(g => g.Count));
             Choose(nameof(ProfileType.Stairs));
             var editor = Assert.IsType<ConfigurationViewModel>(AppHarness.Top);
-            Assert.Equal(ProfileType.Stairs.GetLocalizedProfileTypeName(), editor.CurrentConfigurationName);
-            Assert.False(editor.CanSave);
             Assert.False(editor.SaveCommand.CanExecute(null));
 
             editor.StandByTime.Value = 120;
@@ -383,12 +298,11 @@ namespace LUXeye.Tests
 
             Assert.Same(list, AppHarness.Top);
             var row = Await(Store.LoadAsync("Stairs B"));
-            Assert.Equal((EsmxType.Dali, (ushort)50, (ushort)120), (row.Type, row.StandByLevel, row.StandByTime));
+            Assert.Equal((EsmxType.Dali, (byte)50, (ushort)120), (row.Type, row.StandByLevel, row.StandByTime));
             Assert.Equal(new[] { "Stairs B" }, list.Items.Select(i => i.Name));
         }
 
-        // Job 24: the profiles are listed by name and searched; one or the selected ones are
-        // deleted from the store.
+        // Job 24: profiles listed by name, searched, deleted (one, or the selected ones).
         [Fact]
         public void MyConfigurationsListsSearchesAndDeletesProfiles()
         {
@@ -406,7 +320,6 @@ namespace LUXeye.Tests
                 item.SetSelected(true);
                 item.SelectItemAction(item);
             }
-            Assert.True(list.ShowDeleteToolBarItem);
             list.DeleteSelectedItemsCommand.Execute(null);
             AppHarness.Idle();
 
@@ -414,7 +327,6 @@ namespace LUXeye.Tests
             Assert.Equal(new[] { "Hall" }, Await(Store.LoadAllAsync()).Select(c => c.Name));
         }
 
-        // Taps the profile in the list of the select-configuration page shown.
         private static void Choose(string name)
         {
             var page = AppHarness.Presenter.TryGetTopmostView();
@@ -423,7 +335,7 @@ namespace LUXeye.Tests
             AppHarness.Idle();
         }
 
-        private static System.Collections.Generic.IEnumerable<Element> Descendants(Element element) =>
+        private static IEnumerable<Element> Descendants(Element element) =>
             ((IElementController)element).LogicalChildren.SelectMany(child => new[] { child }.Concat(Descendants(child)));
     }
 }

@@ -59,7 +59,7 @@ namespace Syrovio.LUXeye.Core.DataStores
         public override async Task InsertAsync(Configuration entity)
         {
             var persistable = this.CreatePersistableAdapter(entity);
-            await EnsureTableCreated;
+            await this.EnsureTableCreated;
             await this.Connection.InsertAsync(persistable);
             entity.Id = persistable.Id;
         }
