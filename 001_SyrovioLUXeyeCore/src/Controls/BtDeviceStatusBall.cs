@@ -124,7 +124,9 @@ namespace Syrovio.LUXeye.Core.Controls
 
         private void StartBlinking()
         {
-            // Each blink run gets its own token source so a later StopBlinking can end it.
+            // Each blink run gets its own token source so a later StopBlinking can end it; a run
+            // still going is ended first, so only one loop fades the image.
+            StopBlinking();
             _tokenSource = new CancellationTokenSource();
             Blink(_tokenSource);
         }

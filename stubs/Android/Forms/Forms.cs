@@ -27,9 +27,9 @@ namespace Xamarin.Forms
         public static void Init(Context activity, Android.OS.Bundle bundle)
         {
             Context = activity;
+            Device.PlatformServices = new AndroidPlatformServices();
             if (IsInitialized)
                 return;
-            Device.PlatformServices = new AndroidPlatformServices();
             Device.Info = new AndroidDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             Device.SetFlags(new List<string>());
