@@ -99,23 +99,24 @@ namespace LUXeye.Tests
 
         // Job 18: a field writes its parameter, its group is marked modified against the preset;
         // "set manually" writes the switch-on level; motion detection off turns standby off; the
-        // switch-off limit is written as the tolerance.
+        // switch-on limit row writes the regulation value, the switch-off limit row the tolerance.
         [Fact]
         public void ChangingAFieldWritesItToTheDevice()
         {
             var device = Online("Hall");
             var editor = LocalParameters();
 
-            editor.DayLightRegulationValue.Value = 120;
+            Limit(AppResources.SwitchOnLimit).Text = "120";
             AppHarness.Idle();
 
             Assert.Equal(120, Stored(device, 0x0502, 2));
             Assert.True(editor.IsLightSensorGroupModified);
             Assert.False(editor.IsMotionDetectionGroupModified);
             Assert.True(editor.CanSave);
-            // name, description, light sensor, motion (the D's push button dims: advanced differs)
+            // name, description, light sensor, its two limits, motion (the D's push button dims:
+            // advanced differs)
             var markers = Descendants(AppHarness.Presenter.TryGetTopmostView()).OfType<ModifyMarkerLabel>();
-            Assert.Equal(new[] { false, false, true, false }, markers.Take(4).Select(m => m.IsVisible));
+            Assert.Equal(new[] { false, false, true, true, false, false }, markers.Take(6).Select(m => m.IsVisible));
 
             var level = Run<SwitchOnLevelViewModel>(editor.SetManuallyCommand);
             level.LightLevel = 40;
@@ -130,10 +131,11 @@ namespace LUXeye.Tests
             editor.MotionDetectionActive.Value = false;
             AppHarness.Idle();
             Assert.Equal((0, 0), (Stored(device, 0x0501), Stored(device, 0x0403)));
-            Assert.Equal(130, editor.SwitchOffLimit);
-            editor.SwitchOffLimit = 160;
+            Assert.Equal("130", Limit(AppResources.SwitchOffLimit).Text);
+            Limit(AppResources.SwitchOffLimit).Text = "160";
             AppHarness.Idle();
             Assert.Equal(40, Stored(device, 0x040E));
+            Assert.True(markers.ElementAt(4).IsVisible);
         }
 
         // Job 19: the six presets and own profiles of the type; the chosen one applied, unmodified.
@@ -277,7 +279,8 @@ namespace LUXeye.Tests
             return Run<ManageConfigurationsViewModel>(storage.StorageItems.First(i => i.Name == AppResources.MyConfigurations).ClickItemCommand);
         }
 
-        // Job 23: + → type → starting profile → edit → save as: a new row; no save unchanged.
+        // Job 23: + → type → starting profile → edit (the limits too) → save as: a new row; no
+        // save unchanged.
         [Fact]
         public void ANewProfileIsMadeOffline()
         {
@@ -291,6 +294,8 @@ namespace LUXeye.Tests
 
             editor.StandByTime.Value = 120;
             Assert.True(editor.IsAdvancedSettingsGroupModified);
+            Limit(AppResources.SwitchOnLimit).Text = "200";
+            Limit(AppResources.SwitchOffLimit).Text = "260";
             var saveAs = Run<SaveConfigurationViewModel>(editor.SaveCommand);
             saveAs.Name = "Stairs B";
             saveAs.SaveCommand.Execute(null);
@@ -299,6 +304,7 @@ namespace LUXeye.Tests
             Assert.Same(list, AppHarness.Top);
             var row = Await(Store.LoadAsync("Stairs B"));
             Assert.Equal((EsmxType.Dali, (byte)50, (ushort)120), (row.Type, row.StandByLevel, row.StandByTime));
+            Assert.Equal(((ushort)200, (byte)60), (row.RegulationValue, row.Tolerance));
             Assert.Equal(new[] { "Stairs B" }, list.Items.Select(i => i.Name));
         }
 
@@ -334,6 +340,10 @@ namespace LUXeye.Tests
             Descendants(page).OfType<ListView>().Single().SelectedItem = profiles.First(p => p.Configuration.Name == name);
             AppHarness.Idle();
         }
+
+        // The numeric entry of a row of the configuration form on top.
+        private static Entry Limit(string title) =>
+            Descendants(Descendants(AppHarness.Presenter.TryGetTopmostView()).OfType<Syrovio.LUXeye.Core.Controls.Cells.ListItemView>().Single(r => r.Title == title)).OfType<Entry>().Single();
 
         private static IEnumerable<Element> Descendants(Element element) =>
             ((IElementController)element).LogicalChildren.SelectMany(child => new[] { child }.Concat(Descendants(child)));

@@ -60,7 +60,8 @@ namespace LUXeye.Tests
             var storage = StartAsTestUser();
             var hall = Save(new DeviceInfo { Id = Guid.NewGuid(), Name = "Hall" });
             Save(new DeviceInfo { Id = Guid.NewGuid(), Name = "Stairs" });
-            Run(Mvx.Resolve<ICommissioningDataStore>().InsertAsync(new Commissioning(hall, new Configuration { Name = "Hall profile" }) { PresentationMode = true }));
+            Run(Mvx.Resolve<ICommissioningDataStore>().InsertAsync(new Commissioning(hall, new Configuration { Name = "Former" }) { LastModified = DateTime.Now.AddDays(-1) }));
+            Run(Mvx.Resolve<ICommissioningDataStore>().InsertAsync(new Commissioning(hall, new Configuration { Name = "Hall profile" }) { PresentationMode = true, LastModified = DateTime.Now }));
             var devices = Open<DevicesListViewModel>(storage.StorageItems[0]);
             Select(devices.Items.Single(d => d.Name == "Hall"));
             devices.DeviceReportCommand.Execute(null);
@@ -70,6 +71,7 @@ namespace LUXeye.Tests
 
             var html = File.ReadAllText(Assert.Single(SharedFiles("DeviceStatusReport-")));
             Assert.Contains("Hall profile", html);
+            Assert.DoesNotContain("Former", html);
             Assert.Contains(AppResources.NotificationPresentationModeMessage, html);
             Assert.DoesNotContain("Stairs", html);
         }
@@ -124,7 +126,8 @@ namespace LUXeye.Tests
         }
 
         // Job 35: the SHA-1 of the database and the database, encrypted with the password; no
-        // file name, or encryption on with no password, backs up nothing.
+        // file name, or encryption on with no password, backs up nothing; encryption switched off
+        // after a password was typed leaves the backup plain.
         [Fact]
         public void BackupIsTheHashedDatabaseEncryptedWithThePassword()
         {
@@ -148,6 +151,12 @@ namespace LUXeye.Tests
             var content = crypto.Decrypt(File.ReadAllBytes(file), "secret");
             Assert.Equal(crypto.ComputeSha1(content.Skip(20).ToArray()), content.Take(20));
             Assert.Equal(File.ReadAllBytes(Mvx.Resolve<IConnectionProvider>().DbPath), content.Skip(20));
+
+            backup.IsEncryptActive = false;
+            backup.StartBackUpCommand.Execute(null);
+            AppHarness.Idle();
+            var plain = File.ReadAllBytes(Assert.Single(SharedFiles()));
+            Assert.Equal(crypto.ComputeSha1(plain.Skip(20).ToArray()), plain.Take(20));
         }
 
         // Job 26: started with a profile file, the app shows save-as with that profile and saves it.
@@ -246,7 +255,7 @@ namespace LUXeye.Tests
             {
                 AppHarness.Dialogs.Enqueue(action);
                 storage.StorageItems.Last().ClickItemCommand.Execute(null);
-                AppHarness.Idle();
+                Devices.Until(() => !AppHarness.Dialogs.IsLoading);
             }
         }
 

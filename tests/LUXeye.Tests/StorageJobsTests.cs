@@ -59,6 +59,7 @@ namespace LUXeye.Tests
             project.Description = "Hall and stairs";
             Do(project.SaveCommand);
             Assert.Equal(R.NameOfProjectIsMandatoryMessage, AppHarness.Dialogs.Shown.Last().Message);
+            Assert.Equal(R.NotGpsCoordinates, project.Location);
             Do(project.UpdateLocationCommand);
             Assert.Equal(R.LocationPermission, AppHarness.Dialogs.Shown.Last().Title);
             project.Name = "Site";
@@ -79,7 +80,8 @@ namespace LUXeye.Tests
             Assert.Equal(5, Db(KnownDevices.LoadDevicesWithNoProjectAsync).Count);
         }
 
-        // Project devices: only free devices are offered, an empty pick changes nothing; links change on save.
+        // Project devices: only free devices are offered, an empty pick changes nothing, a row
+        // ticked and unticked stays out; links change on save.
         [Fact]
         public void ProjectDevicesChangeTheirLinksWhenTheProjectIsSaved()
         {
@@ -94,6 +96,8 @@ namespace LUXeye.Tests
             Assert.DoesNotContain(pick.Devices, d => linked.Contains(d.DeviceInfo.Id));
             var added = pick.Devices.Take(2).Select(d => d.DeviceInfo.Id).ToList();
             pick.Devices.Take(2).ToList().ForEach(Select);
+            TapRow(pick.Devices[2]);
+            TapRow(pick.Devices[2]);
             Do(pick.OkCommand);
             Do(devices.DeleteItemCommand, devices.Items.First(i => i.DeviceInfo.Id == linked[0]));
             Assert.Equal(6, devices.Items.Count);
@@ -150,7 +154,8 @@ namespace LUXeye.Tests
             Assert.True(configuration.IsReadOnly && !configuration.CanSave);
         }
 
-        // History: a day filter narrows list and count, an item opens its pages, delete, reset.
+        // History: a day filter narrows list and count, an item opens its pages (a generated
+        // configuration has its device's type), delete, reset.
         [Fact]
         public void CommissioningHistoryIsFilteredOpenedAndDeleted()
         {
@@ -180,6 +185,10 @@ namespace LUXeye.Tests
             Answer(R.DeviceStatus);
             Assert.Equal("NotificationInfoViewModel", Tap<BaseViewModel>(item).GetType().Name);
             Back(AppHarness.Top);
+            Answer(R.Configuration);
+            var configuration = Tap<ConfigurationViewModel>(item);
+            Assert.Equal(item.Commissioning.DeviceInfo.Type == EsmxType.Dali, configuration.IsLuxEyeD);
+            Back(configuration);
 
             Do(history.DeleteItemCommand, history.Items[0]);
             Assert.Equal(onThatDay.Count - 1, history.Items.Count);
@@ -287,10 +296,14 @@ namespace LUXeye.Tests
         // A tap on the icon of the item's row in the list of the page on top.
         private static void Select(ListItemViewModel item)
         {
-            var list = ((Grid)((ContentPage)AppHarness.Presenter.TryGetTopmostView()).Content).Children.OfType<ListView>().Single();
-            var row = (Grid)list.TemplatedItems.Cast<ViewCell>().Single(c => c.BindingContext == item).View;
+            var row = (Grid)List().TemplatedItems.Cast<ViewCell>().Single(c => c.BindingContext == item).View;
             ((TapGestureRecognizer)row.Children.OfType<Image>().First().GestureRecognizers[0]).Command.Execute(null);
         }
+
+        // A tap on the item's row itself.
+        private static void TapRow(ListItemViewModel item) => List().NotifyRowTapped(List().ItemsSource.Cast<object>().ToList().IndexOf(item));
+
+        private static ListView List() => ((Grid)((ContentPage)AppHarness.Presenter.TryGetTopmostView()).Content).Children.OfType<ListView>().Single();
 
         private static CommissioningFilterViewModel Filter(CommissioningsListViewModel history) => Tap<CommissioningFilterViewModel>(history.OpenFilterCommand);
 

@@ -128,7 +128,7 @@ namespace LUXeye.Tests
         }
 
         // Job 41, on a device in a network: name and description edits are written to the device;
-        // a controller's peripherals load; the device refuses a removal, and the refusal shows.
+        // a controller's peripherals load and list; the device refuses a removal, and the refusal shows.
         [Fact]
         public void NetworkEditsAreWrittenAndARefusedRemovalIsReported()
         {
@@ -156,6 +156,7 @@ namespace LUXeye.Tests
             network.OnClick(controller);
             AppHarness.Idle();
             var peripherals = Assert.IsType<PeripheralsViewModel>(AppHarness.Top);
+            Assert.DoesNotContain(AppHarness.Dialogs.Shown, d => d.Message == AppResources.LoadError);
             peripherals.DeleteItemCommand.Execute(peripherals.Items.Single());
             AppHarness.Idle();
             Assert.Equal(AppResources.WasNotAbleToRemovePeripheral, AppHarness.Dialogs.Shown.Last().Message);

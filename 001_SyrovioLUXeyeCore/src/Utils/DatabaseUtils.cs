@@ -150,6 +150,7 @@ namespace Syrovio.LUXeye.Core.Utils
 
                     var configuration = new Configuration
                     {
+                        Type = randomDevice.Type,
                         Name = "ConfigName_" + Utils.GetHumanReadableRandomString(random.Next(10)),
                         Description = "Config Description " + Utils.GetHumanReadableRandomString(random.Next(80), true)
                     };

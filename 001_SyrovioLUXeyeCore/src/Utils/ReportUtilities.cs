@@ -99,8 +99,7 @@ namespace Syrovio.LUXeye.Core.Utils
             }
 
             // The project description and street address are joined with a line break.
-            // Project.Location must be set whenever Project is set.
-            var containerDescription = passwordReport.Project != null ? Utils.EscapeHtml(passwordReport.Project.Description) + "<br/>" + Utils.EscapeHtml(passwordReport.Project.Location.StreetAddress) : String.Empty;
+            var containerDescription = passwordReport.Project != null ? Utils.EscapeHtml(passwordReport.Project.Description) + "<br/>" + Utils.EscapeHtml(passwordReport.Project.StreetAddress) : String.Empty;
             // With no project the heading is empty, and the container is still rendered as long as
             // at least one table exists.
             var container = GetContainer(tables, Utils.EscapeHtml(passwordReport.Project?.Name), containerDescription);
@@ -118,7 +117,7 @@ namespace Syrovio.LUXeye.Core.Utils
             var deviceAndConfigTables = GetDeviceAndConfigTables(listOfDeviceInfos, deviceStatusReport.ListOfCommissionings, deviceStatusReport.IsAdminPasswordIncluded, deviceStatusReport.IsUserPasswordIncluded, deviceStatusReport.IsDeviceInfoIncluded, deviceStatusReport.IsConfigurationParametersIncluded, deviceStatusReport.IsDeviceNotificationStatusIncluded);
             var header = string.Format("<h1>{0}</h1><h3>{1}</h3>", Utils.EscapeHtml(deviceStatusReport.Name), Utils.EscapeHtml(deviceStatusReport.Description));
 
-            var containerDescription = deviceStatusReport.Project != null ? Utils.EscapeHtml(deviceStatusReport.Project.Description) + "<br/>" + Utils.EscapeHtml(deviceStatusReport.Project.Location.StreetAddress) : String.Empty;
+            var containerDescription = deviceStatusReport.Project != null ? Utils.EscapeHtml(deviceStatusReport.Project.Description) + "<br/>" + Utils.EscapeHtml(deviceStatusReport.Project.StreetAddress) : String.Empty;
             var container = GetContainer(new List<String> {deviceAndConfigTables}, Utils.EscapeHtml(deviceStatusReport.Project?.Name), containerDescription);
 
             return GetHtmlPage(AppResources.ReportDeviceStatus, header, container);
@@ -134,7 +133,7 @@ namespace Syrovio.LUXeye.Core.Utils
 
                 GetCommissioningsTables(commissioningReport.ListOfCommissionings, commissioningReport.IsAdminPasswordIncluded, commissioningReport.IsUserPasswordIncluded, commissioningReport.IsDeviceInfoIncluded, commissioningReport.IsConfigurationParametersIncluded, commissioningReport.IsDeviceNotificationStatusIncluded);
 
-            var containerDescription = commissioningReport.Project != null ? Utils.EscapeHtml(commissioningReport.Project.Description) + "<br/>" + Utils.EscapeHtml(commissioningReport.Project.Location.StreetAddress) : "";
+            var containerDescription = commissioningReport.Project != null ? Utils.EscapeHtml(commissioningReport.Project.Description) + "<br/>" + Utils.EscapeHtml(commissioningReport.Project.StreetAddress) : "";
             var container = GetContainer(new List<String> { deviceAndConfigTables }, Utils.EscapeHtml(commissioningReport.Project?.Name), containerDescription);
             var header = String.Format("<h1>{0}</h1><h3>{1}</h3>", Utils.EscapeHtml(commissioningReport.Name), Utils.EscapeHtml(commissioningReport.Description));
 
@@ -202,11 +201,10 @@ namespace Syrovio.LUXeye.Core.Utils
 
                     if (withConfiguration && commissionings != null)
                     {
-                        // Only the first commissioning in list order whose device Id matches
-                        // supplies the configuration, and the list is not sorted by date here. If
-                        // no commissioning matches, the null-conditional read below leaves the
-                        // configuration null and no configuration table is added.
-                        var commissioning = commissionings.FirstOrDefault(c => c.DeviceInfo.Id == deviceInfo.Id);
+                        // The newest commissioning whose device Id matches supplies the
+                        // configuration. If no commissioning matches, the null-conditional read
+                        // below leaves the configuration null and no configuration table is added.
+                        var commissioning = commissionings.Where(c => c.DeviceInfo.Id == deviceInfo.Id).OrderByDescending(c => c.LastModified).FirstOrDefault();
                         commissioningDateHeader = addCommissioningDate ? AppResources.Commissioning + " " + commissioning.Id + " " + commissioning.LastModified : "";
                         var configuration = commissioning?.Configuration;
                         if (configuration != null)

@@ -198,7 +198,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
                 //Loader: Show partially visible black mask while backing up
                 this._userDialogs.ShowLoading(AppResources.PleaseWait);
 
-                await this._shareService.ShareDbAsync(this.FileName, this.Password);
+                await this._shareService.ShareDbAsync(this.FileName, this.IsEncryptActive ? this.Password : null);
 
                 //Loader: Actual finish of Loader
                 this._userDialogs.HideLoading();

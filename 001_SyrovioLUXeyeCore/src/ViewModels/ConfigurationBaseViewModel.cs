@@ -478,6 +478,8 @@ namespace Syrovio.LUXeye.Core.ViewModels
 			{
 				if (DayLightRegulationValue.Value == value) return;
 				DayLightRegulationValue.Value = (ushort)value;
+				RaisePropertyChanged(() => IsSwitchOnLimitModified);
+				RaisePropertyChanged(() => SwitchOffLimit);
 			}
 		}
 

@@ -24,7 +24,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
             _parameterFactory = parameterFactory;
 		}
 
-        protected override Func<PeripheralItemViewModel, string> ItemSortNameSelector { get; }
+        protected override Func<PeripheralItemViewModel, string> ItemSortNameSelector => p => p.Name;
 
         /// <summary>
         /// Every item gets the current time, so time order gives no real ranking among peripherals.

@@ -207,6 +207,8 @@ namespace Syrovio.LUXeye.Core.ViewModels
 
         private void OnOk()
         {
+            // A tap that unticks a row runs no select action, so unticked rows leave here.
+            ClassParameter?.SelectedDevices.RemoveAll(id => _devices.Any(d => d.DeviceInfo.Id == id && !d.IsSelected));
             Cancel();
             ClassParameter?.OnOk.Invoke();
         }

@@ -16,8 +16,10 @@ namespace Syrovio.LUXeye.Core.Models.App
     {
         public Project()
         {
-            Location = new Location();
+            _location = new Location();
         }
+
+        private readonly Location _location;
 
         [PrimaryKey]
         [AutoIncrement]
@@ -36,11 +38,11 @@ namespace Syrovio.LUXeye.Core.Models.App
         {
             get
             {
-                return Location.Latitude;
+                return _location.Latitude;
             }
             set
             {
-                Location.Latitude = value;
+                _location.Latitude = value;
             }
         }
 
@@ -48,11 +50,11 @@ namespace Syrovio.LUXeye.Core.Models.App
         {
             get
             {
-                return Location.Longitude;
+                return _location.Longitude;
             }
             set
             {
-                Location.Longitude = value;
+                _location.Longitude = value;
             }
         }
 
@@ -60,16 +62,19 @@ namespace Syrovio.LUXeye.Core.Models.App
         {
             get
             {
-                return Location.StreetAddress;
+                return _location.StreetAddress;
             }
             set
             {
-                Location.StreetAddress = value;
+                _location.StreetAddress = value;
             }
         }
 
+        /// <summary>
+        /// Null while latitude, longitude and street address are unset.
+        /// </summary>
         [Ignore]
-        public Location Location { get; private set; }
+        public Location Location => Latitude == 0 && Longitude == 0 && string.IsNullOrEmpty(StreetAddress) ? null : _location;
 
         /// <summary>
         /// Null until loaded with the children; writing the project with its children sets or
