@@ -119,7 +119,7 @@ namespace LUXeye.Tests
             Assert.Empty(await current.LoadAllAsync());
         }
 
-        private class FileConnectionProvider : IConnectionProvider
+        internal class FileConnectionProvider : IConnectionProvider
         {
             public FileConnectionProvider(string dbPath)
             {

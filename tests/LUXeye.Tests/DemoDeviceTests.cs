@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 using MvvmCross.Platform;
 using MvvmCross.Platform.IoC;
 using Prism.Events;
-using SQLite;
 using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.DataStores;
 using Syrovio.LUXeye.Core.Demo.Devices;
@@ -30,7 +29,7 @@ namespace LUXeye.Tests
         public DemoDeviceTests()
         {
             MvxSimpleIoCContainer.Initialize();
-            var connectionProvider = new FileConnectionProvider(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db3"));
+            var connectionProvider = new DataStoreTests.FileConnectionProvider(Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".db3"));
             Mvx.RegisterSingleton<IEventAggregator>(_eventAggregator);
             Mvx.RegisterSingleton<ICommandQueue>(new CommandQueue(false, 5000, false));
             Mvx.RegisterSingleton<IKnownDeviceDataStore>(new KnownDeviceDataStore(connectionProvider));
@@ -74,29 +73,6 @@ namespace LUXeye.Tests
 
             Assert.Equal(42, await reported.Task.WaitAsync(TimeSpan.FromSeconds(5)));
             Assert.Equal(42, await _controller.LightLevel.GetAsync());
-        }
-
-        private class FileConnectionProvider : IConnectionProvider
-        {
-            public FileConnectionProvider(string dbPath)
-            {
-                DbPath = dbPath;
-                InitConnection();
-            }
-
-            public SQLiteAsyncConnection Connection { get; private set; }
-
-            public string DbPath { get; }
-
-            public void CloseConnection()
-            {
-                Connection.CloseAsync().Wait();
-            }
-
-            public void InitConnection()
-            {
-                Connection = new SQLiteAsyncConnection(DbPath);
-            }
         }
     }
 }

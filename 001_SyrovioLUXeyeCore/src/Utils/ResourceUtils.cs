@@ -38,5 +38,31 @@ namespace Syrovio.LUXeye.Core.Utils
                 return null;
             }
         }
+
+        /// <summary>
+        /// The text of the resource found as GetLocalizedResourceStream finds it; empty when it is
+        /// not embedded or can't be read.
+        /// </summary>
+        internal static string ReadLocalizedResourceText(this ILocalizationService localizationService, String resourceName)
+        {
+            try
+            {
+                var stream = localizationService.GetLocalizedResourceStream(resourceName);
+                if (stream == null)
+                {
+                    return string.Empty;
+                }
+
+                using (var reader = new StreamReader(stream))
+                {
+                    return reader.ReadToEnd();
+                }
+            }
+            catch (Exception e)
+            {
+                Mvx.Trace(e.Message);
+                return string.Empty;
+            }
+        }
     }
 }

@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Windows.Input;
-using MvvmCross.Platform;
 using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Utils;
@@ -11,7 +8,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
 {
     /// <summary>
     /// Shows the about text and leads to the licences and the privacy agreement; a load failure
-    /// only traces and leaves the text empty.
+    /// leaves the text empty.
     /// </summary>
     [Permission(AppType.User)]
     public class AboutViewModel : ConnectionBaseViewModel
@@ -31,21 +28,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
         {
             base.Start();
 
-            try
-            {
-                var stream = LocalizationService.GetLocalizedResourceStream(AboutResourceName);
-                if (stream != null)
-                {
-                    using (var reader = new StreamReader(stream))
-                    {
-                        _aboutPage = reader.ReadToEnd();
-                    }
-                }
-            }
-            catch (Exception e)
-            {
-                Mvx.Trace(e.Message);
-            }
+            _aboutPage = LocalizationService.ReadLocalizedResourceText(AboutResourceName);
         }
 
         public string AboutPage => _aboutPage;

@@ -1,6 +1,3 @@
-using System;
-using System.IO;
-using MvvmCross.Platform;
 using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Utils;
@@ -27,21 +24,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
         {
             base.Start();
 
-            try
-            {
-                var stream = LocalizationService.GetLocalizedResourceStream(LicencesResourceName);
-                if (stream != null)
-                {
-                    using (var reader = new StreamReader(stream))
-                    {
-                        _thirdPartyLicences = reader.ReadToEnd();
-                    }
-                }
-            }
-            catch (Exception e)
-            {
-                Mvx.Trace(e.Message);
-            }
+            _thirdPartyLicences = LocalizationService.ReadLocalizedResourceText(LicencesResourceName);
         }
 
         public string ThirdPartyLicences => _thirdPartyLicences;

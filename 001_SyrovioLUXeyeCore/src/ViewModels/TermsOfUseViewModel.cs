@@ -1,7 +1,4 @@
-using System;
-using System.IO;
 using System.Windows.Input;
-using MvvmCross.Platform;
 using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Utils;
@@ -30,21 +27,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
         {
             base.Start();
 
-            try
-            {
-                var stream = LocalizationService.GetLocalizedResourceStream(TermsOfUseResourceName);
-                if (stream != null)
-                {
-                    using (var reader = new StreamReader(stream))
-                    {
-                        _termsOfUse = reader.ReadToEnd();
-                    }
-                }
-            }
-            catch (Exception e)
-            {
-                Mvx.Trace(e.Message);
-            }
+            _termsOfUse = LocalizationService.ReadLocalizedResourceText(TermsOfUseResourceName);
         }
 
         public string TermsOfUse => _termsOfUse;

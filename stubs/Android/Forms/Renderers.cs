@@ -91,7 +91,38 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    public class EntryRenderer : ViewRenderer<Entry, EditText>
+    /// <summary>Shows the text of an entry or an editor in an EditText.</summary>
+    public abstract class InputViewRenderer<TView> : ViewRenderer<TView, EditText> where TView : InputView
+    {
+        protected InputViewRenderer(Context context) : base(context)
+        {
+        }
+
+        [Obsolete("Use the constructor with a Context instead.")]
+        protected InputViewRenderer()
+        {
+        }
+
+        protected override EditText CreateNativeControl() => new EditText(Context);
+
+        protected override void OnElementChanged(ElementChangedEventArgs<TView> e)
+        {
+            base.OnElementChanged(e);
+            if (Control == null)
+                SetNativeControl(CreateNativeControl());
+            if (e.NewElement != null)
+                Control.Text = e.NewElement.Text;
+        }
+
+        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            base.OnElementPropertyChanged(sender, e);
+            if (e.PropertyName == InputView.TextProperty.PropertyName && Control.Text != Element.Text)
+                Control.Text = Element.Text;
+        }
+    }
+
+    public class EntryRenderer : InputViewRenderer<Entry>
     {
         public EntryRenderer(Context context) : base(context)
         {
@@ -101,27 +132,9 @@ namespace Xamarin.Forms.Platform.Android
         public EntryRenderer()
         {
         }
-
-        protected override EditText CreateNativeControl() => new EditText(Context);
-
-        protected override void OnElementChanged(ElementChangedEventArgs<Entry> e)
-        {
-            base.OnElementChanged(e);
-            if (Control == null)
-                SetNativeControl(CreateNativeControl());
-            if (e.NewElement != null)
-                Control.Text = e.NewElement.Text;
-        }
-
-        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            base.OnElementPropertyChanged(sender, e);
-            if (e.PropertyName == Entry.TextProperty.PropertyName && Control.Text != Element.Text)
-                Control.Text = Element.Text;
-        }
     }
 
-    public class EditorRenderer : ViewRenderer<Editor, EditText>
+    public class EditorRenderer : InputViewRenderer<Editor>
     {
         public EditorRenderer(Context context) : base(context)
         {
@@ -130,24 +143,6 @@ namespace Xamarin.Forms.Platform.Android
         [Obsolete("Use EditorRenderer(Context) instead.")]
         public EditorRenderer()
         {
-        }
-
-        protected override EditText CreateNativeControl() => new EditText(Context);
-
-        protected override void OnElementChanged(ElementChangedEventArgs<Editor> e)
-        {
-            base.OnElementChanged(e);
-            if (Control == null)
-                SetNativeControl(CreateNativeControl());
-            if (e.NewElement != null)
-                Control.Text = e.NewElement.Text;
-        }
-
-        protected override void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
-        {
-            base.OnElementPropertyChanged(sender, e);
-            if (e.PropertyName == Editor.TextProperty.PropertyName && Control.Text != Element.Text)
-                Control.Text = Element.Text;
         }
     }
 
