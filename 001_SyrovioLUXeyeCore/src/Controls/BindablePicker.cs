@@ -22,6 +22,8 @@ namespace Syrovio.LUXeye.Core.Controls
             typeof (object), typeof (BindablePicker), defaultBindingMode: BindingMode.TwoWay,
             propertyChanged: OnSelectedItemPropertyChanged);
 
+        private NotifyCollectionChangedEventHandler _collectionChangedHandler;
+
         public BindablePicker()
         {
             SelectedIndexChanged += OnSelectedIndexChanged;
@@ -42,18 +44,25 @@ namespace Syrovio.LUXeye.Core.Controls
         private static void OnItemsSourcePropertyChanged(BindableObject bindable, object value, object newValue)
         {
             var picker = (BindablePicker) bindable;
+            var oldCollection = value as INotifyCollectionChanged;
+            if (oldCollection != null && picker._collectionChangedHandler != null)
+                oldCollection.CollectionChanged -= picker._collectionChangedHandler;
+            picker._collectionChangedHandler = null;
+
             var notifyCollection = newValue as INotifyCollectionChanged;
 
             if (notifyCollection != null)
             {
-                // Incremental changes are copied as text. New items go to the end whatever their
-                // index, and removed items are matched by their text.
-                notifyCollection.CollectionChanged += (sender, args) =>
+                // Incremental changes are copied as text. New items go to their index, removed
+                // items are matched by their text, and a reset rebuilds the list.
+                picker._collectionChangedHandler = (sender, args) =>
                 {
-                    if (args.NewItems != null)
+                    if (args.Action == NotifyCollectionChangedAction.Reset)
                     {
-                        foreach (var newItem in args.NewItems)
-                            picker.Items.Add((newItem ?? "").ToString());
+                        picker.Items.Clear();
+                        foreach (var item in (IEnumerable) newValue)
+                            picker.Items.Add((item ?? "").ToString());
+                        return;
                     }
 
                     if (args.OldItems != null)
@@ -61,7 +70,20 @@ namespace Syrovio.LUXeye.Core.Controls
                         foreach (var oldItem in args.OldItems)
                             picker.Items.Remove((oldItem ?? "").ToString());
                     }
+
+                    if (args.NewItems != null)
+                    {
+                        var insertIndex = args.NewStartingIndex;
+                        foreach (var newItem in args.NewItems)
+                        {
+                            if (insertIndex >= 0 && insertIndex <= picker.Items.Count)
+                                picker.Items.Insert(insertIndex++, (newItem ?? "").ToString());
+                            else
+                                picker.Items.Add((newItem ?? "").ToString());
+                        }
+                    }
                 };
+                notifyCollection.CollectionChanged += picker._collectionChangedHandler;
             }
 
             // The subscription above is made before this check. The list is only rebuilt when
