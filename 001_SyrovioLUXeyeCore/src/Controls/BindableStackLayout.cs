@@ -43,9 +43,9 @@ namespace Syrovio.LUXeye.Core.Controls
 
             AddItems(ItemsSource);
 
-            // Only an ObservableCollection<object> is observed. Any other list is drawn once and
-            // not updated later.
-            var observer = ItemsSource as ObservableCollection<object>;
+            // Only a list that implements INotifyCollectionChanged is observed. Any other list is
+            // drawn once and not updated later.
+            var observer = ItemsSource as INotifyCollectionChanged;
             if (observer != null)
                 observer.CollectionChanged += ItemsSourceCollectionChanged;
         }
@@ -70,7 +70,7 @@ namespace Syrovio.LUXeye.Core.Controls
 
         protected virtual void ItemsSourceChanging()
         {
-            var observer = ItemsSource as ObservableCollection<object>;
+            var observer = ItemsSource as INotifyCollectionChanged;
             if (observer != null)
                 observer.CollectionChanged -= ItemsSourceCollectionChanged;
         }
