@@ -28,6 +28,7 @@ namespace Syrovio.LUXeye.Core.Controls
         {
             this._orginalColor = TextColor;
             this._orginalBackgroundColor = BackgroundColor;
+            SetAsModified(IsModified);
         }
 
         private void SetAsModified (bool isModified)
