@@ -31,7 +31,7 @@ namespace Syrovio.LUXeye.Core.Controls
 
             if (item != null)
             {
-                if (item.ClickItemCommand != null)
+                if (item.ClickItemAction != null)
                 {
                     item.ClickItemAction?.Invoke(item);
                 }
