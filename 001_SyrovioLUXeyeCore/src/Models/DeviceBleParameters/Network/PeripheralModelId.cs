@@ -19,8 +19,8 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters.Network
 
         public byte[] ModelId
         {
-            // Starts at byte 9 of a 16-byte buffer, so at most 7 bytes are returned, not 16.
-            get { return Data.Skip(9).Take(ModelIdSize).ToArray(); }
+            // Starts at byte 0 of a 16-byte buffer, so up to 16 bytes are returned.
+            get { return Data.Take(ModelIdSize).ToArray(); }
         }
     }
 }
