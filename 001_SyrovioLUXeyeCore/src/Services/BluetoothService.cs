@@ -241,19 +241,25 @@ namespace Syrovio.LUXeye.Core.Services
                 {
                     PendingBlinkDevices.Add(device);
 
-                    if (!ConnectedDevices.Contains(device))
+                    try
                     {
-                        // Reuses the main connection when the device already has it, so blinking
-                        // does not open a second link.
-                        if (!IsConnectedDevice(device))
+                        if (!ConnectedDevices.Contains(device))
                         {
-                            await _adapter.ConnectToDeviceAsync(device);
-                        }
+                            // Reuses the main connection when the device already has it, so blinking
+                            // does not open a second link.
+                            if (!IsConnectedDevice(device))
+                            {
+                                await _adapter.ConnectToDeviceAsync(device);
+                            }
 
-                        ConnectedDevices.Add(device);
+                            ConnectedDevices.Add(device);
+                        }
+                    }
+                    finally
+                    {
+                        PendingBlinkDevices.Remove(device);
                     }
 
-                    PendingBlinkDevices.Remove(device);
                     await WriteBlinkCommandAsync(device, true);
                 }
             }, "Start Blink", 5000);
