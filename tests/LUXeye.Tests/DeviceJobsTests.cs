@@ -309,10 +309,15 @@ namespace LUXeye.Tests
             return condition();
         }
 
-        /// <summary>Reads from a device off the main thread (the main loop is not running meanwhile).</summary>
-        internal static T Read<T>(Func<Task<T>> read) => Task.Run(read).Result;
+        /// <summary>Reads from a device off the main thread, running the main loop, where the queue runs the device commands, until it is done.</summary>
+        internal static T Read<T>(Func<Task<T>> read)
+        {
+            var task = Task.Run(read);
+            Until(() => task.IsCompleted, 30);
+            return task.Result;
+        }
 
-        internal static void Read(Func<Task> write) => Task.Run(write).Wait();
+        internal static void Read(Func<Task> write) => Read(async () => { await write(); return true; });
 
         /// <summary>The first-start gates (agreement; the user in the admin app).</summary>
         internal static void PastGates() => Gates.Pass();

@@ -90,10 +90,9 @@ namespace Syrovio.LUXeye.Core.Services
 
             if (_queue.TryDequeue(out command))
             {
-                // The first command after an idle queue runs on the caller's thread; only
-                // continuations are marshalled to the main thread, and only when main-thread
-                // invocation is enabled.
-                command.Execute(_shouldInvokeOnMainThread & isContinue);
+                // Every command, including the first after an idle queue, is marshalled to the
+                // main thread when main-thread invocation is enabled.
+                command.Execute(_shouldInvokeOnMainThread);
 
                 // The global timeout, when enabled, replaces every per-command timeout, including
                 // ones passed to EnqueueCommand.
