@@ -73,7 +73,12 @@ namespace Syrovio.LUXeye.Core
                     // thread.
                     if (Device.RuntimePlatform == @"iOS") {
                         MessagingCenter.Send(new WaitForDisconnectingMessage(token), AppGoOfflineMessage);
+                        MessagingCenter.Unsubscribe<DisconnectMessage>(this, DisconnectMessage.Name);
                         MessagingCenter.Subscribe<DisconnectMessage>(this, DisconnectMessage.Name, (m) => {
+                            MessagingCenter.Unsubscribe<DisconnectMessage>(this, DisconnectMessage.Name);
+                            if (token.IsCancellationRequested) {
+                                return;
+                            }
                             Device.BeginInvokeOnMainThread(() => {
                                 MessagingCenter.Send(this, AppGoOfflineMessage);
                             });
