@@ -146,7 +146,7 @@ namespace Syrovio.LUXeye.Core.Utils
             // and always reads from obj.
             var memberExpression = Expression.PropertyOrField(Expression.Constant(obj), memberName);
             var objParam = Expression.Parameter(typeof (object), "x");
-            var getFunction = Expression.Lambda<Func<object, object>>(memberExpression, objParam).Compile();
+            var getFunction = Expression.Lambda<Func<object, object>>(Expression.Convert(memberExpression, typeof (object)), objParam).Compile();
             return getFunction;
         }
 
