@@ -170,9 +170,8 @@ namespace Syrovio.LUXeye.Core.Utils
 
             // prevent unnessary updates
             var orgValue = _propertyGetter(ActualObject);
-            // A null value is not guarded here, so setting null on a reference-typed property
-            // throws a NullReferenceException.
-            if (value.Equals(orgValue))
+            // A null value is compared safely, so a reference-typed property can be cleared.
+            if (object.Equals(value, orgValue))
             {
                 return;
             }
