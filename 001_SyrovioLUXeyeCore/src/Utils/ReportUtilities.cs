@@ -26,7 +26,7 @@ namespace Syrovio.LUXeye.Core.Utils
 
         /// <summary>
         /// Builds one two-cell row: the escaped name with the description in italics beneath it,
-        /// then the password. The password is inserted into the HTML without escaping.
+        /// then the password. The password is escaped before it is inserted into the HTML.
         /// </summary>
         private static String GetAdminOrUserPasswordTableRow(String name, String description, String password)
         {
@@ -35,7 +35,7 @@ namespace Syrovio.LUXeye.Core.Utils
             var deviceRowCells = new List<String>
             {
                 GetTableRowCell(deviceDescriptionAndNameRowCellContent, true, true, true),
-                GetTableRowCell(password, true, true, true)
+                GetTableRowCell(Utils.EscapeHtml(password), true, true, true)
             };
 
             var tableRow = GetTableRow(deviceRowCells);
@@ -163,7 +163,7 @@ namespace Syrovio.LUXeye.Core.Utils
                         deviceAndConfigTables.Add(deviceInfoTable);
                     }
 
-                    if (withDeviceNotificationStatus)
+                    if (withDeviceNotificationStatus && commissionings != null)
                     {
                         // Commissionings are matched to this device by Id and the newest comes
                         // first, so the notifications from the latest commissioning are listed
@@ -219,7 +219,7 @@ namespace Syrovio.LUXeye.Core.Utils
                     // heading so the section can still be tied to a device. When the table is
                     // shown, the heading holds only the generic label, because the name is already
                     // in the table.
-                    var groupHtmlPage = string.Format("<li><h2>{0}</h2><h3>{1}</h3><div>{2}</div></li>", commissioningDateHeader, !withDeviceInfo ? AppResources.Device + " ("+ deviceInfo.Name + ") " : AppResources.Device, deviceAndConfigurationTable);
+                    var groupHtmlPage = string.Format("<li><h2>{0}</h2><h3>{1}</h3><div>{2}</div></li>", commissioningDateHeader, !withDeviceInfo ? AppResources.Device + " ("+ Utils.EscapeHtml(deviceInfo.Name) + ") " : AppResources.Device, deviceAndConfigurationTable);
                     combinedGroupHtmlPage += groupHtmlPage;
                 }
             }
@@ -332,7 +332,7 @@ namespace Syrovio.LUXeye.Core.Utils
 
         /// <summary>
         /// The first four rows are always present; password rows are added after them only when
-        /// requested. Name and description are escaped, while type, firmware version and passwords
+        /// requested. Name, description and passwords are escaped, while type and firmware version
         /// are inserted as they are.
         /// </summary>
         private static List<string> GetDeviceInfoTableRows(DeviceInfo deviceInfo, Boolean withAdminPwd, Boolean withUserPwd)
@@ -364,7 +364,7 @@ namespace Syrovio.LUXeye.Core.Utils
                 deviceRows.Add(
                     GetTableRow(new List<String> {
                         GetTableRowCell(AppResources.AdminPassword, true, true, true),
-                        GetTableRowCell(deviceInfo.AdminPassword, true, true, true)
+                        GetTableRowCell(Utils.EscapeHtml(deviceInfo.AdminPassword), true, true, true)
                     })
                 );
             }
@@ -374,7 +374,7 @@ namespace Syrovio.LUXeye.Core.Utils
                 deviceRows.Add(
                     GetTableRow(new List<String> {
                         GetTableRowCell(AppResources.UserPassword, true, true, true),
-                        GetTableRowCell(deviceInfo.UserPassword, true, true, true)
+                        GetTableRowCell(Utils.EscapeHtml(deviceInfo.UserPassword), true, true, true)
                     })
                 );
             }
