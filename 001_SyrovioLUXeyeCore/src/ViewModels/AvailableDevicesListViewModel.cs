@@ -127,6 +127,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
             {
                 ConnectedItem = new DeviceViewModel(
                     _bluetoothService.ConnectedDevice, ConnectDevice, DisconnectDevice);
+                ConnectedItem.IsConnected = true;
                 Devices.Insert(0, ConnectedItem);
                 TryUpdateConnectedItemName();
             }
