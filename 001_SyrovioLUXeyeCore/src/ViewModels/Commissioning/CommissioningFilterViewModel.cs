@@ -466,6 +466,7 @@ namespace Syrovio.LUXeye.Core.ViewModels.CommissioningFilter
         private async Task ResetFilterAsync()
         {
             Filter.Reset();
+            _devices = null;
             await UpdateFilterAsync(true);
         }
 
