@@ -241,10 +241,9 @@ namespace Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard
                                 AppResources.NameAlreadyExists, AppResources.Yes, AppResources.No);
                         if (userResponse)
                         {
-                            // Runs as async void and is not awaited: the finally block clears
-                            // IsBusy before the overwrite completes, and its exceptions are not
-                            // caught here.
-                            OverwriteConfiguration();
+                            // Awaited so IsBusy stays set until the overwrite completes and its
+                            // exceptions reach the catch block below.
+                            await OverwriteConfigurationAsync();
                         }
 
                         return;
@@ -287,7 +286,7 @@ namespace Syrovio.LUXeye.Core.ViewModels.ConfigurationWizard
             }
         }
 
-        private async void OverwriteConfiguration()
+        private async Task OverwriteConfigurationAsync()
         {
             _userDialogs.ShowLoading(AppResources.PleaseWait);
             var config = Configuration;
