@@ -119,6 +119,9 @@ namespace Syrovio.LUXeye.Core.ViewModels
         private void UpdateStatus()
         {
             RaisePropertyChanged(() => CurrentDeviceState);
+            RaisePropertyChanged(() => IsCurrentDeviceOffline);
+            RaisePropertyChanged(() => IsCurrentDeviceOnline);
+            RaisePropertyChanged(() => IsCurrentDeviceInDemoMode);
             RaisePropertyChanged(() => IsPresentationMode);
         }
 
