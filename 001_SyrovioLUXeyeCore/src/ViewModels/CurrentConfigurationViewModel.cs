@@ -488,6 +488,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
             base.Resumed();
 
             // Sync parameters because App state changed.
+            _configurationNeedUpdate = true;
             await LoadParametersAsync();
 
             // Auto switch-on is always turned off after resume.
