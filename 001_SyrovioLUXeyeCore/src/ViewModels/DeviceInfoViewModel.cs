@@ -184,6 +184,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
             Filter deviceOnlyFilter = new Filter {DeviceIds = new List<Guid> {DeviceInfo.Id}};
 
             MemoryCache[filterCacheKey] = deviceOnlyFilter;
+            _filterReplaced = true;
 
             // Tells the list to hide its filter UI and to return here for the device info action.
             var parameters = new CommissioningsListViewModel.Parameter(false)
@@ -302,6 +303,8 @@ namespace Syrovio.LUXeye.Core.ViewModels
 
         private Filter _oldFilter;
 
+        private bool _filterReplaced;
+
 	    /// <summary>
 	    /// Restores the filter replaced by OnOpenCommissionings. The count is recomputed on every
 	    /// resume, so deletions made in the list show up.
@@ -314,6 +317,11 @@ namespace Syrovio.LUXeye.Core.ViewModels
             {
                 MemoryCache["CommissioningFilterCacheKey"] = _oldFilter;
             }
+            else if (_filterReplaced)
+            {
+                MemoryCache.Remove("CommissioningFilterCacheKey");
+            }
+            _filterReplaced = false;
 
             try
             {  
