@@ -98,8 +98,8 @@ namespace LUXeye.Tests
             Assert.IsType<HomeViewModel>(AppHarness.Top);
         }
 
-        // Generate and reset ask first (no keeps the password); a password of more than 10
-        // characters is dropped; the lock switch sets the device's user-password lock.
+        // Generate and reset ask first (no keeps the password); a password of 11 characters, which
+        // the prompt accepts, is written; the lock switch sets the device's user-password lock.
         [Fact]
         public void PasswordChangesAskFirstAndTheLockIsWritten()
         {
@@ -126,7 +126,7 @@ namespace LUXeye.Tests
             AppHarness.Idle();
             page.IsUserPasswordLocked = true;
             AppHarness.Idle();
-            Assert.Equal("", Text(DeviceInfoPropertyIds.AdminPassword));
+            Assert.Equal("Secret12345", Text(DeviceInfoPropertyIds.AdminPassword));
             Assert.Equal(1, Stored(TopicIds.DeviceInfo, DeviceInfoPropertyIds.UserPasswordLockedState)[0]);
             Assert.Equal(3, AppHarness.Dialogs.Shown.Count(d => d.Kind == "Confirm"));
         }

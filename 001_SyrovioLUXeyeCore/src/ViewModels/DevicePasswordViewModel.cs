@@ -330,9 +330,9 @@ namespace Syrovio.LUXeye.Core.ViewModels
 
         private async Task SetAdminPasswordAsync(string password)
         {
-            // Passwords longer than 10 characters are dropped silently, without writing or
+            // Passwords longer than the device's 16 bytes are dropped silently, without writing or
             // reporting anything.
-            if (password.Length > 10) return;
+            if (Utils.Utils.StringToBytes(password).Length > 16) return;
             // The device is written first, so the local value and the stored copy change only
             // after a successful write.
             await CurrentDeviceInfo.AdminPasswordParam.SetAsync(password);
@@ -420,7 +420,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
 
         private async Task SetUserPasswordAsync(string password)
         {
-            if (password.Length > 10) return;
+            if (Utils.Utils.StringToBytes(password).Length > 16) return;
             await CurrentDeviceInfo.UserPasswordParam.SetAsync(password);
             UserPassword = password;
             if (IsCurrentDeviceOnline)
