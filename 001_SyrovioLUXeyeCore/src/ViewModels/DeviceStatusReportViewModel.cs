@@ -64,9 +64,10 @@ namespace Syrovio.LUXeye.Core.ViewModels
                 {
                     DeviceStatusReport.Name = validatedString;
                     RaisePropertyChanged();
-                    // IsOkButtonShown also depends on the name but is not raised here, so a view
-                    // bound to it does not refresh when the name changes.
+                    // IsOkButtonShown also depends on the name, so it is raised as well and a view
+                    // bound to it refreshes when the name changes.
                     RaisePropertyChanged(nameof(IsNameValid));
+                    RaisePropertyChanged(nameof(IsOkButtonShown));
                 }
             }
         }
