@@ -395,7 +395,14 @@ namespace Syrovio.LUXeye.Core.ViewModels.ItemViewModels
                 Mvx.Trace(e.Message);
 
                 // When blinking fails, the device is disconnected.
-                await _bluetoothService.DisconnectDeviceAsync(Device);
+                try
+                {
+                    await _bluetoothService.DisconnectDeviceAsync(Device);
+                }
+                catch (Exception disconnectException)
+                {
+                    Track.TrackWarning(disconnectException, GetType().Name, nameof(BlinkAsync));
+                }
             }
             finally
             {
