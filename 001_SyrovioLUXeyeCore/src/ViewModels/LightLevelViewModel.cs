@@ -63,18 +63,20 @@ namespace Syrovio.LUXeye.Core.ViewModels
         }
 
         /// <summary>
-        /// Save failures are only logged; the flag is still cleared and the page closes, so the
-        /// user gets no retry.
+        /// Save failures are logged and leave the flag set and the page open, so the user can
+        /// retry.
         /// </summary>
         private async void Save()
         {
             try
             {
-                await SaveImplAsync();
+                if (!await SaveImplAsync())
+                    return;
             }
             catch (Exception ex)
             {
                 Track.TrackWarning(ex, GetType().Name, nameof(Save));
+                return;
             }
             IsSaveNeeded = false;
             Close();
