@@ -89,7 +89,11 @@ namespace Syrovio.LUXeye.Core.ViewModels
                     IsBusy = true;
                     await removeNodeCommand.GetAsync(false);
                 }
-                catch (Exception) { }
+                catch (Exception)
+                {
+                    _userDialogs.ShowError(AppResources.WasNotAbleToRemovePeripheral, 3000);
+                    return;
+                }
                 finally
                 {
                     IsBusy = false;
