@@ -166,6 +166,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
                     // shown before the street address lookup finishes.
                     project.Latitude = location.Latitude;
                     project.Longitude = location.Longitude;
+                    project.StreetAddress = null;
                     RaisePropertyChanged(() => Location);
 
                     var validStreetAddress = await _locationService.UpdateStreetAddressAsync(location);
