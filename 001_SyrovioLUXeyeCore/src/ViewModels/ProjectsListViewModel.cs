@@ -70,7 +70,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
         #region Methods
 
         /// <summary>
-        /// async void: an exception from loading devices is not caught here. Devices are loaded
+        /// async void: an exception from loading devices is caught and tracked here. Devices are loaded
         /// before navigation so the project screen can count them.
         /// </summary>
         protected override async void ClickItemAction(ListItemViewModel selItemViewModel)
@@ -79,7 +79,15 @@ namespace Syrovio.LUXeye.Core.ViewModels
             // refresh.
             _currentProjectItemViewModel = (ProjectItemViewModel)selItemViewModel;
 
-            await _projectDataStore.LoadDevicesAsync(_currentProjectItemViewModel.Project);
+            try
+            {
+                await _projectDataStore.LoadDevicesAsync(_currentProjectItemViewModel.Project);
+            }
+            catch (Exception e)
+            {
+                Track.TrackWarning(e, "ProjectsListViewModel", "ClickItemAction");
+                return;
+            }
 
             ShowViewModel<ProjectViewModel>(new ProjectViewModel.Parameter(false)
             {
