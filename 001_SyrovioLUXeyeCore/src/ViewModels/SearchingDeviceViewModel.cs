@@ -154,16 +154,17 @@ namespace Syrovio.LUXeye.Core.ViewModels
         {
             if (ShouldConnectToFavoriteDevice && _isVisible)
             {
+                var cancellationTokenSource = new CancellationTokenSource();
                 try
                 {
                     RaisePropertyChanged(nameof(SearchingDeviceString));
 
                     // Stored in a field so that Cancel can stop the pending connect from outside.
-                    _cancellationTokenSource = new CancellationTokenSource();
+                    _cancellationTokenSource = cancellationTokenSource;
 
                     // A cancelled connect throws TaskCanceledException, which is swallowed so that
                     // cancelling ends the attempt without a retry.
-                    await _bluetoothService.ConnectToDeviceByIdAsync(deviceId, _cancellationTokenSource.Token);
+                    await _bluetoothService.ConnectToDeviceByIdAsync(deviceId, cancellationTokenSource.Token);
                 }
                 catch (TaskCanceledException) { }
                 catch (Exception exception)
@@ -177,10 +178,11 @@ namespace Syrovio.LUXeye.Core.ViewModels
                 finally
                 {
                     // Runs when the first await completes, so a retry started from the catch block
-                    // can already have replaced the field; the retry's source is the one disposed
-                    // here.
-                    _cancellationTokenSource?.Dispose();
-                    _cancellationTokenSource = null;
+                    // can already have replaced the field; only this attempt's own source is
+                    // disposed here, and the field is cleared only if it still holds that source.
+                    cancellationTokenSource.Dispose();
+                    if (_cancellationTokenSource == cancellationTokenSource)
+                        _cancellationTokenSource = null;
                 }
             }
         }
@@ -198,14 +200,18 @@ namespace Syrovio.LUXeye.Core.ViewModels
                 deviceId = favoriteDeviceId;
                 try
                 {
-                    // Kept from an earlier Resumed if no favourite id is found now; only a
-                    // database error resets it.
+                    // Reloaded on every Resumed; a database error or a missing favourite id
+                    // resets it.
                     _favoriteDevice = await _knownDeviceDataStore.LoadAsync(deviceId);
                 }
                 catch (SQLite.SQLiteException)
                 {
                     _favoriteDevice = null;
                 }
+            }
+            else
+            {
+                _favoriteDevice = null;
             }
 
             // Connects only when nothing is connected and the stored favourite has AutoConnect
