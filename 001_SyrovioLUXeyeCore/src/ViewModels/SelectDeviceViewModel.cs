@@ -100,15 +100,16 @@ namespace Syrovio.LUXeye.Core.ViewModels
             switch (_sortby)
             {
                 case SortBy.Name:
-                    Core.Utils.Utils.Sort(Devices, p => p.Name, false);
+                    Core.Utils.Utils.Sort(_devices, p => p.Name, false);
                     break;
                 case SortBy.Time:
-                    Core.Utils.Utils.Sort(Devices, p => p.DeviceInfo.LastAccess, false);
+                    Core.Utils.Utils.Sort(_devices, p => p.DeviceInfo.LastAccess, false);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
 
+            RaisePropertyChanged(() => Devices);
             RaisePropertyChanged(() => SortIcon);
         }
 
@@ -210,7 +211,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
             // A tap that unticks a row runs no select action, so unticked rows leave here.
             ClassParameter?.SelectedDevices.RemoveAll(id => _devices.Any(d => d.DeviceInfo.Id == id && !d.IsSelected));
             Cancel();
-            ClassParameter?.OnOk.Invoke();
+            ClassParameter?.OnOk?.Invoke();
         }
 
         #endregion
