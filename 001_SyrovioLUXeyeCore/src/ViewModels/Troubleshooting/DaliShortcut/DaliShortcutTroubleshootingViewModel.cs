@@ -73,7 +73,8 @@ namespace Syrovio.LUXeye.Core.ViewModels.Troubleshooting.DaliShortcut
             }
             catch (Exception ex)
             {
-
+                ResultStepViewModel.DescriptionMessage = ex.Message;
+                ShowResult();
             }
         }
     }
