@@ -109,11 +109,14 @@ namespace Syrovio.LUXeye.Core.ViewModels
                 _userDialogs.ShowLoading();
                 await Task.Delay(TimeSpan.FromSeconds(1));
                 await UpdateResumeStatusAsync();
-                _userDialogs.HideLoading();
             }
             catch (Exception e)
             {
                 Mvx.Trace(e.Message);
+            }
+            finally
+            {
+                _userDialogs.HideLoading();
             }
             ViewStates = UpdateViewStates.FirmwareInfo;
         }
@@ -127,19 +130,22 @@ namespace Syrovio.LUXeye.Core.ViewModels
         /// </summary>
         private async void StartFirmwareUpdate()
         {
+            CancellationTokenSource cancellationTokenSource = null;
             try
             {
-                _cancellationTokenSource = new CancellationTokenSource();
+                cancellationTokenSource = new CancellationTokenSource();
+                _cancellationTokenSource = cancellationTokenSource;
                 ViewStates = UpdateViewStates.InProgress;
-                await _firmwareUpdaterService.BeginOrResumeFirmwareTransferAsync(_cancellationTokenSource.Token);
+                await _firmwareUpdaterService.BeginOrResumeFirmwareTransferAsync(cancellationTokenSource.Token);
             } catch (TaskCanceledException) { } catch (Exception e) {
                 Track.TrackError(e, nameof(UpdateFirmwareViewModel), nameof(StartFirmwareUpdate));
                 ResultMessage = AppResources.FwTransmissionError;
             }
             finally
             {
-                _cancellationTokenSource?.Dispose();
-                _cancellationTokenSource = null;
+                cancellationTokenSource?.Dispose();
+                if (_cancellationTokenSource == cancellationTokenSource)
+                    _cancellationTokenSource = null;
             }
         }
 
