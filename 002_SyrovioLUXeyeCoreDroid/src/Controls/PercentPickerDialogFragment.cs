@@ -22,7 +22,7 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
         private readonly int _maxValue;
         public NumberPicker PercentPicker { get; private set; }
 
-        private TaskCompletionSource<Tuple<bool, int>> _taskCompletionSource;
+        private TaskCompletionSource<Tuple<bool, int>> _taskCompletionSource = new TaskCompletionSource<Tuple<bool, int>>();
 
         /// <summary>
         /// A parameterless constructor is kept because Android recreates fragments with it. The
