@@ -294,6 +294,7 @@ namespace Syrovio.LUXeye.Core.Droid
                 snackBar.Show();
             }
 
+            PermissionsImplementation.Current.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
 

@@ -33,13 +33,15 @@ namespace Plugin.Permissions
 {
     public static class CrossPermissions
     {
-        private static readonly Lazy<PermissionsImplementation> _current = new Lazy<PermissionsImplementation>(() => new PermissionsImplementation());
-
-        public static IPermissions Current => _current.Value;
+        public static IPermissions Current => PermissionsImplementation.Current;
     }
 
     public class PermissionsImplementation : IPermissions
     {
+        private static readonly Lazy<PermissionsImplementation> _current = new Lazy<PermissionsImplementation>(() => new PermissionsImplementation());
+
+        public static PermissionsImplementation Current => _current.Value;
+
         /// <summary>Status of each permission; one not listed is granted.</summary>
         public IDictionary<Permission, PermissionStatus> Statuses { get; } = new ConcurrentDictionary<Permission, PermissionStatus>();
 
