@@ -64,7 +64,7 @@ namespace Syrovio.LUXeye.Core.Droid.Renderer
                 }
                 else if (prevElText.Length < prevText.Length && prevIndex > 0)
                 {
-                    prevIndex -= prevText.Length - prevElText.Length;
+                    prevIndex = System.Math.Max(0, prevIndex - (prevText.Length - prevElText.Length));
                 }
 
                 Control.SetSelection(prevIndex);
