@@ -29,8 +29,9 @@ namespace Syrovio.LUXeye.Core.Droid.Renderer
             // Not focusable, so no keyboard appears and the tap goes straight to the click
             // handler.
             Control.Focusable = false;
-            // Subscribed on every element change with no prior removal, so one renderer given
-            // several elements stacks handlers.
+            // Removed before subscribing, so one renderer given several elements keeps a single
+            // handler.
+            Control.Click -= ControlOnClick;
             Control.Click += ControlOnClick;
             if (e.NewElement != null)
             {
