@@ -44,10 +44,14 @@ namespace Syrovio.LUXeye.Core.Droid.Services
                 }
                 else if (IsDownloadsDocument(uri))
                 {
-                    // The downloads id must be numeric, or Convert.ToInt64 throws.
+                    // Only numeric downloads ids are resolved; others give null.
                     string id = DocumentsContract.GetDocumentId(uri);
+                    if (!long.TryParse(id, out long downloadId))
+                    {
+                        return null;
+                    }
                     Uri contentUri = ContentUris.WithAppendedId(
-                        Uri.Parse("content://downloads/public_downloads"), Convert.ToInt64(id));
+                        Uri.Parse("content://downloads/public_downloads"), downloadId);
 
                     return GetDataColumn(context, contentUri, null, null);
                 }
@@ -71,6 +75,11 @@ namespace Syrovio.LUXeye.Core.Droid.Services
                     else if ("audio".Equals(type))
                     {
                         contentUri = MediaStore.Audio.Media.ExternalContentUri;
+                    }
+
+                    if (contentUri == null)
+                    {
+                        return null;
                     }
 
                     string selection = "_id=?";
