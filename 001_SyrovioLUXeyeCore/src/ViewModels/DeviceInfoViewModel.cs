@@ -238,6 +238,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
 		            // lookup failure the screen still shows latitude and longitude.
 		            DeviceInfo.Latitude = location.Latitude;
 		            DeviceInfo.Longitude = location.Longitude;
+		            DeviceInfo.StreetAddress = null;
 
 		            RaisePropertyChanged(() => Location);
 
