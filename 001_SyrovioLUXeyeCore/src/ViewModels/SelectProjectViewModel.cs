@@ -99,15 +99,16 @@ namespace Syrovio.LUXeye.Core.ViewModels
             switch (_sortby)
             {
                 case SortBy.Name:
-                    Core.Utils.Utils.Sort(Projects, p => p.Name, false);
+                    Core.Utils.Utils.Sort(_projects, p => p.Name, false);
                     break;
                 case SortBy.Time:
-                    Core.Utils.Utils.Sort(Projects, p => p.Project.CreationDate, false);
+                    Core.Utils.Utils.Sort(_projects, p => p.Project.CreationDate, false);
                     break;
                 default:
                     throw new ArgumentOutOfRangeException();
             }
 
+            RaisePropertyChanged(() => Projects);
             RaisePropertyChanged(() => SortIcon);
         }
 
