@@ -87,9 +87,9 @@ namespace Syrovio.LUXeye.Core.ViewModels
                     CommissioningReport.Name = trimmedName;
 
                     RaisePropertyChanged(() => Name);
-                    // IsNameValid depends on Name, so it is raised here. IsOkButtonShown also
-                    // depends on it but is not raised.
+                    // IsNameValid and IsOkButtonShown depend on Name, so they are raised here.
                     RaisePropertyChanged(() => IsNameValid);
+                    RaisePropertyChanged(() => IsOkButtonShown);
                 }
             }
         }

@@ -78,6 +78,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
 				PasswordReport.Name = onlyAsciiSuportedString;
 				RaisePropertyChanged(nameof(Name));
 				RaisePropertyChanged(nameof(IsNameValid));
+				RaisePropertyChanged(nameof(IsOkButtonShown));
 			}
 		}
 
