@@ -20,7 +20,7 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
         private readonly bool _withInfinity;
         public TimePicker TimePicker { get; private set; }
 
-        private TaskCompletionSource<Tuple<bool, TimeSpan>> _taskCompletionSource;
+        private TaskCompletionSource<Tuple<bool, TimeSpan>> _taskCompletionSource = new TaskCompletionSource<Tuple<bool, TimeSpan>>();
 
         /// <summary>
         /// A parameterless constructor is kept because Android recreates fragments with it. The
