@@ -22,11 +22,13 @@ namespace LUXeye.Tests
     {
         private const string Devices5 = "Generate 5 Devices", Commissionings5 = "Generate 5 Commissioning", Project5 = "Generate Project with 5 Devices";
 
-        // Known devices: sorted, searched, opened read-only with their own commissionings, deleted.
+        // Known devices: sorted, searched, opened read-only with their own commissionings (the
+        // history is whole again afterwards), deleted.
         [Fact]
         public void KnownDevicesAreListedSortedSearchedOpenedAndDeleted()
         {
-            var list = Open<DevicesListViewModel>(Storage(Devices5, Commissionings5), R.StorageTitleListOfDevices);
+            var storage = Storage(Devices5, Commissionings5);
+            var list = Open<DevicesListViewModel>(storage, R.StorageTitleListOfDevices);
             Assert.Equal(list.Items.OrderByDescending(i => i.Date), list.Items);
             list.ItemsSortingCommand.Execute(null);
             Assert.Equal(list.Items.Select(i => i.Name).OrderBy(n => n), list.Items.Select(i => i.Name));
@@ -45,6 +47,9 @@ namespace LUXeye.Tests
             Assert.Equal(Db(History.LoadAllAsync).Count(c => c.DeviceId == first), own.Items.Count);
             Back(own);
             Back(info);
+            var history = Open<CommissioningsListViewModel>(storage, R.StorageTitleCommissioningHistory);
+            Assert.Equal(5, history.Items.Count);
+            Back(history);
             Do(list.DeleteItemCommand, last);
             Assert.DoesNotContain(last, list.Items);
             Assert.DoesNotContain(Db(KnownDevices.LoadAllAsync), d => d.Id == last.DeviceInfo.Id);
@@ -80,8 +85,8 @@ namespace LUXeye.Tests
             Assert.Equal(5, Db(KnownDevices.LoadDevicesWithNoProjectAsync).Count);
         }
 
-        // Project devices: only free devices are offered, an empty pick changes nothing, a row
-        // ticked and unticked stays out; links change on save.
+        // Project devices: only free devices are offered, sorted also while searched, an empty pick
+        // changes nothing, a row ticked and unticked stays out; links change on save.
         [Fact]
         public void ProjectDevicesChangeTheirLinksWhenTheProjectIsSaved()
         {
@@ -94,6 +99,10 @@ namespace LUXeye.Tests
             var pick = Tap<SelectDeviceViewModel>(devices.AddDevicesCommand);
             Assert.Equal(5, pick.Devices.Count);
             Assert.DoesNotContain(pick.Devices, d => linked.Contains(d.DeviceInfo.Id));
+            pick.SearchText = "device";
+            pick.DevicesSorting.Execute(null);
+            Assert.Equal(pick.Devices.Select(d => d.Name).OrderBy(n => n), pick.Devices.Select(d => d.Name));
+            pick.SearchText = null;
             var added = pick.Devices.Take(2).Select(d => d.DeviceInfo.Id).ToList();
             pick.Devices.Take(2).ToList().ForEach(Select);
             TapRow(pick.Devices[2]);
@@ -198,7 +207,8 @@ namespace LUXeye.Tests
             Assert.Equal(4, history.Items.Count);
         }
 
-        // The filter's period, device type, devices and projects narrow its count; reset counts all.
+        // The filter's period, device type, devices and projects narrow its count; reset counts all
+        // and offers all devices again.
         [Fact]
         public void FilterCriteriaNarrowTheCount()
         {
@@ -217,9 +227,11 @@ namespace LUXeye.Tests
             Answer(R.ESMDName);
             Do(filter.SelectDeviceTypeCommand);
             Expect(c => c.Type == EsmxType.Dali);
+            Back(Tap<SelectDeviceViewModel>(filter.SelectFromDevicesCommand));
 
             Do(filter.ResetFilterCommand);
             var pick = Tap<SelectDeviceViewModel>(filter.SelectFromDevicesCommand);
+            Assert.Equal(Db(() => KnownDevices.LoadFilteredDevicesAsync(new Syrovio.LUXeye.Core.Models.App.Filter())).Count, pick.Devices.Count);
             Select(pick.Devices.Single(d => d.DeviceInfo.Id == first));
             Do(pick.OkCommand);
             Expect(c => c.DeviceId != first);
