@@ -210,8 +210,8 @@ namespace Syrovio.LUXeye.Core.Services
         private bool CheckSha1(byte[] content)
         {
             var sha1Check = content.Take(20);
-            var content2 = content.Skip(20).ToArray();
-            return _cryptographyService.ComputeSha1(content2).SequenceEqual(sha1Check);
+            var payload = content.Skip(20).ToArray();
+            return _cryptographyService.ComputeSha1(payload).SequenceEqual(sha1Check);
         }
 
         private bool CanImport()

@@ -132,9 +132,9 @@ namespace Syrovio.LUXeye.Core.Services
                 var filename = GetControllerFilename(c, controllers);
 
                 // Save as temporary file.
-                var profileToShare = await CreateTemporaryFileAsync(filename, serializedDeviceInfo);
+                var controllerToShare = await CreateTemporaryFileAsync(filename, serializedDeviceInfo);
 
-                controllersToShare.Add(profileToShare);
+                controllersToShare.Add(controllerToShare);
             }
 
             ShareFiles(controllersToShare, Shared.Controller);

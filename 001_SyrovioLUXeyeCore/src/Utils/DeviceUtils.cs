@@ -24,7 +24,7 @@ namespace Syrovio.LUXeye.Core.Utils
             /// A single character in the advertised name carries this mask, so only the four flags
             /// here fit in one decimal digit (0 to 9).
             /// </summary>
-            IsFactoryNew = 0b_0000_0001,
+            IsProgrammed = 0b_0000_0001,
             HasAdminPassword = 0b_0000_0010,
             HasUserPassword = 0b_0000_0100,
             IsInNetwork = 0b_0000_1000
@@ -97,8 +97,8 @@ namespace Syrovio.LUXeye.Core.Utils
         public static bool IsProgrammed(this IDevice self)
         {
             var flags = (DeviceInfoStateMask) GetStateInfo(self.Name);
-            // This tests the IsFactoryNew bit.
-            return (flags & DeviceInfoStateMask.IsFactoryNew) == DeviceInfoStateMask.IsFactoryNew;
+            // This tests the IsProgrammed bit.
+            return (flags & DeviceInfoStateMask.IsProgrammed) == DeviceInfoStateMask.IsProgrammed;
         }
 
         /// <summary>

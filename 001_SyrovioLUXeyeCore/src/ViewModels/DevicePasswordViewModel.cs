@@ -295,10 +295,8 @@ namespace Syrovio.LUXeye.Core.ViewModels
         public async Task ChangeAdminPasswordAsync()
         {
             PromptConfig config = GetAdminPasswordPromptConfig(_showConfigPassword);
-            bool isCanceled = await ChangePasswordAsync(config);
-            // ChangePasswordAsync returns true when the prompt was confirmed, despite this
-            // variable's name.
-            if (isCanceled)
+            bool isConfirmed = await ChangePasswordAsync(config);
+            if (isConfirmed)
             {
                 try
                 {
@@ -404,8 +402,8 @@ namespace Syrovio.LUXeye.Core.ViewModels
         public async Task ChangeUserPasswordAsync()
         {
             PromptConfig config = GetUserPasswordPromptConfig(_showUserPassword);
-            bool isCanceled = await ChangePasswordAsync(config);
-            if (isCanceled)
+            bool isConfirmed = await ChangePasswordAsync(config);
+            if (isConfirmed)
             {
                 try
                 {

@@ -186,9 +186,9 @@ namespace Syrovio.LUXeye.Core.ViewModels
 
                 if (Parameters != null)
                 {
-                    foreach (var network in Parameters.Network.Controllers)
+                    foreach (var controller in Parameters.Network.Controllers)
                     {
-                        Controllers.Add(new NetworkDeviceViewModel(network, SelectZigbeeControllerAction, ClickZigbeeControllerAction, true));
+                        Controllers.Add(new NetworkDeviceViewModel(controller, SelectZigbeeControllerAction, ClickZigbeeControllerAction, true));
                     }
                 }
 

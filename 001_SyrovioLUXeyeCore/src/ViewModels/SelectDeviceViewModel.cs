@@ -164,17 +164,17 @@ namespace Syrovio.LUXeye.Core.ViewModels
 
             List<Guid> selItems = ClassParameter.SelectedDevices;
             DeviceItemViewModel deviceVm = (DeviceItemViewModel)listItemViewModel;
-            Guid cId = deviceVm.DeviceInfo.Id;
+            Guid deviceId = deviceVm.DeviceInfo.Id;
 
             if (deviceVm.IsSelected)
             {
                 if (!ClassParameter.AllowMultipleSelection && selItems.Count > 0)
                 {
-                    foreach (DeviceItemViewModel commissioningViewModel in _devices.Where(x => x.IsSelected))
+                    foreach (DeviceItemViewModel otherDeviceVm in _devices.Where(x => x.IsSelected))
                     {
-                        if (deviceVm != commissioningViewModel)
+                        if (deviceVm != otherDeviceVm)
                         {
-                            commissioningViewModel.SetSelected(false);
+                            otherDeviceVm.SetSelected(false);
                         }
                     }
 
@@ -182,14 +182,14 @@ namespace Syrovio.LUXeye.Core.ViewModels
                 }
 
                 // This check keeps each Guid in the list only once.
-                if (!selItems.Contains(cId))
+                if (!selItems.Contains(deviceId))
                 {
-                    selItems.Add(cId);
+                    selItems.Add(deviceId);
                 }
             }
             else
             {
-                selItems.Remove(cId);
+                selItems.Remove(deviceId);
             }
         }
         #endregion

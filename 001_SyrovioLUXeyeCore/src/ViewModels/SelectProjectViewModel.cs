@@ -159,31 +159,31 @@ namespace Syrovio.LUXeye.Core.ViewModels
 
             List<int> selItems = ClassParameter.SelectedProjects;
             ProjectItemViewModel projVm = (ProjectItemViewModel)listItemViewModel;
-            int cId = projVm.Project.Id;
+            int projectId = projVm.Project.Id;
 
             if (projVm.IsSelected)
             {
                 if (!ClassParameter.AllowMultipleSelection && selItems.Count > 0)
                 {
-                    foreach (ProjectItemViewModel commissioningViewModel in _projects.Where(x => x.IsSelected))
+                    foreach (ProjectItemViewModel otherProjVm in _projects.Where(x => x.IsSelected))
                     {
-                        if (projVm != commissioningViewModel)
+                        if (projVm != otherProjVm)
                         {
-                            commissioningViewModel.SetSelected(false);
+                            otherProjVm.SetSelected(false);
                         }
                     }
 
                     selItems.Clear();
                 }
 
-                if (!selItems.Contains(cId))
+                if (!selItems.Contains(projectId))
                 {
-                    selItems.Add(cId);
+                    selItems.Add(projectId);
                 }
             }
             else
             {
-                selItems.Remove(cId);
+                selItems.Remove(projectId);
             }
         }
 

@@ -82,7 +82,7 @@ namespace Syrovio.LUXeye.Core.Demo.Devices
                 var stateMask = DeviceUtils.DeviceInfoStateMask.None;
                 if (GetStoredValue(TopicIds.DeviceInfo, DeviceInfoPropertyIds.FactoryNewState).FirstOrDefault() == 1)
                 {
-                    stateMask |= DeviceUtils.DeviceInfoStateMask.IsFactoryNew;
+                    stateMask |= DeviceUtils.DeviceInfoStateMask.IsProgrammed;
                 }
                 if (GetStoredString(DeviceInfoPropertyIds.AdminPassword).Length > 0)
                 {

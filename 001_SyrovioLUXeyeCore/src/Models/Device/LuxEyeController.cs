@@ -274,8 +274,8 @@ namespace Syrovio.LUXeye.Core.Models.Device
                 if (State == ControllerState.Demo || State == ControllerState.Online)
                 {
                     // The value read from the device is published as the message flag.
-                    var isNormalMode = await PresentationMode.GetAsync();
-                    var message = new PresentationModeChangedMessage(isNormalMode);
+                    var isPresentationModeActive = await PresentationMode.GetAsync();
+                    var message = new PresentationModeChangedMessage(isPresentationModeActive);
                     _eventAggregator.GetEvent<PresentationModeChangedEvent>().Publish(message);
                 }
 

@@ -43,13 +43,13 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters.FirmwareUpdate
 			get { return BitConverter.ToUInt16(Data, 4); }
 			set
 			{
-				var fileSizeBytes = BitConverter.GetBytes(value);
+				var crcBytes = BitConverter.GetBytes(value);
 				if (!BitConverter.IsLittleEndian)
 				{
-					fileSizeBytes = fileSizeBytes.Reverse().ToArray();
+					crcBytes = crcBytes.Reverse().ToArray();
 				}
-				Data[4] = fileSizeBytes[0];
-				Data[5] = fileSizeBytes[1];
+				Data[4] = crcBytes[0];
+				Data[5] = crcBytes[1];
 			}
 		}
 

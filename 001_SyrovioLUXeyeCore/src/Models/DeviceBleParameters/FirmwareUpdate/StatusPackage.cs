@@ -43,15 +43,15 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters.FirmwareUpdate
 			get { return BitConverter.ToUInt32(Data, 4); }
 			set
 			{
-				var remainingBytes = BitConverter.GetBytes(value);
+				var addressBytes = BitConverter.GetBytes(value);
 				if (!BitConverter.IsLittleEndian)
 				{
-					remainingBytes = remainingBytes.Reverse().ToArray();
+					addressBytes = addressBytes.Reverse().ToArray();
 				}
-				Data[4] = remainingBytes[0];
-				Data[5] = remainingBytes[1];
-				Data[6] = remainingBytes[2];
-				Data[7] = remainingBytes[3];
+				Data[4] = addressBytes[0];
+				Data[5] = addressBytes[1];
+				Data[6] = addressBytes[2];
+				Data[7] = addressBytes[3];
 			}
 		}
 
