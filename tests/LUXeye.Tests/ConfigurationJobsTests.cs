@@ -19,7 +19,7 @@ using Xunit;
 
 namespace LUXeye.Tests
 {
-    // Jobs 17-24: Local parameters (the configuration editor), profiles, My configurations.
+    // Local parameters (the configuration editor), profiles, My configurations.
     public class ConfigurationJobsTests : IDisposable
     {
         // Simulated devices answer at once: no wait before reading back.
@@ -70,8 +70,8 @@ namespace LUXeye.Tests
 
         private static string StoredName(DeviceMock device) => Encoding.UTF8.GetString(device.PropertyStorage[0x0300]).TrimEnd('\0');
 
-        // Job 17: the device's configuration in the editor; an unknown name is offered for saving.
-        // Job 18: a cancelled or empty name changes nothing; a name goes to the device and the row.
+        // The device's configuration in the editor; an unknown name is offered for saving.
+        // A cancelled or empty name changes nothing; a name goes to the device and the row.
         [Fact]
         public void AnUnknownConfigurationOnTheDeviceIsOfferedForSaving()
         {
@@ -97,7 +97,7 @@ namespace LUXeye.Tests
             Assert.Equal("Hall room", Await(Store.LoadAllAsync()).Single().Name);
         }
 
-        // Job 18: a field writes its parameter, its group is marked modified against the preset;
+        // A field writes its parameter, its group is marked modified against the preset;
         // "set manually" writes the switch-on level; motion detection off turns standby off; the
         // switch-on limit row writes the regulation value, the switch-off limit row the tolerance.
         [Fact]
@@ -138,7 +138,7 @@ namespace LUXeye.Tests
             Assert.True(markers.ElementAt(4).IsVisible);
         }
 
-        // Job 19: the six presets and own profiles of the type; the chosen one applied, unmodified.
+        // The six presets and own profiles of the type; the chosen one applied, unmodified.
         [Fact]
         public void ApplyingAProfileWritesItToTheDevice()
         {
@@ -159,7 +159,7 @@ namespace LUXeye.Tests
             Assert.False(editor.IsConfigurationModified);
         }
 
-        // Job 20: a preset is saved as profile; the page refuses an empty or preset name and a
+        // A preset is saved as profile; the page refuses an empty or preset name and a
         // profile-type description, and asks before overwriting: the row, the device's name.
         [Fact]
         public void SavingAPresetAsAProfile()
@@ -197,7 +197,7 @@ namespace LUXeye.Tests
             Assert.False(editor.CanSave);
         }
 
-        // Job 21: advanced calibration writes the chosen level (at least 10; a negative calculated
+        // Advanced calibration writes the chosen level (at least 10; a negative calculated
         // value leaves it); auto-calibration starts the device's (reads back after 7 s, not waited).
         [Fact]
         public void CalibrationOfALuxEyeD()
@@ -224,7 +224,7 @@ namespace LUXeye.Tests
             Assert.Equal(AppResources.PleaseWait, AppHarness.Dialogs.LoadingTitle);
         }
 
-        // Job 21: the advanced calibration of a LUXeye S shows its two limits in percent pickers.
+        // The advanced calibration of a LUXeye S shows its two limits in percent pickers.
         [Fact]
         public void AdvancedCalibrationOfALuxEyeSShowsItsLimits()
         {
@@ -240,7 +240,7 @@ namespace LUXeye.Tests
             Assert.Same(editor, AppHarness.Top);
         }
 
-        // Job 22: the PIR test runs while its dialog shows, Stop ends it; stop test mode: 900 s.
+        // The PIR test runs while its dialog shows, Stop ends it; stop test mode: 900 s.
         [Fact]
         public void MotionTestRunsUntilStopped()
         {
@@ -279,7 +279,7 @@ namespace LUXeye.Tests
             return Run<ManageConfigurationsViewModel>(storage.StorageItems.First(i => i.Name == AppResources.MyConfigurations).ClickItemCommand);
         }
 
-        // Job 23: + → type → starting profile → edit (the limits too) → save as: a new row; no
+        // + → type → starting profile → edit (the limits too) → save as: a new row; no
         // save unchanged.
         [Fact]
         public void ANewProfileIsMadeOffline()
@@ -308,7 +308,7 @@ namespace LUXeye.Tests
             Assert.Equal(new[] { "Stairs B" }, list.Items.Select(i => i.Name));
         }
 
-        // Job 24: profiles listed by name, searched, deleted (one, or the selected ones).
+        // Profiles listed by name, searched, deleted (one, or the selected ones).
         [Fact]
         public void MyConfigurationsListsSearchesAndDeletesProfiles()
         {

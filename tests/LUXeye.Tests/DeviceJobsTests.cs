@@ -25,10 +25,10 @@ using Xunit;
 
 namespace LUXeye.Tests
 {
-    // Jobs 5-11 from the app's start: scan, identify, connect, demo mode, light, notifications.
+    // From the app's start: scan, identify, connect, demo mode, light, notifications.
     public class DeviceJobsTests
     {
-        // Job 5: Menu -> List of devices scans; the demo devices appear by signal with their badges.
+        // Menu -> List of devices scans; the demo devices appear by signal with their badges.
         [Fact]
         public void DeviceListScansAndShowsTheDemoDevicesBySignal()
         {
@@ -69,7 +69,7 @@ namespace LUXeye.Tests
             Assert.True(list.NoDevicesAvailable);
         }
 
-        // Job 6: Blink writes 1 to the identify characteristic, closing the row ends it early with
+        // Blink writes 1 to the identify characteristic, closing the row ends it early with
         // 0, and the device, not the main connection, is disconnected again.
         [Fact]
         public void BlinkIdentifiesTheDeviceUntilTheRowIsClosed()
@@ -91,7 +91,7 @@ namespace LUXeye.Tests
             Assert.Null(Mvx.Resolve<ILuxEyeControllerManager>().ActiveController);
         }
 
-        // Job 7: Connect makes the phone's device the active controller, Home takes its name;
+        // Connect makes the phone's device the active controller, Home takes its name;
         // Disconnect on its pinned row returns to no device.
         [Fact]
         public void ConnectAndDisconnectAPhonesDevice()
@@ -152,7 +152,7 @@ namespace LUXeye.Tests
             Assert.Null(Mvx.Resolve<ILuxEyeControllerManager>().ActiveController);
         }
 
-        // Job 8: Demo -> LUXeye D: the app acts as connected to a demo controller that holds the
+        // Demo -> LUXeye D: the app acts as connected to a demo controller that holds the
         // single-office configuration.
         [Fact]
         public void DemoModeConnectsADemoControllerWithTheSingleOfficeConfiguration()
@@ -168,7 +168,7 @@ namespace LUXeye.Tests
             Assert.Equal("SingleOffice", controller.Configuration.Name);
         }
 
-        // Job 9: on/off toggles the lamp, the wheel sets its level, a level the device reports
+        // On/off toggles the lamp, the wheel sets its level, a level the device reports
         // moves the wheel.
         [Fact]
         public void ControlTabSwitchesAndDimsTheLight()
@@ -187,7 +187,7 @@ namespace LUXeye.Tests
             Assert.True(Devices.Until(() => control.LightIntensity == 0));
         }
 
-        // Job 10: daylight regulation stops when a level is written and starts on its command.
+        // Daylight regulation stops when a level is written and starts on its command.
         [Fact]
         public void ControlTabSwitchesDaylightRegulation()
         {
@@ -202,7 +202,7 @@ namespace LUXeye.Tests
             Assert.True(Devices.Until(() => control.IsLightSensorEnabled));
         }
 
-        // Job 11: errors not muted, test mode, firmware and presentation mode are listed with their count;
+        // Errors not muted, test mode, firmware and presentation mode are listed with their count;
         // resolving runs the item's action, stopping presentation mode only when confirmed.
         [Fact]
         public void NotificationsListTheDeviceStatesAndResolveThem()

@@ -18,7 +18,7 @@ using States = Syrovio.LUXeye.Core.Demo.Devices.DeviceMock.DeviceInfoStates;
 
 namespace LUXeye.Tests
 {
-    // Jobs 13-16: the device section of Settings (device info, passwords, errors filter,
+    // The device section of Settings (device info, passwords, errors filter,
     // presentation mode) on a connected device.
     public class DeviceSettingsJobsTests : IDisposable
     {
@@ -29,7 +29,7 @@ namespace LUXeye.Tests
 
         public void Dispose() => GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 200;
 
-        // Job 13: the device info is read from the device; the edited name and description, kept to
+        // The device info is read from the device; the edited name and description, kept to
         // the characters and lengths the app allows, go to the device and to the known-device row.
         [Fact]
         public void DeviceInfoEditIsWrittenToTheDeviceAndTheKnownDevice()
@@ -69,7 +69,7 @@ namespace LUXeye.Tests
             Assert.Equal(AppResources.ESMDNameShort, Text(DeviceInfoPropertyIds.Name));
         }
 
-        // Job 14: after a connect to a device without admin password the Admin app opens the
+        // After a connect to a device without admin password the Admin app opens the
         // password page (Skip); the prompt asks again for a character it doesn't allow and for a
         // password too long; the new password goes to the device and to the local copy.
         [Fact]
@@ -131,7 +131,7 @@ namespace LUXeye.Tests
             Assert.Equal(3, AppHarness.Dialogs.Shown.Count(d => d.Kind == "Confirm"));
         }
 
-        // Job 15: the four DALI errors are listed; muting one sets its bit in the mute flags and
+        // The four DALI errors are listed; muting one sets its bit in the mute flags and
         // its notification goes; unmuting brings it back.
         [Fact]
         public void MutingADaliErrorHidesItsNotificationUntilUnmuted()
@@ -162,7 +162,7 @@ namespace LUXeye.Tests
             Assert.Empty(Open<ErrorsFilterListViewModel>(s => s.OpenErrorFiltersListCommand).ErrorsFilterList);
         }
 
-        // Job 16: the switch asks first; no leaves it off; yes applies the fixed profile, sets the
+        // The switch asks first; no leaves it off; yes applies the fixed profile, sets the
         // flag and shows the notification; stopping takes the flag and the notification away.
         [Fact]
         public void PresentationModeAsksThenAppliesAndStops()

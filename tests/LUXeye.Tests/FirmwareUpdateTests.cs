@@ -20,7 +20,7 @@ using Xunit;
 namespace LUXeye.Tests
 {
     /// <summary>
-    /// Job 36: the firmware update offered on the Notifications tab, through the update page, with
+    /// The firmware update offered on the Notifications tab, through the update page, with
     /// an online "Hall" (LUXeye D) whose firmware topic answers as a device does.
     /// </summary>
     public class FirmwareUpdateTests : IDisposable
@@ -34,7 +34,7 @@ namespace LUXeye.Tests
 
         public void Dispose() => GenericCharacteristicHandler<PcsParameter>.DelayTimeBeforeRead = 200;
 
-        // Job 36: on 2.2.5 the item offers 2.3.0; Start sends the 129 blocks with progress, the
+        // On 2.2.5 the item offers 2.3.0; Start sends the 129 blocks with progress, the
         // status CRC16 holds, the perform-update command follows and the success text shows.
         [Fact]
         public void NotificationOffersTheNewFirmwareAndStartSendsItBlockByBlock()

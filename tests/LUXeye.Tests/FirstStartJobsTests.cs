@@ -45,7 +45,7 @@ namespace LUXeye.Tests
 
         private static MasterDetailViewModel Menu => (MasterDetailViewModel)AppHarness.Presenter.RootMasterDetailPage.BindingContext;
 
-        // Job 1: the agreement modal hides the menu until accepted; its links show their texts;
+        // The agreement modal hides the menu until accepted; its links show their texts;
         // accepting stores it, and the next start does not ask again.
         [Fact]
         public void AgreementGateOpensTheMenuAndStaysAccepted()
@@ -73,7 +73,7 @@ namespace LUXeye.Tests
             Assert.DoesNotContain("AgreementView", AppHarness.Screen);
         }
 
-        // Job 2: the Admin app asks for the user after the agreement; an empty name is refused;
+        // The Admin app asks for the user after the agreement; an empty name is refused;
         // the saved user shows in the menu header and is edited later from Settings -> User.
         [Fact]
         public void UserProfileIsEnteredAtFirstStartAndEditedFromSettings()
@@ -103,7 +103,7 @@ namespace LUXeye.Tests
             Assert.IsType<SettingsViewModel>(AppHarness.Top);
         }
 
-        // Job 3: on a phone where location was denied before, the start shows the rationale; its
+        // On a phone where location was denied before, the start shows the rationale; its
         // OK asks again and the answer comes back as a snackbar.
         [Theory]
         [InlineData(true)]
@@ -123,7 +123,7 @@ namespace LUXeye.Tests
             Assert.Equal(grant ? AppResources.AndroidPermissionLocationAvailable : AppResources.AndroidPermissionLocationDenied, Snackbar.Current.Text);
         }
 
-        // Job 3 rules: Bluetooth that is off is asked for on a phone only, and a refusal shows its
+        // Bluetooth that is off is asked for on a phone only, and a refusal shows its
         // snackbar; a granted location is not asked for again; a file handed over without storage
         // permission is dropped with a snackbar.
         [Fact]
@@ -145,7 +145,7 @@ namespace LUXeye.Tests
             Assert.False(StartupState.HasData);
         }
 
-        // Job 4: the favourite device (the last one online) is searched for and reconnected at
+        // The favourite device (the last one online) is searched for and reconnected at
         // the next start of the app, with its stored password.
         [Fact]
         public void FavouriteDeviceIsReconnectedAtTheNextStart()
@@ -162,7 +162,7 @@ namespace LUXeye.Tests
             Assert.DoesNotContain(AppHarness.Dialogs.Shown, d => d.Kind == "Prompt");
         }
 
-        // Job 4 rules: going to sleep, the Admin app goes offline only after its delay, and a
+        // Going to sleep, the Admin app goes offline only after its delay, and a
         // resume within the delay cancels that.
         [Fact]
         public void AdminAppGoesOfflineOnlyAfterItsDelay()
@@ -184,7 +184,7 @@ namespace LUXeye.Tests
             Assert.Equal(ControllerState.Offline, Controller.State);
         }
 
-        // Job 4 rules: going to sleep, the User app goes offline at once; the resume then searches
+        // Going to sleep, the User app goes offline at once; the resume then searches
         // for the favourite device and reconnects.
         [Fact]
         public void UserAppGoesOfflineAtOnceAndReconnectsOnResume()
@@ -207,7 +207,7 @@ namespace LUXeye.Tests
             Connect("Hall", password);
         }
 
-        // Job 5: Settings -> Language lists the languages; tapping the chosen one again applies it,
+        // Settings -> Language lists the languages; tapping the chosen one again applies it,
         // which reloads the master-detail page, and the choice is kept for the next start.
         [Fact]
         public void LanguageIsChosenFromSettingsAndKept()
@@ -232,7 +232,7 @@ namespace LUXeye.Tests
             Assert.Equal("en", Mvx.Resolve<ILocalizationService>().CurrentLanguage.CultureInfo.Name);
         }
 
-        // Job 6: Menu -> About shows its page; the licences and the privacy agreement open from it.
+        // Menu -> About shows its page; the licences and the privacy agreement open from it.
         [Fact]
         public void AboutShowsItsPageAndOpensLicencesAndPrivacyAgreement()
         {
@@ -251,7 +251,7 @@ namespace LUXeye.Tests
             Assert.Contains("The LUXeye configuration app", Assert.IsType<PrivacyAgreementViewModel>(AppHarness.Top).PrivacyAgreement);
         }
 
-        // Job 7: the Settings entries shown without a device and with a demo device, per flavour.
+        // The Settings entries shown without a device and with a demo device, per flavour.
         [Theory]
         [InlineData(AppType.Admin, "Language|User info", "Language|User info|Notification filters|Password|Device info|Presentation mode")]
         [InlineData(AppType.User, "Language", "Language")]

@@ -25,7 +25,7 @@ namespace LUXeye.Tests
     // Jobs ending in a file handed to the share intent, and the import of a file at start.
     public class ReportAndFileJobsTests
     {
-        // Job 32: the chosen commissionings, with the chosen parts; nothing chosen, no sending.
+        // The chosen commissionings, with the chosen parts; nothing chosen, no sending.
         [Fact]
         public void CommissioningReportHasTheChosenCommissioningsAndParts()
         {
@@ -53,7 +53,7 @@ namespace LUXeye.Tests
             Assert.DoesNotContain(chosen[0].Commissioning.DeviceInfo.AdminPassword, html);
         }
 
-        // Job 33: devices chosen in the list of devices, with what their last commissioning recorded.
+        // Devices chosen in the list of devices, with what their last commissioning recorded.
         [Fact]
         public void DeviceStatusReportShowsTheLastStateOfTheChosenDevices()
         {
@@ -76,7 +76,7 @@ namespace LUXeye.Tests
             Assert.DoesNotContain("Stairs", html);
         }
 
-        // Job 34: a project's devices with their admin passwords, the user passwords left out.
+        // A project's devices with their admin passwords, the user passwords left out.
         [Fact]
         public void PasswordReportOfAProjectHasOnlyTheIncludedPasswords()
         {
@@ -98,7 +98,7 @@ namespace LUXeye.Tests
             Assert.DoesNotContain(AppResources.UserPassword, html);
         }
 
-        // Job 25: selected profiles and devices become files; same-named devices get numbered
+        // Selected profiles and devices become files; same-named devices get numbered
         // files; an empty selection shares nothing.
         [Fact]
         public void SelectedProfilesAndDevicesAreSharedAsFiles()
@@ -125,7 +125,7 @@ namespace LUXeye.Tests
             Assert.Equal(new[] { "Hall(1).luxeyecontroller", "Hall.luxeyecontroller" }, SharedFiles().Where(File.Exists).Select(Path.GetFileName).OrderByDescending(f => f.Length));
         }
 
-        // Job 35: the SHA-1 of the database and the database, encrypted with the password; no
+        // The SHA-1 of the database and the database, encrypted with the password; no
         // file name, or encryption on with no password, backs up nothing; encryption switched off
         // after a password was typed leaves the backup plain.
         [Fact]
@@ -159,7 +159,7 @@ namespace LUXeye.Tests
             Assert.Equal(crypto.ComputeSha1(plain.Skip(20).ToArray()), plain.Take(20));
         }
 
-        // Job 26: started with a profile file, the app shows save-as with that profile and saves it.
+        // Started with a profile file, the app shows save-as with that profile and saves it.
         [Fact]
         public void StartWithAProfileFileSavesItThroughSaveAs()
         {

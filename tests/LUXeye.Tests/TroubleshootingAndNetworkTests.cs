@@ -28,7 +28,7 @@ namespace LUXeye.Tests
 {
     public class TroubleshootingAndNetworkTests
     {
-        // Job 37: Menu -> Troubleshooting lists the four symptoms with their texts; they open nothing.
+        // Menu -> Troubleshooting lists the four symptoms with their texts; they open nothing.
         [Fact]
         public void TroubleshootingGuideShowsTheFourSymptoms()
         {
@@ -44,7 +44,7 @@ namespace LUXeye.Tests
             Assert.Same(guide, AppHarness.Top);
         }
 
-        // Job 38, from the error's notification: the wizard switches the light, which does not dim;
+        // From the error's notification: the wizard switches the light, which does not dim;
         // the wiring check leaves the error; the restart reboots the device, which comes back
         // without it; the result is mailed with all steps, End closes the wizard.
         [Fact]
@@ -73,7 +73,7 @@ namespace LUXeye.Tests
             MailAndEnd(wizard, AppResources.TryDimmingStepTitle, AppResources.CheckWiringStepTitle, AppResources.RestartStepTitle);
         }
 
-        // Job 38's other branches: restart skipped; the error gone after the wiring check (as the
+        // The wizard's other branches: restart skipped; the error gone after the wiring check (as the
         // device reports); the light dims and the error is muted on the device.
         [Fact]
         public void NoDaliWizardSkipWiringFixAndMute()
@@ -107,7 +107,7 @@ namespace LUXeye.Tests
             MailAndEnd(wizard);
         }
 
-        // Jobs 39 and 40: the noise and lamp failure notifications open nothing; the short circuit
+        // The noise and lamp failure notifications open nothing; the short circuit
         // wizard: no dimming -> line check, the short gone (as the device reports) -> solved.
         [Fact]
         public void ShortcutWizardChecksTheLineNoiseAndLampFailureOpenNothing()
@@ -127,7 +127,7 @@ namespace LUXeye.Tests
             MailAndEnd(wizard, AppResources.DaliShortcutCheckWiringStepTitle, AppResources.StepResultShortCutSolvedAfterWiringCheck);
         }
 
-        // Job 41, on a device in a network: name and description edits are written to the device;
+        // On a device in a network: name and description edits are written to the device;
         // a controller's peripherals load and list; the device refuses a removal, and the refusal shows.
         [Fact]
         public void NetworkEditsAreWrittenAndARefusedRemovalIsReported()
@@ -162,7 +162,7 @@ namespace LUXeye.Tests
             Assert.Equal(AppResources.WasNotAbleToRemovePeripheral, AppHarness.Dialogs.Shown.Last().Message);
         }
 
-        // Job 42, on a device in no network: create one (default name, an empty name refused), then
+        // On a device in no network: create one (default name, an empty name refused), then
         // the controller list scans and its password check prompts until the fixed "1234".
         [Fact]
         public void CreateNetworkRefusesAnEmptyNameAndChecksTheFixedPassword()
@@ -195,7 +195,7 @@ namespace LUXeye.Tests
             add.Close();
         }
 
-        // Job 45: Settings -> Test for the test user opens the test page, whose commands follow the
+        // Settings -> Test for the test user opens the test page, whose commands follow the
         // device state and do nothing; the pages nothing reaches load; the debug page's network
         // button passes no network, and the network page's start throws.
         [Fact]
