@@ -1,8 +1,0 @@
-using Xamarin.Forms;
-
-namespace Syrovio.LUXeye.Core.Views
-{
-    public partial class ConfigurationBaseView : ContentView
-    {
-    }
-}
