@@ -414,7 +414,7 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
                 {
                     // The ring covers 329 degrees starting at 196; moving the angle to that start
                     // and wrapping with +360 and %360 leaves the 31 degree gap as NoKnownArea.
-                    if (((_currentAngle - 196 + 360) % 360) < (329 - 0))
+                    if (((_currentAngle - SliderWheelConsts.StartAngle + 360) % 360) < SliderWheelConsts.SliderAngle)
                         return Area.SliderArea;
                     else
                         return Area.NoKnownArea;
@@ -425,10 +425,11 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
 
         private void UpdateValueFromSlider(int angle, bool limit = false)
         {
-            int value = SliderWheelUtils.SliderAngleToValue(angle, 196, 329, 0, 100, true);
+            int value = SliderWheelUtils.SliderAngleToValue(angle, SliderWheelConsts.StartAngle, SliderWheelConsts.SliderAngle,
+                SliderWheelConsts.MinValue, SliderWheelConsts.MaxValue, SliderWheelConsts.Clockwise);
             // While dragging, a step of more than 60 stops the value from jumping across the gap
             // between the two ends of the ring.
-            if (limit && Math.Abs(Value - value) > 60) return; // LUXeye-900 protection against position jumps
+            if (limit && Math.Abs(Value - value) > 60) return;
             InternalSetValue(value);
 
             if (OnValueChanged != null)
@@ -439,7 +440,8 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
         {
             // Uses the same 196 start and 329 sweep as the touch mapping, so the ball and the
             // touch angle agree.
-            int angle = SliderWheelUtils.ValueToSliderAngle(Value, 196, 329, 0, 100, true);
+            int angle = SliderWheelUtils.ValueToSliderAngle(Value, SliderWheelConsts.StartAngle, SliderWheelConsts.SliderAngle,
+                SliderWheelConsts.MinValue, SliderWheelConsts.MaxValue, SliderWheelConsts.Clockwise);
 
             int centerX = Width / 2;
             // Adding pi/2 turns the wheel angle into the screen frame that the ball translation
