@@ -620,8 +620,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
         {
             try
             {
-                var commissionings = await _commissioningDataStore.LoadFilteredCommissioningsAsync(filter);
-                return commissionings;
+                return await _commissioningDataStore.LoadFilteredCommissioningsAsync(filter);
             }
             catch (Exception e)
             {

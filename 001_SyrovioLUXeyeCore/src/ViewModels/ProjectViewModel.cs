@@ -352,9 +352,8 @@ namespace Syrovio.LUXeye.Core.ViewModels
         {
             get
             {
-                var devices = Project.Devices;
                 // Null when the project has no device list loaded.
-                return devices?.Count.ToString();
+                return Project.Devices?.Count.ToString();
             }
         }
 

@@ -45,7 +45,7 @@ namespace Syrovio.LUXeye.Core.Droid.Renderer
             if (e.PropertyName == PercentPicker.PercentProperty.PropertyName)
             {
                 var percent = ((PercentPicker)sender).Percent;
-                ((TextView)Control).Text = GetString(percent);
+                Control.Text = GetString(percent);
             }
         }
 

@@ -240,9 +240,7 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters
             var parameterMetaData =
                 new ParameterMetaData(topicId, id, propertyType, propertyId.ToString(), stopCondition, (byte)packageSize);
 
-            var parameterHandler = ParameterHandler;
-            var pcsParameter = new PcsParameter<T>(parameterMetaData, parameterHandler, value);
-            return pcsParameter;
+            return new PcsParameter<T>(parameterMetaData, ParameterHandler, value);
         }
 
         /// <summary>

@@ -94,7 +94,7 @@ namespace Syrovio.LUXeye.Core.ViewModels.ItemViewModels
         {
             try
             {
-                await ((Models.DeviceBleParameters.PcsParameter)ZigBeeController.ControllerSynchParam).SetAsync(default(System.Threading.CancellationToken));
+                await ZigBeeController.ControllerSynchParam.SetAsync();
                 // Cycles through four modes and wraps, e.g. value 3 becomes (3 + 1) % 4 = 0.
                 DevicePresenceState = (SynchType)(((int)DevicePresenceState + 1) % 4);
                 // The text property is raised by hand because the mode setter does not raise it.
@@ -120,7 +120,7 @@ namespace Syrovio.LUXeye.Core.ViewModels.ItemViewModels
         {
             try
             {
-                await ((Models.DeviceBleParameters.PcsParameter)ZigBeeController.ControllerSynchParam).SetAsync(default(System.Threading.CancellationToken));
+                await ZigBeeController.ControllerSynchParam.SetAsync();
                 DeviceButtonState = (SynchType)(((int)DeviceButtonState + 1) % 4);
                 RaisePropertyChanged("DeviceButtonStateText");
             }

@@ -94,7 +94,7 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters.Network
                     throw new ArgumentOutOfRangeException(nameof(synchType), synchType, null);
             }
 
-            return (byte) data;
+            return data;
         }
 
         /// <summary>
@@ -125,7 +125,7 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters.Network
                     throw new ArgumentOutOfRangeException(nameof(synchType), synchType, null);
             }
 
-            return (byte) data;
+            return data;
         }
 
         /// <summary>
