@@ -227,10 +227,10 @@ namespace Syrovio.LUXeye.Core.Models.Device
                         // nothing.
                         switch (meta.PropertyId)
                         {
-                            case 1:
+                            case (byte)LiveDataPropertyIds.DeviceErrors:
                                 eventToRaise = _eventAggregator.GetEvent<ControllerErrorOccurredEvent>();
                                 break;
-                            case 3:
+                            case (byte)LiveDataPropertyIds.LightRegulationStatus:
                                 eventToRaise = _eventAggregator.GetEvent<LightRegulationStatusChangedEvent>();
                                 break;
                             default:

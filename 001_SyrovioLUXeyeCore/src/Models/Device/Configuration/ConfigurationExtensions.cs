@@ -24,7 +24,7 @@ namespace Syrovio.LUXeye.Core.Models.Device.Configuration
             configuration.StateAfterPowerFailure = StatesAfterFailure.On;
             configuration.MaxLightLevel = 100;
             configuration.MinLightLevel = 1;
-            configuration.SwitchOnMode = 1;
+            configuration.SwitchOnMode = (byte)SwitchOnModeState.Level;
             configuration.SwitchOnLevel = 100;
             configuration.LsAutomaticSwitchOff = true;
             configuration.LsAutomaticSwitchOn = false;
