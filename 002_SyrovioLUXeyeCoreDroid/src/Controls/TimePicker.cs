@@ -55,9 +55,9 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
             _secondPicker = (NumberPicker) FindViewById((Resource.Id.seconds));
             _secondPicker.ValueChanged += (sender, args) =>
             {
-                // When Is10SecondIncrement is true the picker index is the second itself;
+                // When IsOneSecondIncrement is true the picker index is the second itself;
                 // otherwise each index is 10 seconds, so index 3 means 30.
-                CurrentSeconds = Is10SecondIncrement ? args.NewVal : args.NewVal*10;
+                CurrentSeconds = IsOneSecondIncrement ? args.NewVal : args.NewVal*10;
             };
             ConfigurePicker(_secondPicker, MaxSeconds);
         }
@@ -239,13 +239,13 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
                 _currentSeconds = value;
                 // Converts seconds to the picker index; for example 45 at a non-zero hour gives
                 // index 4.
-                var val = Is10SecondIncrement ? value : value/10;
+                var val = IsOneSecondIncrement ? value : value/10;
                 if (_secondPicker.Value != val) _secondPicker.Value = val;
                 OnTimeChanged();
             }
         }
 
-        private bool Is10SecondIncrement
+        private bool IsOneSecondIncrement
         {
             get { return CurrentHour == 0; }
         }

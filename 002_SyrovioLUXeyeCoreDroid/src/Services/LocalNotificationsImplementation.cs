@@ -37,8 +37,8 @@ namespace Syrovio.LUXeye.Core.Droid.Services
 			builder.SetContentIntent(resultPendingIntent);
 
 			NotificationManagerCompat notificationManager = NotificationManagerCompat.From(Application.Context);
-			Notification not = builder.Build();
-			not.Flags = NotificationFlags.OngoingEvent;
+			Notification notification = builder.Build();
+			notification.Flags = NotificationFlags.OngoingEvent;
 			notificationManager.Notify(id, builder.Build());
 		}
 
