@@ -14,6 +14,7 @@ namespace Android.StandIn
         static readonly Queue<Action> Queue = new Queue<Action>();
         static readonly List<KeyValuePair<long, Action>> Timers = new List<KeyValuePair<long, Action>>();
         static readonly Stopwatch Clock = Stopwatch.StartNew();
+        static SynchronizationContext Context;
 
         public static Thread Thread { get; private set; }
 
@@ -32,7 +33,8 @@ namespace Android.StandIn
                 Timers.Clear();
             }
             Thread = Thread.CurrentThread;
-            SynchronizationContext.SetSynchronizationContext(new MainLoopSynchronizationContext());
+            Context = new MainLoopSynchronizationContext();
+            SynchronizationContext.SetSynchronizationContext(Context);
         }
 
         public static void Post(Action action)
@@ -108,6 +110,10 @@ namespace Android.StandIn
         {
             public override void Post(SendOrPostCallback d, object state)
             {
+                // An await of an earlier run comes back to that run's context: that process is
+                // gone, so its work is dropped.
+                if (this != Context)
+                    return;
                 MainLoop.Post(() => d(state));
             }
 
