@@ -130,10 +130,9 @@ namespace Syrovio.LUXeye.Core.ViewModels
         /// </summary>
         private async void StartFirmwareUpdate()
         {
-            CancellationTokenSource cancellationTokenSource = null;
+            var cancellationTokenSource = new CancellationTokenSource();
             try
             {
-                cancellationTokenSource = new CancellationTokenSource();
                 _cancellationTokenSource = cancellationTokenSource;
                 ViewStates = UpdateViewStates.InProgress;
                 await _firmwareUpdaterService.BeginOrResumeFirmwareTransferAsync(cancellationTokenSource.Token);
@@ -143,7 +142,7 @@ namespace Syrovio.LUXeye.Core.ViewModels
             }
             finally
             {
-                cancellationTokenSource?.Dispose();
+                cancellationTokenSource.Dispose();
                 if (_cancellationTokenSource == cancellationTokenSource)
                     _cancellationTokenSource = null;
             }
