@@ -31,36 +31,36 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters.Network
         }
         
         /// <summary>
-        /// Reads and writes the pair of bits passed as 8 and 4, leaving the other pair in byte 1
+        /// Reads and writes the pair of bits passed as 2 and 1, leaving the other pair in byte 1
         /// untouched.
         /// </summary>
         public SynchType PirSynchType
         {
             get
             { 
-                return GetPbSynchTypeFromByte(Data[1]);
-            }
-
-            set
-            {
-                Data[1] = SetPbSynchTypeToByte(Data[1], value);
-            }
-        }
-
-        /// <summary>
-        /// Reads and writes the pair of bits passed as 2 and 1, leaving the other pair in byte 1
-        /// untouched.
-        /// </summary>
-        public SynchType PbSynchType
-        {
-            get
-            {
                 return GetPirSynchTypeFromByte(Data[1]);
             }
 
             set
             {
                 Data[1] = SetPirSynchTypeToByte(Data[1], value);
+            }
+        }
+
+        /// <summary>
+        /// Reads and writes the pair of bits passed as 8 and 4, leaving the other pair in byte 1
+        /// untouched.
+        /// </summary>
+        public SynchType PbSynchType
+        {
+            get
+            {
+                return GetPbSynchTypeFromByte(Data[1]);
+            }
+
+            set
+            {
+                Data[1] = SetPbSynchTypeToByte(Data[1], value);
             }
         }
 
