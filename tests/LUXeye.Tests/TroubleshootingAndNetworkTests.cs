@@ -13,6 +13,7 @@ using Syrovio.LUXeye.Core.Demo.Characteristics;
 using Syrovio.LUXeye.Core.Demo.Devices;
 using Syrovio.LUXeye.Core.Demo.Services;
 using Syrovio.LUXeye.Core.Models.DeviceBleParameters.Errors;
+using Syrovio.LUXeye.Core.Models.DeviceBleParameters.Network;
 using Syrovio.LUXeye.Core.Resources;
 using Syrovio.LUXeye.Core.Utils;
 using Syrovio.LUXeye.Core.ViewModels;
@@ -127,8 +128,9 @@ namespace LUXeye.Tests
             MailAndEnd(wizard, AppResources.DaliShortcutCheckWiringStepTitle, AppResources.StepResultShortCutSolvedAfterWiringCheck);
         }
 
-        // On a device in a network: name and description edits are written to the device;
-        // a controller's peripherals load and list; the device refuses a removal, and the refusal shows.
+        // On a device in a network: name and description edits are written to the device; a
+        // controller's sharing modes read from their own bits; its peripherals load and list with
+        // their info; the device refuses a removal, and the refusal shows.
         [Fact]
         public void NetworkEditsAreWrittenAndARefusedRemovalIsReported()
         {
@@ -138,7 +140,10 @@ namespace LUXeye.Tests
             storage[0x0B00][12] = 1;
             storage[0x0B02] = Encoding.ASCII.GetBytes("Floor 1");
             storage[0x0B05] = Encoding.ASCII.GetBytes("\0Hall");
+            storage[0x0B08] = new byte[] { 0, (byte)SynchFlags.PirSend };
             storage[0x0B09] = new byte[] { 0, 1, 0 };
+            storage[0x0B0A] = Encoding.ASCII.GetBytes("\u0002Switch");
+            storage[0x0B0B] = Encoding.ASCII.GetBytes("\0\0Name");
             storage[0x0B12] = new byte[] { 1, 0, 0 };
             var network = ShowNetworkPage();
             Assert.Equal("Floor 1", network.NetworkName);
@@ -151,12 +156,16 @@ namespace LUXeye.Tests
             Until(() => storage.TryGetValue(0x0B03, out var d) && Encoding.ASCII.GetString(d).StartsWith("Offices"));
 
             var controller = network.Controllers.Single();
+            Assert.Equal(SynchType.OnlySend, controller.DevicePresenceState);
+            Assert.Equal(SynchType.NoSynch, controller.DeviceButtonState);
             controller.ClickItemCommand.Execute(null);
             AppHarness.Idle();
             network.OnClick(controller);
             AppHarness.Idle();
             var peripherals = Assert.IsType<PeripheralsViewModel>(AppHarness.Top);
             Assert.DoesNotContain(AppHarness.Dialogs.Shown, d => d.Message == AppResources.LoadError);
+            Assert.Equal("Switch", peripherals.Items.Single().Name);
+            Assert.False(peripherals.Items.Single().CanIdentify);
             peripherals.DeleteItemCommand.Execute(peripherals.Items.Single());
             AppHarness.Idle();
             Assert.Equal(AppResources.WasNotAbleToRemovePeripheral, AppHarness.Dialogs.Shown.Last().Message);

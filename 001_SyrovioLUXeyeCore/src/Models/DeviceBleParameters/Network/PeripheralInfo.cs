@@ -11,7 +11,7 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters.Network
     /// ControllerSynch.
     /// </summary>
     /// <summary>
-    /// Peripheral info reply using property id 11. Byte 0 is a flag byte, read both as a type and
+    /// Peripheral info reply using property id 10. Byte 0 is a flag byte, read both as a type and
     /// as individual bits, and the name follows it.
     /// </summary>
     public class PeripheralInfo : PeripheralGenericData
@@ -20,7 +20,7 @@ namespace Syrovio.LUXeye.Core.Models.DeviceBleParameters.Network
         public const int PeripheralNameSize = 12;
 
         public PeripheralInfo(IPcsParameterHandler parameterHandler, byte zIndex = 0, byte gIndex = 0)
-            :base(parameterHandler,11,PackageSize,zIndex,gIndex)
+            :base(parameterHandler,10,PackageSize,zIndex,gIndex)
         {
         }
 
