@@ -3,10 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Threading.Tasks;
+using Android.Views;
 using MvvmCross.Platform;
 using Syrovio.LUXeye.Core.Contracts;
 using Syrovio.LUXeye.Core.Controls;
+using Syrovio.LUXeye.Core.Controls.SliderWheel;
 using Syrovio.LUXeye.Core.Demo.Devices;
+using Syrovio.LUXeye.Core.Droid.Renderer;
 using Syrovio.LUXeye.Core.Models.Device;
 using Syrovio.LUXeye.Core.Models.Device.Configuration;
 using Syrovio.LUXeye.Core.Resources;
@@ -195,6 +198,18 @@ namespace LUXeye.Tests
             Assert.Equal("Mine", StoredName(device));
             Assert.Equal("Mine", editor.CurrentConfigurationName);
             Assert.False(editor.CanSave);
+        }
+
+        // A level wheel with nothing to save keeps its save button hidden after a touch on it.
+        [Fact]
+        public void HiddenSaveButtonOfTheLevelWheelStaysHiddenAfterATouch()
+        {
+            AppHarness.Start();
+            var wheel = new JogWheelRenderer();
+            wheel.SetElement(new SliderWheelView { Type = SliderWheelType.SaveSlider, IsButtonVisible = false });
+            wheel.Control.DispatchTouchEvent(new MotionEvent(MotionEventActions.Down, 0, 0));
+            wheel.Control.DispatchTouchEvent(new MotionEvent(MotionEventActions.Up, 0, 0));
+            Assert.Equal(ViewStates.Invisible, wheel.Control.CenterButtonLayout.Visibility);
         }
 
         // Advanced calibration writes the chosen level (at least 10; a negative calculated

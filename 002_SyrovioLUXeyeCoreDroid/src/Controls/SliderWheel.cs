@@ -352,7 +352,7 @@ namespace Syrovio.LUXeye.Core.Droid.Controls
 
                     if (ControlType == SliderWheelType.OnOffSlider || ControlType == SliderWheelType.SaveSlider)
                     {
-                        CenterButtonLayout.Visibility = ViewStates.Visible;
+                        CenterButtonLayout.Visibility = IsButtonVisible ? ViewStates.Visible : ViewStates.Invisible;
                         CenterStatusText.Visibility = CenterButtonLayout.Visibility == ViewStates.Invisible
                             ? ViewStates.Visible
                             : ViewStates.Invisible;
