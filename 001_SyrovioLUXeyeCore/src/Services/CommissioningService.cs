@@ -133,9 +133,6 @@ namespace Syrovio.LUXeye.Core.Services
                 var currentCommissionings = CurrentCommissioning != null ? new List<CurrentCommissioning> {CurrentCommissioning} : await _currentCommissioningDataStore.LoadAllAsync().ConfigureAwait(false);
 
                 CurrentCommissioning = null;
-                // The current store is cleared before the inserts. If an insert fails, the
-                // sessions not yet inserted are lost, because the catch doesn't restore them.
-                await _currentCommissioningDataStore.RemoveAllAsync().ConfigureAwait(false);
 
                 foreach (var currentCommissioning in currentCommissionings)
                 {
@@ -145,6 +142,10 @@ namespace Syrovio.LUXeye.Core.Services
 
                     await _commissioningDataStore.InsertAsync(currentCommissioning.ToCommissioning());
                 }
+
+                // The current store is cleared only once all its sessions are archived, so a
+                // failed insert leaves them there.
+                await _currentCommissioningDataStore.RemoveAllAsync().ConfigureAwait(false);
             }
             catch (Exception e)
             {
